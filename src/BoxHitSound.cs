@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class BoxHitSound : MonoBehaviour 
+{
+	void OnCollisionEnter(Collision collision) 
+	{
+		audio.Play();
+	}
+}
