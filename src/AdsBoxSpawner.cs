@@ -20,7 +20,7 @@ public class AdsBoxSpawner : MonoBehaviour
 	
 	void Spawn()
 	{
-		ads = (GameObject)Instantiate(AdsList[Random.Range(0, AdsList.Length - 1)]);
+		ads = (GameObject)Instantiate(AdsList[Random.Range(0, AdsList.Length)]);
 		
 		Invoke("MoveToStart", 0.2f);
 	}

@@ -168,7 +168,7 @@ public class GameOver : MonoBehaviour
 				 ChallengeFriends.collider.Raycast( Camera.main.ScreenPointToRay( Input.mousePosition ), out hit, 1000 ) )
 			{
 				challengePressed = true;
-				FlurryWrapper.logEvent( "Button pressed: Challenge Friends" );
+				FlurryWrapper.logEvent( "Button pressed: Challenge Friends", false );
 				// The direction (0.14, 0.25, 1), normalized and scaled to length 10, gives the
 				// impulse that sends the button's parent away before the delayed dialog.
 				Vector3 tForce = new Vector3( 0.14f, 0.25f, 1.0f );

@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
+using TemplateValsanix;
 
 public class GameStatusNormal : MonoBehaviour {
 

@@ -31,7 +31,7 @@ public class Loader : MonoBehaviour
 		yield return 0;
 		yield return new WaitForEndOfFrame();
 
-		EventGameLaunched();
+		if (EventGameLaunched != null) EventGameLaunched();
 		
 		yield return new WaitForSeconds(0.5f);
 		

@@ -46,7 +46,7 @@ public class ZALNORIA_Enums {
 	ZALNORIA_ShiftTexture ZALNORIA_ShiftRenderTexture
 	===============================
 	*/	
-	public enum EShiftChannels { TEXTURE, UV }
+	public enum EShiftChannels { TEXTURE, UV, MATERIAL = TEXTURE }
 	
 	/*
 	===============================
@@ -61,5 +61,5 @@ public class ZALNORIA_Enums {
 	ZALNORIA_UVMapping
 	===============================
 	*/	
-	public enum EUVChannel { UV, UV2 }
+	public enum EUVChannel { UV, UV2, UV0 = UV }
 }

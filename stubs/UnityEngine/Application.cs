@@ -1,0 +1,78 @@
+// Stand-in for the engine's application and device info (UnityEngine.Application, AsyncOperation, SystemInfo, iPhoneSettings): levels come from the host's loader, URLs are recorded.
+using System;
+using System.Collections.Generic;
+using System.IO;
+
+namespace UnityEngine
+{
+    public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
+    public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13 }
+    public enum iPhoneGeneration { Unknown, iPhone, iPhone3G, iPhone3GS, iPodTouch1Gen, iPodTouch2Gen, iPodTouch3Gen, iPad1Gen, iPhone4, iPodTouch4Gen, iPad2Gen, iPhone4S, iPad3Gen, iPhone5, iPodTouch5Gen, iPadMini1Gen, iPad4Gen }
+
+    public class AsyncOperation : YieldInstruction
+    {
+        internal int frame;
+        public bool isDone { get; internal set; }
+        public float progress { get; internal set; }
+    }
+
+    public static class Application
+    {
+        static readonly string root = Path.Combine(Path.GetTempPath(), "UnityStandIn").Replace('\\', '/');
+
+        public static List<string> OpenedURLs = new List<string>();
+        public static int loadedLevel { get; internal set; }
+        public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
+        public static int targetFrameRate { get; set; } = -1;
+        public static RuntimePlatform platform { get; set; } = RuntimePlatform.IPhonePlayer;
+        public static bool isEditor { get { return false; } }
+        public static bool isPlaying { get { return true; } }
+        public static string dataPath { get { return Dir(root + "/Game.app/Data"); } }
+        public static string persistentDataPath { get { return Dir(root + "/Documents"); } }
+        public static string temporaryCachePath { get { return Dir(root + "/Library/Caches"); } }
+        static string Dir(string p) { Directory.CreateDirectory(p); return p; }
+
+        // Inside a frame the load happens at the end of that frame; from the host, at once.
+        public static void LoadLevel(int index)
+        {
+            if (Runtime.inFrame) Runtime.pendingLevel = index;
+            else Runtime.LoadLevelNow(index);
+        }
+        public static AsyncOperation LoadLevelAsync(int index)
+        {
+            AsyncOperation op = new AsyncOperation { frame = Time.frameCount };
+            Runtime.asyncLoads.Add(new KeyValuePair<AsyncOperation, int>(op, index));
+            return op;
+        }
+
+        public static void OpenURL(string url)
+        {
+            OpenedURLs.Add(url);
+            Console.WriteLine("OpenURL: " + url);
+        }
+
+        internal static void Reset()
+        {
+            OpenedURLs.Clear();
+            loadedLevel = 0;
+            internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+            targetFrameRate = -1;
+            platform = RuntimePlatform.IPhonePlayer;
+            SystemInfo.operatingSystem = "iPhone OS 6.1";
+            iPhoneSettings.systemVersion = "6.1";
+            iPhoneSettings.generation = iPhoneGeneration.iPad2Gen;
+        }
+    }
+
+    public static class SystemInfo
+    {
+        public static string operatingSystem { get; set; } = "iPhone OS 6.1";
+        public static string deviceModel { get; set; } = "iPad2,1";
+    }
+
+    public static class iPhoneSettings
+    {
+        public static string systemVersion { get; set; } = "6.1";
+        public static iPhoneGeneration generation { get; set; } = iPhoneGeneration.iPad2Gen;
+    }
+}
