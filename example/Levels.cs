@@ -328,6 +328,8 @@ public static class Levels
 		{
 			GameObject can = Can("Can " + kv.Key, world, new Vector3(kv.Value, 0.31f, ShelfZ), typeof(AudioSource), typeof(MenuButton));
 			C<MenuButton>(can).Button = kv.Key;
+			// Ad cans leave the throws free (the menu stays); mode cans block them until the load.
+			C<MenuButton>(can).block_balls = kv.Key != MenuButton.eButtons.AdsRandom && kv.Key != MenuButton.eButtons.AdsIDPage;
 		}
 
 		GameObject st = Obj("GameStatusMENU", null, Vector3.zero, typeof(AudioSource), typeof(GameStatusMENU));
@@ -393,14 +395,16 @@ public static class Levels
 		GameGui(guiCam);
 		Obj("Oklaski", null, Vector3.zero, typeof(AudioSource));
 
-		// Level prefabs: a shelf with a row of cans, one more can each level.
+		// Level prefabs: a shelf with a row of cans, one more can each level: the first holds one can
+		// (one ball clears it: a perfect level) and, beside it, an extra-ball bonus.
 		for (int n = 1; n <= ClassicLevels; n++)
 		{
 			GameObject lvl = Prefab("Level" + n, Vector3.zero);
 			Shelf(lvl, 8f);
-			int cans = n + 2;
+			int cans = n;
 			for (int i = 0; i < cans; i++)
 				Can("Puszka", lvl, new Vector3((i - (cans - 1) * 0.5f) * 1.1f, 0.31f, ShelfZ), typeof(Puszka));
+			if (n == 1) C<Bonus>(Can("ExtraBall", lvl, new Vector3(2.5f, 0.31f, ShelfZ), typeof(Bonus))).ExtraBall = true;
 			Resources.Register("Levels/Level" + n, lvl);
 		}
 		LevelSpawner ls = C<LevelSpawner>(Obj("LevelSpawner", null, Vector3.zero, typeof(LevelSpawner)));
@@ -450,9 +454,13 @@ public static class Levels
 	{
 		MainCamera(CameraPos);
 		Camera guiCam = GuiCamera();
+		// The aim line reads the finger through the GUI camera: orthographic, as a GUI layer is.
+		guiCam.orthographic = true;
 		Common();
 		GameGui(guiCam);
 
+		// Made before the status object, whose Awake hides it: objects wake in the order made.
+		GameObject record = Obj("NewRecord", null, Gui(0f, 4f), typeof(MeshRenderer));
 		GameObject st = Obj("GameStatusPractice", null, Vector3.zero, typeof(AudioSource), typeof(GameStatusPractice));
 		GameStatusPractice g = C<GameStatusPractice>(st);
 		g.GameTime = 60;
@@ -465,7 +473,7 @@ public static class Levels
 		g.BonusZnaczek = Badge("Bonus", Gui(6f, 2f), out g.BonusText);
 		g.GameOver = GameOverPrefab();
 		g.BallsBlocker = BallsBlocker();
-		g.NewRecord = Obj("NewRecord", null, Gui(0f, 4f), typeof(MeshRenderer));
+		g.NewRecord = record;
 		g.Fader = Fader();
 		g.ZegarPitch = Curve(0f, 1f, 1f, 1.5f);
 		g.TargetPrefab = TargetPrefab();
@@ -778,9 +786,9 @@ public static class Levels
 		{
 			float v = SpeedAfter(n * dt);
 			float c0 = conv.Evaluate(v);
-			for (int k = 0; k <= 70; k++)
+			for (int k = 0; k <= 35; k++)
 			{
-				float f = 0.3f + k * 0.01f;
+				float f = 0.3f + k * 0.02f;
 				float theta = (c0 + Mathf.Clamp(f - 0.3f, 0f, 0.8f) / 0.8f * 13.5f) * Mathf.Deg2Rad;
 				// Where the target is when the ball gets there, roughly: for the sideways aim.
 				float tAt = (n + 1) * dt + D / Mathf.Max(1f, v * Mathf.Cos(theta));

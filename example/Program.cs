@@ -200,7 +200,7 @@ internal static class Program
 			Levels.Run(2f);
 			return;
 		}
-		Levels.Step();
+		Levels.Run(0.1f);
 	}
 
 	static void PlayMiniGame()
