@@ -320,6 +320,7 @@ public static class Levels
 	{
 		MainCamera(CameraPos);
 		Camera guiCam = GuiCamera();
+		guiCam.orthographic = true;	// the tutorial arrow is put at the ball's screen point at any depth
 		Common();
 
 		GameObject world = Obj("Menu", null, Vector3.zero);
@@ -372,7 +373,7 @@ public static class Levels
 	// News board sources: small local files (a picture, a version and a link) read through WWW.
 	static void NewsAddresses(IMG_serwer s)
 	{
-		string dir = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "ck2-news");
+		string dir = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "ck2-news-" + Environment.ProcessId); // one per run: runs side by side do not rewrite each other's files
 		System.IO.Directory.CreateDirectory(dir);
 		string pic = System.IO.Path.Combine(dir, "news.png"), ver = System.IO.Path.Combine(dir, "version.txt"), lnk = System.IO.Path.Combine(dir, "link.txt");
 		System.IO.File.WriteAllBytes(pic, new Texture2D(4, 2).EncodeToPNG());
@@ -493,10 +494,11 @@ public static class Levels
 		sw.linia = s;
 	}
 
-	// The target: rings in front of a board; a ball reports the zone it lands in.
+	// The target: rings in front of a board; a ball reports the zone it lands in. Its own place
+	// (where it stays at bonus 8) is above the launcher, within a throw's reach.
 	static GameObject TargetPrefab()
 	{
-		Vector3 p = new Vector3(0f, -0.5f, ShelfZ);
+		Vector3 p = new Vector3(0f, 0.5f, ShelfZ);
 		GameObject t = Prefab("Tarcza", p);
 		// Rings stand one behind the other, smallest in front, so the ball meets the best first.
 		float[] size = { 0.5f, 1.1f, 1.8f, 2.6f };
@@ -527,7 +529,16 @@ public static class Levels
 		GameObject triple = NinjaCan("BonusTriple", 1, typeof(Bonus)); C<Bonus>(triple).TripleShoot = true;
 		GameObject fast = NinjaCan("BonusFast", 1, typeof(Bonus)); C<Bonus>(fast).FastShoot = true;
 		GameObject matrix = NinjaCan("BonusMatrix", 1, typeof(Bonus)); C<Bonus>(matrix).Matrix = true;
-		g.BonusCans = new GameObject[] { plus5, minus5, triple, fast, matrix };
+		// The slow-motion can's trigger runs the slow motion at this mode's base scale (1.8).
+		GameObject slow = Obj("SlowMotion", matrix, matrix.transform.position, typeof(BoxCollider), typeof(BulletTime));
+		C<BoxCollider>(slow).size = new Vector3(1.2f, 1.4f, 1.6f);
+		C<BoxCollider>(slow).isTrigger = true;
+		BulletTime bt = C<BulletTime>(slow);
+		bt.NormalMode = false;
+		bt.TheTime = Curve(0f, 1f, 0.3f, 0.25f, 2.5f, 0.25f, 3f, 1f);
+		bt.CzasTrwania = 3f;
+		GameObject end = NinjaCan("BonusEnd", 1, typeof(Bonus)); C<Bonus>(end).InstantEnd = true;
+		g.BonusCans = new GameObject[] { plus5, minus5, triple, fast, matrix, end };
 		g.ArmataEmitter = Prefab("ArmataEmitter", Vector3.zero, typeof(ParticleEmitter));
 		g.GameTime = 60;
 		g.TimeText = Text("Time", null, Gui(0f, 5f), "{0}:{1:00}");

@@ -30,6 +30,11 @@ public class DialogGameOver : TDialog
         if (EventBtnContinuePressed != null)
             EventBtnContinuePressed();
     }
+    public override void EvKeyESCPressed()
+    {
+        // the stage panel's back key: with the time up it opens the menu at once
+        FindObjectOfType<DialogStagePanel>().EvKeyESCPressed();
+    }
     void EvGameOver()
     {
         Visible = true;

@@ -404,7 +404,7 @@ public class GameCenterWrapper : MonoBehaviour
                 {
                     if (achievementsCompleted.Contains(achievement.identifier) == true)
                     {
-                        reportAchievement(achievement.identifier, 100.0f);
+                        GameCenterBinding.reportAchievement(achievement.identifier, 100.0f);
                     }
                 }
             }

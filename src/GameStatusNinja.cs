@@ -332,7 +332,6 @@ public class GameStatusNinja : MonoBehaviour
 		{
 			num = (num + 1) % this.Armaty.Length;
 		}
-		this.prev_armata = num;
 		for (int i = 0; i != 10; i++)
 		{
 			if (Physics.Raycast(this.Armaty[num].transform.position, Vector3.up, 20f))
@@ -340,6 +339,7 @@ public class GameStatusNinja : MonoBehaviour
 				num = (num + 1) % this.Armaty.Length;
 			}
 		}
+		this.prev_armata = num;
 		GameObject gameObject;
 		if (UnityEngine.Random.value > 0.2f)
 		{

@@ -235,7 +235,7 @@ public class GameStatusNormal : MonoBehaviour {
 		if(HighScore_Local == 0)
 			return;
 
-		TSingleton<TGameCenterWrapper>.singleton.ReportScore( HighScore, "CK2_ClassicMode" );
+		TSingleton<TGameCenterWrapper>.singleton.ReportScore( HighScore_Local, "CK2_ClassicMode" );
 	}
 	
 	public void Restart( int target )

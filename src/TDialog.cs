@@ -157,7 +157,8 @@ public class TDialog : MonoBehaviour
     }
     void EvKeyESC()
     {
-        if (TakesInput())
+        // as a touch, Escape reaches a popup once it is fully in: not the one the same key just opened
+        if (TakesInput() && (m_COInOut == null || m_COInOut.IsActive))
             EvKeyESCPressed();
     }
 }

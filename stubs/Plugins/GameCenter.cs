@@ -55,6 +55,7 @@ public static class GameCenterManager
 	internal static void OnPlayerDataLoaded(List<GameCenterPlayer> p) { if (playerDataLoaded != null) playerDataLoaded(p); }
 	internal static void OnLoadPlayerDataFailed(string error) { if (loadPlayerDataFailed != null) loadPlayerDataFailed(error); }
 	internal static void OnProfilePhotoFailed(string error) { if (profilePhotoFailed != null) profilePhotoFailed(error); }
+	internal static void OnProfilePhotoLoaded(string path) { if (profilePhotoLoaded != null) profilePhotoLoaded(path); }
 }
 
 public static class GameCenterBinding
@@ -69,6 +70,10 @@ public static class GameCenterBinding
 	static Dictionary<string, string> aliases = new Dictionary<string, string>();	// players other than the local one
 	static Dictionary<string, Dictionary<string, long>> boards = new Dictionary<string, Dictionary<string, long>>();
 	static Dictionary<string, float> achievements = new Dictionary<string, float>();
+	static Dictionary<string, string> photos = new Dictionary<string, string>();
+
+	// Host: a player's profile photo, a PNG file named as the service names it (the id without its colon, e.g. G0000000002.png).
+	public static void AddPlayerPhoto(string playerId, string pngPath) { photos[playerId] = pngPath; }
 
 	// Host: another player (a friend) holds this score on the board; a better score than the one kept replaces it.
 	public static void AddPlayerScore(string playerId, string alias, string board, long score)
@@ -84,6 +89,7 @@ public static class GameCenterBinding
 		aliases.Clear();
 		boards.Clear();
 		achievements.Clear();
+		photos.Clear();
 		Shown.Clear();
 	}
 
@@ -141,6 +147,7 @@ public static class GameCenterBinding
 	{
 		if (!signedIn) { GameCenterManager.OnLoadPlayerDataFailed(NotSignedIn); return; }
 		GameCenterManager.OnPlayerDataLoaded(aliases.Select(p => new GameCenterPlayer { playerId = p.Key, alias = p.Value }).ToList());
+		if (loadProfileImages) Photos(aliases.Keys);
 	}
 
 	public static void loadPlayerData(string[] playerIds, bool loadProfileImages, bool loadAliases)
@@ -153,11 +160,18 @@ public static class GameCenterBinding
 			else if (id != null && aliases.ContainsKey(id)) found.Add(new GameCenterPlayer { playerId = id, alias = aliases[id] });
 		}
 		GameCenterManager.OnPlayerDataLoaded(found);
+		if (loadProfileImages) Photos(found.Select(p => p.playerId));
 	}
 
 	public static void loadProfilePhotoForLocalPlayer()
 	{
-		GameCenterManager.OnProfilePhotoFailed("no photos here");
+		if (signedIn && photos.ContainsKey(LocalPlayerId)) GameCenterManager.OnProfilePhotoLoaded(photos[LocalPlayerId]);
+		else GameCenterManager.OnProfilePhotoFailed("no photo");
+	}
+
+	static void Photos(IEnumerable<string> playerIds)
+	{
+		foreach (string id in playerIds.ToList()) if (photos.ContainsKey(id)) GameCenterManager.OnProfilePhotoLoaded(photos[id]);
 	}
 
 	public static void showLeaderboardWithTimeScope(GameCenterLeaderboardTimeScope timeScope) { Show("leaderboards (" + timeScope + ")"); }

@@ -27,7 +27,8 @@ namespace UnityEngine
         public static RuntimePlatform platform { get; set; } = RuntimePlatform.IPhonePlayer;
         public static bool isEditor { get { return false; } }
         public static bool isPlaying { get { return true; } }
-        public static string dataPath { get { return Dir(root + "/Game.app/Data"); } }
+        // The app's sandbox: the bundle's data, with the Documents folder beside the bundle.
+        public static string dataPath { get { Dir(root + "/Documents"); return Dir(root + "/Game.app/Data"); } }
         public static string persistentDataPath { get { return Dir(root + "/Documents"); } }
         public static string temporaryCachePath { get { return Dir(root + "/Library/Caches"); } }
         static string Dir(string p) { Directory.CreateDirectory(p); return p; }
