@@ -25,7 +25,7 @@ public class AlignToScreen : MonoBehaviour
             Align();
         }
 	}
-    void OnEnabled ()
+    void OnEnable ()
     {
         if (_WhenToAlign == EMonoMessages.ON_ENABLED)
         {

@@ -49,7 +49,7 @@ public class ZALNORIA_SpriteAnimations : MonoBehaviour
 
         for (int i = 0; i < _Clips.Length; ++i)
         {
-            _Clips[i]._Loops = UnityEngine.Random.Range(_Clips[i]._MinLoops, _Clips[i]._MaxLoops);
+            _Clips[i]._Loops = UnityEngine.Random.Range(_Clips[i]._MinLoops, _Clips[i]._MaxLoops + 1);
         }
     }
 
@@ -66,7 +66,7 @@ public class ZALNORIA_SpriteAnimations : MonoBehaviour
                 {
                     _CurrentFrameIndex++;
 
-                    if (_CurrentFrameIndex >= _Clips[_ClipIndex]._Frames.Length - 1)
+                    if (_CurrentFrameIndex % _Clips[_ClipIndex]._Frames.Length == _Clips[_ClipIndex]._Frames.Length - 1)
                     {
                         _ClipLoop++;
                     }
@@ -77,7 +77,7 @@ public class ZALNORIA_SpriteAnimations : MonoBehaviour
                 else
                 {
                     _ClipLoop = 0;
-                    _Clips[_ClipIndex]._Loops = UnityEngine.Random.Range(_Clips[_ClipIndex]._MinLoops, _Clips[_ClipIndex]._MaxLoops);
+                    _Clips[_ClipIndex]._Loops = UnityEngine.Random.Range(_Clips[_ClipIndex]._MinLoops, _Clips[_ClipIndex]._MaxLoops + 1);
                     _ClipIndex++;
                     _CurrentFrameIndex = 0;
 
@@ -95,7 +95,7 @@ public class ZALNORIA_SpriteAnimations : MonoBehaviour
                             case EAnimEndAction.LOOP:
                                 _ClipIndex = 0;
                                 _CurrentFrameIndex = 0;
-                                _Clips[_ClipIndex]._Loops = UnityEngine.Random.Range(_Clips[_ClipIndex]._MinLoops, _Clips[_ClipIndex]._MaxLoops);
+                                _Clips[_ClipIndex]._Loops = UnityEngine.Random.Range(_Clips[_ClipIndex]._MinLoops, _Clips[_ClipIndex]._MaxLoops + 1);
                                 break;
                         }
                     }

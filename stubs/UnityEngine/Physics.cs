@@ -312,7 +312,8 @@ namespace UnityEngine
                     {
                         Send(a, ra, "OnCollisionEnter", new Collision { collider = b, relativeVelocity = va - vb });
                         Send(b, rb, "OnCollisionEnter", new Collision { collider = a, relativeVelocity = vb - va });
-                        if (!Alive(a) || !Alive(b)) continue;
+                        // A script that moved either side in its message has placed it: no response.
+                        if (!Alive(a) || !Alive(b) || a.bounds.center != box[i].center || b.bounds.center != box[j].center) continue;
                     }
                     Resolve(a, ra, b, rb, began);
                     box[i] = a.bounds; box[j] = b.bounds;
