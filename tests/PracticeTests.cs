@@ -150,17 +150,7 @@ public class PracticeTests : GameTest
 		Assert.False(G.NewRecord.activeSelf);
 		Hit(0);
 		Assert.True(G.NewRecord.activeSelf);
-		AudioSource tick = G.audio;
-		float pitch = 0f;
-		while (Clock() > 0)
-		{
-			int s = Clock(), ticks = tick.playCount;
-			Levels.Step();
-			if (Clock() == s) continue;
-			Assert.Equal(Clock() <= 10 ? ticks + 1 : ticks, tick.playCount);
-			if (Clock() <= 10) Assert.True(Clock() >= 5 ? tick.pitch == 1f : tick.pitch > pitch);
-			pitch = tick.pitch;
-		}
+		PlayClockOut(Clock, G.audio);
 		Levels.Run(0.5f);
 		Assert.NotNull(Object.FindObjectOfType<GameOver>());
 		Assert.Equal(5, SecurePrefs.GetInt("HighScorePractice", 0));

@@ -36,4 +36,19 @@ public abstract class GameTest : IDisposable
 		List<string> errors = Debug.Messages.FindAll(m => m.StartsWith("Error") && m.Contains("Exception"));
 		Assert.True(errors.Count == 0, string.Join("\n", errors));
 	}
+
+	// Runs a mode's clock to zero: one tick a second in the last 10 s, the pitch rising in the last 5.
+	protected static void PlayClockOut(Func<int> clock, AudioSource tick)
+	{
+		float pitch = 0f;
+		while (clock() > 0)
+		{
+			int s = clock(), ticks = tick.playCount;
+			Levels.Step();
+			if (clock() == s) continue;
+			Assert.Equal(clock() <= 10 ? ticks + 1 : ticks, tick.playCount);
+			if (clock() <= 10) Assert.True(clock() >= 5 ? tick.pitch == 1f : tick.pitch > pitch);
+			pitch = tick.pitch;
+		}
+	}
 }
