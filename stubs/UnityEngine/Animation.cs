@@ -22,11 +22,9 @@ namespace UnityEngine
     public class AnimationClip : Object
     {
         public float length = 1f;
-        public float frameRate = 60f;
         public WrapMode wrapMode = WrapMode.Default;
         List<AnimationEvent> m_events = new List<AnimationEvent>();
 
-        public AnimationClip() { }
         public AnimationClip(string name, float length) { this.name = name; this.length = length; }
 
         public void AddEvent(AnimationEvent evt) { m_events.Add(evt); }
@@ -114,10 +112,8 @@ namespace UnityEngine
     {
         public AnimationClip clip;
         public bool playAutomatically = true;
-        public bool animatePhysics;
         List<AnimationClip> m_clips = new List<AnimationClip>();
         List<string> m_clipNames = new List<string>();
-        WrapMode m_wrapMode = WrapMode.Default;
 
         // The states live outside the fields, so a copy made by Instantiate starts with fresh ones.
         static readonly ConditionalWeakTable<Animation, List<AnimationState>> s_states = new ConditionalWeakTable<Animation, List<AnimationState>>();
@@ -143,24 +139,17 @@ namespace UnityEngine
             if (!make) return null;
             AnimationClip c = GetClip(name);
             if (c == null && clip != null && clip.name == name) c = clip;
-            AnimationState st = new AnimationState { owner = this, name = name, clip = c, length = c != null ? c.length : 1f, wrapMode = m_wrapMode };
+            AnimationState st = new AnimationState { owner = this, name = name, clip = c, length = c != null ? c.length : 1f };
             list.Add(st);
             return st;
         }
 
         public AnimationState this[string name] { get { return Find(name, true); } }
 
-        public WrapMode wrapMode
-        {
-            get { return m_wrapMode; }
-            set { m_wrapMode = value; foreach (AnimationState s in States) s.wrapMode = value; }
-        }
-
         public bool isPlaying { get { foreach (AnimationState s in States) if (s.enabled) return true; return false; } }
         public bool IsPlaying(string name) { AnimationState s = Find(name, false); return s != null && s.enabled; }
 
         public bool Play() { return clip != null && Play(clip.name); }
-        public bool Play(PlayMode mode) { return clip != null && Play(clip.name, mode); }
         public bool Play(string animation) { return Play(animation, PlayMode.StopSameLayer); }
         public bool Play(string animation, PlayMode mode)
         {
@@ -179,18 +168,12 @@ namespace UnityEngine
             st.weight = weight;
         }
 
-        public void CrossFade(string animation) { Play(animation); }
         public void CrossFade(string animation, float fadeLength) { Play(animation); }
-        public void CrossFade(string animation, float fadeLength, PlayMode mode) { Play(animation, mode); }
-        public void Blend(string animation) { Start(Find(animation, true), 1f); }
-        public void Blend(string animation, float targetWeight) { Start(Find(animation, true), targetWeight); }
-        public void Blend(string animation, float targetWeight, float fadeLength) { Start(Find(animation, true), targetWeight); }
 
         public void Stop() { foreach (AnimationState s in States) { s.enabled = false; s.time = 0f; } }
         public void Stop(string name) { AnimationState s = Find(name, false); if (s != null) { s.enabled = false; s.time = 0f; } }
         public void Rewind() { foreach (AnimationState s in States) s.time = 0f; }
         public void Rewind(string name) { AnimationState s = Find(name, false); if (s != null) s.time = 0f; }
-        public void Sample() { }
 
         public void AddClip(AnimationClip clip, string newName)
         {
@@ -206,8 +189,6 @@ namespace UnityEngine
             int i = m_clipNames.IndexOf(name);
             return i >= 0 ? m_clips[i] : null;
         }
-
-        public int GetClipCount() { return m_clips.Count; }
 
         public IEnumerator GetEnumerator() { return States.ToArray().GetEnumerator(); }
 

@@ -25,12 +25,8 @@ namespace UnityEngine
         public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
         public static int targetFrameRate { get; set; } = -1;
         public static RuntimePlatform platform { get; set; } = RuntimePlatform.IPhonePlayer;
-        public static bool isEditor { get { return false; } }
-        public static bool isPlaying { get { return true; } }
         // The app's sandbox: the bundle's data, with the Documents folder beside the bundle.
         public static string dataPath { get { Dir(root + "/Documents"); return Dir(root + "/Game.app/Data"); } }
-        public static string persistentDataPath { get { return Dir(root + "/Documents"); } }
-        public static string temporaryCachePath { get { return Dir(root + "/Library/Caches"); } }
         static string Dir(string p) { Directory.CreateDirectory(p); return p; }
 
         // Inside a frame the load happens at the end of that frame; from the host, at once.
@@ -68,7 +64,6 @@ namespace UnityEngine
     public static class SystemInfo
     {
         public static string operatingSystem { get; set; } = "iPhone OS 6.1";
-        public static string deviceModel { get; set; } = "iPad2,1";
     }
 
     public static class iPhoneSettings

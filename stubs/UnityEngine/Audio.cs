@@ -4,7 +4,6 @@ namespace UnityEngine
     public class AudioClip : Object
     {
         public float length;
-        public AudioClip() { }
         public AudioClip(string name, float length) { this.name = name; this.length = length; }
     }
 
@@ -12,13 +11,9 @@ namespace UnityEngine
     {
         public AudioClip clip;
         public float pitch = 1f;
-        public float volume = 1f;
         public bool loop;
-        public bool mute;
-        public bool playOnAwake = true;
         public int priority = 128;
         public int playCount;
-        public AudioClip lastOneShot;
         bool m_playing, m_paused;
         float m_start, m_pausedAt;
 
@@ -48,16 +43,12 @@ namespace UnityEngine
         }
 
         public void Play() { m_playing = true; m_paused = false; m_start = Now; playCount++; }
-        public void Play(ulong delay) { Play(); }
         public void Stop() { m_playing = false; m_paused = false; }
         public void Pause() { if (m_playing && !m_paused) { m_paused = true; m_pausedAt = Now; } }
-        public void PlayOneShot(AudioClip clip) { lastOneShot = clip; playCount++; }
-        public void PlayOneShot(AudioClip clip, float volumeScale) { PlayOneShot(clip); }
     }
 
     public class AudioListener : Behaviour
     {
         public static float volume = 1f;
-        public static bool pause;
     }
 }

@@ -15,13 +15,9 @@ namespace UnityEngine
             if (Messages.Count > 1000) Messages.RemoveRange(0, Messages.Count - 1000);
         }
         public static void Log(object message) { Write(message == null ? "Null" : message.ToString()); }
-        public static void Log(object message, Object context) { Log(message); }
         public static void LogWarning(object message) { Write("Warning: " + message); }
-        public static void LogWarning(object message, Object context) { LogWarning(message); }
         public static void LogError(object message) { Write("Error: " + message); }
-        public static void LogError(object message, Object context) { LogError(message); }
         public static void LogException(Exception exception) { Write("Error: " + exception); }
         public static void DebugBreak() { Write("DebugBreak"); }
-        public static bool isDebugBuild { get { return true; } }
     }
 }

@@ -10,10 +10,9 @@ namespace UnityEngine
     {
         [ThreadStatic] internal static GameObject constructing;
         internal readonly List<Component> components = new List<Component>();
-        internal bool selfActive = true, building, keepOnLoad, prefab;
+        internal bool selfActive = true, building, keepOnLoad;
         readonly Transform tr;
 
-        public GameObject() : this("New Game Object") { }
         public GameObject(string name) : this(name, false) { }
         public GameObject(string name, params Type[] components) : this(name, false) { foreach (Type t in components) AddComponent(t); }
         internal GameObject(string name, bool building)
@@ -25,18 +24,13 @@ namespace UnityEngine
         }
 
         public Transform transform { get { return tr; } }
-        public GameObject gameObject { get { return this; } }
         public string tag { get; set; } = "Untagged";
         public int layer { get; set; }
-        public bool CompareTag(string t) { return tag == t; }
-
-        // Host: a prefab is an asset that Instantiate copies; it is never active itself and survives LoadLevel.
-        public bool isPrefab { get { return prefab; } set { prefab = value; Refresh(); } }
 
         public bool activeSelf { get { return selfActive; } }
         public bool activeInHierarchy
         {
-            get { return !destroyed && selfActive && !building && !prefab && ((object)tr.parentT == null || tr.parentT.go.activeInHierarchy); }
+            get { return !destroyed && selfActive && !building && ((object)tr.parentT == null || tr.parentT.go.activeInHierarchy); }
         }
         public bool active { get { return activeInHierarchy; } set { SetActive(value); } }
         public void SetActive(bool value) { if (selfActive == value) return; selfActive = value; Refresh(); }
@@ -97,17 +91,8 @@ namespace UnityEngine
             foreach (Component c in components) if (!c.destroyed && c is T) return (T)(object)c;
             return default(T);
         }
-        public Component GetComponent(string type)
-        {
-            foreach (Component c in components) if (!c.destroyed && c.GetType().Name == type) return c;
-            return null;
-        }
-        public Component[] GetComponents(Type type) { return components.FindAll(c => !c.destroyed && type.IsInstanceOfType(c)).ToArray(); }
-        public T[] GetComponents<T>() { return components.FindAll(c => !c.destroyed && c is T).ConvertAll(c => (T)(object)c).ToArray(); }
 
-        public Component GetComponentInChildren(Type type) { Component[] all = GetComponentsInChildren(type); return all.Length > 0 ? all[0] : null; }
         public T GetComponentInChildren<T>() { T[] all = GetComponentsInChildren<T>(); return all.Length > 0 ? all[0] : default(T); }
-        public Component[] GetComponentsInChildren(Type type) { return GetComponentsInChildren(type, false); }
         public Component[] GetComponentsInChildren(Type type, bool includeInactive)
         {
             List<Component> r = new List<Component>();
@@ -127,20 +112,13 @@ namespace UnityEngine
         public Rigidbody rigidbody { get { return GetComponent<Rigidbody>(); } }
         public Collider collider { get { return GetComponent<Collider>(); } }
         public Renderer renderer { get { return GetComponent<Renderer>(); } }
-        public AudioSource audio { get { return GetComponent<AudioSource>(); } }
         public Animation animation { get { return GetComponent<Animation>(); } }
-        public Camera camera { get { return GetComponent<Camera>(); } }
-        public GUITexture guiTexture { get { return GetComponent<GUITexture>(); } }
-        public Light light { get { return GetComponent<Light>(); } }
 
         public void SendMessage(string methodName) { Runtime.Send(this, methodName, null, false, SendMessageOptions.RequireReceiver, false); }
         public void SendMessage(string methodName, object value) { Runtime.Send(this, methodName, value, true, SendMessageOptions.RequireReceiver, false); }
         public void SendMessage(string methodName, SendMessageOptions options) { Runtime.Send(this, methodName, null, false, options, false); }
         public void SendMessage(string methodName, object value, SendMessageOptions options) { Runtime.Send(this, methodName, value, true, options, false); }
-        public void BroadcastMessage(string methodName) { Runtime.Send(this, methodName, null, false, SendMessageOptions.RequireReceiver, true); }
-        public void BroadcastMessage(string methodName, object parameter) { Runtime.Send(this, methodName, parameter, true, SendMessageOptions.RequireReceiver, true); }
         public void BroadcastMessage(string methodName, SendMessageOptions options) { Runtime.Send(this, methodName, null, false, options, true); }
-        public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options) { Runtime.Send(this, methodName, parameter, true, options, true); }
 
         // Active objects by name, or by path "a/b/c" ("/a/b" from a root).
         public static GameObject Find(string name)
@@ -166,7 +144,5 @@ namespace UnityEngine
             foreach (GameObject go in Runtime.objects.ToArray()) if (go.activeInHierarchy && go.tag == tag) return go;
             return null;
         }
-        public static GameObject FindGameObjectWithTag(string tag) { return FindWithTag(tag); }
-        public static GameObject[] FindGameObjectsWithTag(string tag) { return Runtime.objects.FindAll(go => go.activeInHierarchy && go.tag == tag).ToArray(); }
     }
 }

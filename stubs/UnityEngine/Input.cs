@@ -22,12 +22,7 @@ namespace UnityEngine
         public static bool GetMouseButton(int button) { return button == 0 && held; }
         public static bool GetMouseButtonDown(int button) { return button == 0 && down; }
         public static bool GetMouseButtonUp(int button) { return button == 0 && up; }
-        public static bool GetKey(KeyCode key) { return keys.Contains(key); }
-        public static bool GetKeyDown(KeyCode key) { return keysDown.Contains(key); }
         public static bool GetKeyUp(KeyCode key) { return keysUp.Contains(key); }
-        public static bool anyKey { get { return held || keys.Count > 0; } }
-        public static bool anyKeyDown { get { return down || keysDown.Count > 0; } }
-        public static int touchCount { get { return 0; } }
 
         // Host side: the edges (Down / Up) last until the end of the next frame.
         public static void MouseDown(Vector3 position) { mouse = position; held = true; down = true; }

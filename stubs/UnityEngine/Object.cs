@@ -42,7 +42,6 @@ namespace UnityEngine
             Runtime.destroyQueue.Add(new KeyValuePair<Object, double>(obj, Time.t + Math.Max(0f, t)));
         }
         public static void DestroyImmediate(Object obj) { Runtime.DestroyNow(obj); }
-        public static void DestroyImmediate(Object obj, bool allowDestroyingAssets) { Runtime.DestroyNow(obj); }
 
         public static void DontDestroyOnLoad(Object target)
         {

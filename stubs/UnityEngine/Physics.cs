@@ -15,8 +15,6 @@ namespace UnityEngine
         FreezePosition = 14, FreezeRotation = 112, FreezeAll = 126
     }
 
-    public enum RigidbodyInterpolation { None, Interpolate, Extrapolate }
-
     public class Rigidbody : Component
     {
         Vector3 m_velocity, m_angularVelocity, m_accel, m_angAccel;
@@ -33,7 +31,6 @@ namespace UnityEngine
         public float maxAngularVelocity = 7f;
         public Vector3 centerOfMass;
         public RigidbodyConstraints constraints;
-        public RigidbodyInterpolation interpolation;
 
         public Vector3 velocity
         {
@@ -45,9 +42,6 @@ namespace UnityEngine
             get { return m_angularVelocity; }
             set { m_angularVelocity = value; if (value.sqrMagnitude > 0f) WakeUp(); }
         }
-        public Vector3 position { get { return transform.position; } set { transform.position = value; } }
-        public Quaternion rotation { get { return transform.rotation; } set { transform.rotation = value; } }
-        public Vector3 worldCenterOfMass { get { return transform.position; } }
 
         public bool IsSleeping() { return m_sleeping; }
         public void Sleep() { m_sleeping = true; m_velocity = m_angularVelocity = m_accel = m_angAccel = Vector3.zero; m_restTime = 0f; }
@@ -55,7 +49,6 @@ namespace UnityEngine
 
         public void AddForce(Vector3 force) { AddForce(force, ForceMode.Force); }
         public void AddForce(float x, float y, float z) { AddForce(new Vector3(x, y, z), ForceMode.Force); }
-        public void AddForce(float x, float y, float z, ForceMode mode) { AddForce(new Vector3(x, y, z), mode); }
         public void AddForce(Vector3 force, ForceMode mode)
         {
             float m = mass > 0f ? mass : 1f;
@@ -68,12 +61,9 @@ namespace UnityEngine
             }
             WakeUp();
         }
-        public void AddRelativeForce(Vector3 force) { AddForce(transform.rotation * force, ForceMode.Force); }
-        public void AddRelativeForce(Vector3 force, ForceMode mode) { AddForce(transform.rotation * force, mode); }
 
         // Torque is divided by the mass (a plain stand-in for the inertia).
         public void AddTorque(Vector3 torque) { AddTorque(torque, ForceMode.Force); }
-        public void AddTorque(float x, float y, float z) { AddTorque(new Vector3(x, y, z), ForceMode.Force); }
         public void AddTorque(Vector3 torque, ForceMode mode)
         {
             float m = mass > 0f ? mass : 1f;
@@ -86,9 +76,7 @@ namespace UnityEngine
             }
             WakeUp();
         }
-        public void AddRelativeTorque(Vector3 torque) { AddTorque(transform.rotation * torque, ForceMode.Force); }
 
-        public void AddForceAtPosition(Vector3 force, Vector3 pos) { AddForceAtPosition(force, pos, ForceMode.Force); }
         public void AddForceAtPosition(Vector3 force, Vector3 pos, ForceMode mode)
         {
             AddForce(force, mode);
@@ -97,7 +85,6 @@ namespace UnityEngine
 
         // Force falls off linearly from the explosion to its radius; upwardsModifier lowers the
         // explosion's centre, which tilts the push upwards.
-        public void AddExplosionForce(float force, Vector3 pos, float radius) { AddExplosionForce(force, pos, radius, 0f, ForceMode.Force); }
         public void AddExplosionForce(float force, Vector3 pos, float radius, float upwardsModifier) { AddExplosionForce(force, pos, radius, upwardsModifier, ForceMode.Force); }
         public void AddExplosionForce(float force, Vector3 pos, float radius, float upwardsModifier, ForceMode mode)
         {
@@ -111,7 +98,6 @@ namespace UnityEngine
         }
 
         public void MovePosition(Vector3 pos) { transform.position = pos; WakeUp(); }
-        public void MoveRotation(Quaternion rot) { transform.rotation = rot; WakeUp(); }
 
         bool Freezes(RigidbodyConstraints c) { return (constraints & c) != 0; }
 
@@ -222,17 +208,13 @@ namespace UnityEngine
         public Vector3 normal;
         public float distance;
         public Collider collider;
-        public Rigidbody rigidbody { get { return collider != null ? collider.attachedRigidbody : null; } }
-        public Transform transform { get { return collider != null ? collider.transform : null; } }
     }
 
     public class Collision
     {
         public Collider collider;
         public Vector3 relativeVelocity;
-        public Rigidbody rigidbody { get { return collider != null ? collider.attachedRigidbody : null; } }
         public GameObject gameObject { get { return collider != null ? collider.gameObject : null; } }
-        public Transform transform { get { return collider != null ? collider.transform : null; } }
     }
 
     public static class Physics
@@ -443,17 +425,7 @@ namespace UnityEngine
             return true;
         }
 
-        // Layers are not kept here: a layer mask is taken and not applied.
-        public static bool Raycast(Vector3 origin, Vector3 direction) { RaycastHit h; return Raycast(origin, direction, out h, float.PositiveInfinity); }
         public static bool Raycast(Vector3 origin, Vector3 direction, float distance) { RaycastHit h; return Raycast(origin, direction, out h, distance); }
-        public static bool Raycast(Vector3 origin, Vector3 direction, float distance, int layerMask) { RaycastHit h; return Raycast(origin, direction, out h, distance); }
-        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hit) { return Raycast(origin, direction, out hit, float.PositiveInfinity); }
-        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hit, float distance, int layerMask) { return Raycast(origin, direction, out hit, distance); }
-        public static bool Raycast(Ray ray) { RaycastHit h; return Raycast(ray.origin, ray.direction, out h, float.PositiveInfinity); }
-        public static bool Raycast(Ray ray, float distance) { RaycastHit h; return Raycast(ray.origin, ray.direction, out h, distance); }
-        public static bool Raycast(Ray ray, out RaycastHit hit) { return Raycast(ray.origin, ray.direction, out hit, float.PositiveInfinity); }
-        public static bool Raycast(Ray ray, out RaycastHit hit, float distance) { return Raycast(ray.origin, ray.direction, out hit, distance); }
-        public static bool Raycast(Ray ray, out RaycastHit hit, float distance, int layerMask) { return Raycast(ray.origin, ray.direction, out hit, distance); }
 
         // The nearest hit of the ray against the enabled colliders' bounds.
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hit, float distance)

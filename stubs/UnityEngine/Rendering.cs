@@ -1,4 +1,4 @@
-// Stand-in for the engine's rendering types (UnityEngine): renderers, materials, meshes, textures, lights and particles only store what they are given; nothing is drawn.
+// Stand-in for the engine's rendering types (UnityEngine): renderers, materials, meshes and textures only store what they are given; lights and particles are bare types; nothing is drawn.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -8,15 +8,10 @@ using System.Runtime.CompilerServices;
 namespace UnityEngine
 {
     public enum TextureFormat { Alpha8 = 1, ARGB4444 = 2, RGB24 = 3, RGBA32 = 4, ARGB32 = 5, RGB565 = 7 }
-    public enum TextureWrapMode { Repeat, Clamp }
-    public enum FilterMode { Point, Bilinear, Trilinear }
-    public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
 
     public class Renderer : Component
     {
         public bool enabled { get; set; } = true;
-        public bool castShadows = true;
-        public bool receiveShadows = true;
         public Material[] sharedMaterials = new Material[0];
 
         // Renderers whose materials are already their own copies (kept outside the fields, so a copy made by Instantiate makes its own).
@@ -68,8 +63,6 @@ namespace UnityEngine
                 return Physics.WorldBox(transform, Vector3.zero, Vector3.one);
             }
         }
-
-        public bool isVisible { get { return Camera.WasSeen(this); } }
     }
 
     public class MeshRenderer : Renderer { }
@@ -78,17 +71,13 @@ namespace UnityEngine
     {
         public Vector3[] positions = new Vector3[2];
         public Color startColor = Color.white, endColor = Color.white;
-        public float startWidth = 1f, endWidth = 1f;
-        public bool useWorldSpace = true;
 
-        public void SetVertexCount(int count) { Array.Resize(ref positions, Math.Max(0, count)); }
         public void SetPosition(int index, Vector3 position)
         {
             if (index >= positions.Length) Array.Resize(ref positions, index + 1);
             positions[index] = position;
         }
         public void SetColors(Color start, Color end) { startColor = start; endColor = end; }
-        public void SetWidth(float start, float end) { startWidth = start; endWidth = end; }
     }
 
     public class Material : Object
@@ -113,17 +102,13 @@ namespace UnityEngine
         }
 
         public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
-        public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
         public Vector2 mainTextureOffset { get { return GetTextureOffset("_MainTex"); } set { SetTextureOffset("_MainTex", value); } }
         public Vector2 mainTextureScale { get { return GetTextureScale("_MainTex"); } set { SetTextureScale("_MainTex", value); } }
 
-        public bool HasProperty(string propertyName) { return true; }
         public Texture GetTexture(string propertyName) { Texture t; return m_tex.TryGetValue(propertyName, out t) ? t : null; }
         public void SetTexture(string propertyName, Texture texture) { m_tex[propertyName] = texture; }
         public Color GetColor(string propertyName) { Color c; return m_col.TryGetValue(propertyName, out c) ? c : Color.white; }
         public void SetColor(string propertyName, Color color) { m_col[propertyName] = color; }
-        public float GetFloat(string propertyName) { float f; return m_float.TryGetValue(propertyName, out f) ? f : 0f; }
-        public void SetFloat(string propertyName, float value) { m_float[propertyName] = value; }
         public Vector2 GetTextureOffset(string propertyName) { Vector2 v; return m_offset.TryGetValue(propertyName, out v) ? v : Vector2.zero; }
         public void SetTextureOffset(string propertyName, Vector2 offset) { m_offset[propertyName] = offset; }
         public Vector2 GetTextureScale(string propertyName) { Vector2 v; return m_scale.TryGetValue(propertyName, out v) ? v : Vector2.one; }
@@ -155,7 +140,6 @@ namespace UnityEngine
         public Vector2[] uv { get { return Copy(m_uv); } set { m_uv = Copy(value); } }
         public Vector2[] uv2 { get { return Copy(m_uv2); } set { m_uv2 = Copy(value); } }
         public Color[] colors { get { return Copy(m_colors); } set { m_colors = Copy(value); } }
-        public int vertexCount { get { return m_vertices.Length; } }
 
         public int subMeshCount
         {
@@ -168,7 +152,6 @@ namespace UnityEngine
             get { List<int> all = new List<int>(); foreach (int[] t in m_sub) all.AddRange(t); return all.ToArray(); }
             set { m_sub = new int[][] { Copy(value) }; }
         }
-        public int[] GetTriangles(int submesh) { return Copy(m_sub[submesh]); }
         public void SetTriangles(int[] triangles, int submesh)
         {
             if (submesh >= m_sub.Length) subMeshCount = submesh + 1;
@@ -232,16 +215,11 @@ namespace UnityEngine
     public class TextMesh : Component
     {
         public string text = "";
-        public Color color = Color.white;
-        public float characterSize = 1f;
-        public TextAnchor anchor = TextAnchor.UpperLeft;
     }
 
     public class GUIElement : Behaviour
     {
         public virtual Rect GetScreenRect() { return new Rect(0f, 0f, 0f, 0f); }
-        public bool HitTest(Vector3 screenPosition) { return GetScreenRect().Contains(screenPosition); }
-        public bool HitTest(Vector3 screenPosition, Camera camera) { return HitTest(screenPosition); }
     }
 
     public class GUITexture : GUIElement
@@ -262,9 +240,6 @@ namespace UnityEngine
     public class Texture : Object
     {
         internal int m_width, m_height;
-        public TextureWrapMode wrapMode;
-        public FilterMode filterMode = FilterMode.Bilinear;
-        public int anisoLevel = 1;
         public virtual int width { get { return m_width; } set { m_width = value; } }
         public virtual int height { get { return m_height; } set { m_height = value; } }
     }
@@ -355,56 +330,29 @@ namespace UnityEngine
         }
 
         public void ReadPixels(Rect source, int destX, int destY) { }
-        public void ReadPixels(Rect source, int destX, int destY, bool recalculateMipMaps) { }
-        public void Apply() { }
-        public void Apply(bool updateMipmaps) { }
     }
 
     public class RenderTexture : Texture
     {
         public int depth;
-        bool m_created;
         public static RenderTexture active;
 
         public RenderTexture(int width, int height, int depth) { m_width = width; m_height = height; this.depth = depth; }
 
-        public static RenderTexture GetTemporary(int width, int height) { return new RenderTexture(width, height, 0); }
         public static RenderTexture GetTemporary(int width, int height, int depthBuffer) { return new RenderTexture(width, height, depthBuffer); }
         public static void ReleaseTemporary(RenderTexture temp) { if (temp != null) temp.Release(); }
 
-        public bool Create() { m_created = true; return true; }
-        public void Release() { m_created = false; }
-        public bool IsCreated() { return m_created; }
+        public void Release() { }
     }
 
-    public class Light : Behaviour
-    {
-        public float intensity = 1f;
-        public Color color = Color.white;
-        public float range = 10f;
-    }
+    public class Light : Behaviour { }
 
-    public class ParticleEmitter : Component
-    {
-        public bool enabled { get; set; } = true;
-        public bool emit = true;
-        public float minEmission = 50f, maxEmission = 50f;
-        public float minEnergy = 3f, maxEnergy = 3f;
-        public float minSize = 0.1f, maxSize = 0.1f;
-        public int particleCount;
-
-        public void Emit() { particleCount += (int)((minEmission + maxEmission) * 0.5f); }
-        public void Emit(int count) { particleCount += count; }
-        public void ClearParticles() { particleCount = 0; }
-    }
+    public class ParticleEmitter : Component { }
 
     public static class Gizmos
     {
         public static Color color = Color.white;
         public static void DrawLine(Vector3 from, Vector3 to) { }
         public static void DrawSphere(Vector3 center, float radius) { }
-        public static void DrawWireSphere(Vector3 center, float radius) { }
-        public static void DrawCube(Vector3 center, Vector3 size) { }
-        public static void DrawWireCube(Vector3 center, Vector3 size) { }
     }
 }

@@ -9,11 +9,8 @@ namespace UnityEngine
     public class TextAsset : Object
     {
         byte[] data = new byte[0];
-        public TextAsset() { }
-        public TextAsset(string text) { data = Encoding.UTF8.GetBytes(text ?? ""); }
         internal TextAsset(byte[] bytes) { data = bytes; }
         public string text { get { return Encoding.UTF8.GetString(data); } }
-        public byte[] bytes { get { return data; } }
         public override string ToString() { return text; }
     }
 
@@ -26,7 +23,6 @@ namespace UnityEngine
         public static void Register(string path, Object asset) { registered[path] = asset; }
 
         public static Object Load(string path) { return Load(path, typeof(Object)); }
-        public static T Load<T>(string path) where T : Object { return Load(path, typeof(T)) as T; }
         public static Object Load(string path, Type systemTypeInstance)
         {
             Object o;

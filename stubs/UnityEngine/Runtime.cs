@@ -342,7 +342,7 @@ namespace UnityEngine
         internal static void LoadLevelNow(int n)
         {
             foreach (GameObject go in objects.ToArray())
-                if (!go.destroyed && (object)go.transform.parentT == null && !go.keepOnLoad && !go.prefab) DestroyNow(go);
+                if (!go.destroyed && (object)go.transform.parentT == null && !go.keepOnLoad) DestroyNow(go);
             Application.loadedLevel = n;
             if (LevelLoader != null) LevelLoader(n);
             else Debug.LogWarning("No level loader registered for level " + n);
