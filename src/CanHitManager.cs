@@ -58,9 +58,9 @@ public class CanHitManager : MonoBehaviour
         m_COSlowMotion = GetComponent<SlowMotion>();
 
         DialogGameAdvertise.EventBtnPlayPressed += EvBtnPlayPressed;
-        DialogStagePanel.EventYesRestartPressed += EvYesRestartPressed;
+        DialogStagePanel.EventYesRestartPressed += StartGame;
         DialogStagePanel.EventYesBackToMainMenuPressed += EvYesBackToMainMenuPressed;
-        DialogGameOver.EventBtnContinuePressed += EvBtnContinuePressed;
+        DialogGameOver.EventBtnContinuePressed += StartGame;
         DialogPause.EvBtnPausePressed += EvBtnPausePressed;
         CharCan.EventHitByBall += EvHitCharCan;
         TimeCan.EventHitByBall += EvHitTimeCan;
@@ -71,9 +71,9 @@ public class CanHitManager : MonoBehaviour
     void OnDestroy()
     {
         DialogGameAdvertise.EventBtnPlayPressed -= EvBtnPlayPressed;
-        DialogStagePanel.EventYesRestartPressed -= EvYesRestartPressed;
+        DialogStagePanel.EventYesRestartPressed -= StartGame;
         DialogStagePanel.EventYesBackToMainMenuPressed -= EvYesBackToMainMenuPressed;
-        DialogGameOver.EventBtnContinuePressed -= EvBtnContinuePressed;
+        DialogGameOver.EventBtnContinuePressed -= StartGame;
         DialogPause.EvBtnPausePressed -= EvBtnPausePressed;
         CharCan.EventHitByBall -= EvHitCharCan;
         TimeCan.EventHitByBall -= EvHitTimeCan;
@@ -206,14 +206,6 @@ public class CanHitManager : MonoBehaviour
             return;
 
         m_bPlayPressed = true;
-        StartGame();
-    }
-    void EvYesRestartPressed()
-    {
-        StartGame();
-    }
-    void EvBtnContinuePressed()
-    {
         StartGame();
     }
     void EvBtnPausePressed()

@@ -70,39 +70,29 @@ public class DialogScaleInOut : DialogInOut
         switch (m_eState)
         {
             case EState.SCALE_IN:
-                m_fTimer += GameInput.DeltaTimeNoScale / _Duration;
+                m_fTimer = Mathf.Clamp01(m_fTimer + GameInput.DeltaTimeNoScale / _Duration);
+                SetScale();
 
                 if (m_fTimer >= 1)
                 {
-                    m_fTimer = 1;
                     m_eState = EState.ACTIVE;
-                    SetScale();
 
                     if (_EvEndShowing != null)
                         _EvEndShowing();
                 }
-                else
-                {
-                    SetScale();
-                }
                 break;
             case EState.SCALE_OUT:
-                m_fTimer -= GameInput.DeltaTimeNoScale / _Duration;
+                m_fTimer = Mathf.Clamp01(m_fTimer - GameInput.DeltaTimeNoScale / _Duration);
+                SetScale();
 
                 if (m_fTimer <= 0)
                 {
-                    m_fTimer = 0;
                     m_eState = EState.HIDE;
-                    SetScale();
 
                     if (_EvEndHiding != null)
                         _EvEndHiding();
 
                     gameObject.SetActive(false);
-                }
-                else
-                {
-                    SetScale();
                 }
                 break;
         }

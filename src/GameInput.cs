@@ -15,8 +15,8 @@ public class GameInput : TSingleton<GameInput>
     {
         get
         {
-            if (singleton == null)
-                return 0;
+            // made on first use, so that a level without dialogs has its frame time measured too
+            GameInput coInput = singleton;
 
             return ms_fDeltaTimeNoScale;
         }

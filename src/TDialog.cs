@@ -57,8 +57,8 @@ public class TDialog : MonoBehaviour
         m_COInOut = GetComponent<DialogInOut>();
         m_nShownOrder = ++ms_nShownCounter;
 
-        if (GameInput.singleton == null)
-            Debug.LogWarning("TDialog: no GameInput");
+        // reading the singleton makes the input service when the level has none: it raises the events below
+        GameInput coInput = GameInput.singleton;
 
         GameInput.EventTouchDown += EvTouchDown;
         GameInput.EventTouchUp += EvTouchUp;

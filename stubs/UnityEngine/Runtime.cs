@@ -338,7 +338,7 @@ namespace UnityEngine
             RemoveRef(pendingStart, mb);
         }
 
-        // Destroys every scene object not kept by DontDestroyOnLoad (prefabs stay), then lets the host make level n.
+        // Destroys every scene object not kept by DontDestroyOnLoad, then lets the host make level n.
         internal static void LoadLevelNow(int n)
         {
             foreach (GameObject go in objects.ToArray())
