@@ -638,6 +638,7 @@ public class TGameCenterWrapper : TSingleton<TGameCenterWrapper> {
 	/*challenge API%%---------------------------------------*/
 	public void ChallengeFriends(long lScore, int nContext, string strLeaderboard, string strMessage) {
 		GameCenterBinding.issueScoreChallenge(lScore, 0, strLeaderboard, new string[] { string.Empty }, strMessage);
+		PlayerPrefs.SetInt("Challenge_" + strLeaderboard, (int)lScore);
 	}
 
 	/*Global Debug */

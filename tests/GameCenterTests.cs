@@ -202,6 +202,15 @@ public class GameCenterTests : GameTest
 		NoErrors();
 	}
 
+	// Whether a new game-over screen of the classic level shows the challenge button.
+	static bool ChallengeShown()
+	{
+		GameObject g = (GameObject)Object.Instantiate(GameStatusNormal.instance.GameOver);
+		bool a = g.GetComponent<GameOver>().ChallengeFriends.activeInHierarchy;
+		Object.DestroyImmediate(g);
+		return a;
+	}
+
 	[Fact]
 	public void GameCenterChallengeIsSentOneAndAHalfSecondsAfterTheTapOnOS7()
 	{
@@ -231,6 +240,9 @@ public class GameCenterTests : GameTest
 		Assert.Equal(1, Challenges());
 		Assert.Equal("alert \"CHALLENGE\": " + Text("ID_SYS_002") + " [OK]", EtceteraBinding.Shown.Last());
 		Assert.Contains("event: Challenged Friends: CK2_ClassicMode", FlurryAnalytics.Events);
+		Assert.False(ChallengeShown());
+		GameStatusNormal.instance.HighScore_Local = 121;
+		Assert.True(ChallengeShown());
 		NoErrors();
 	}
 
@@ -239,22 +251,15 @@ public class GameCenterTests : GameTest
 	{
 		GameOver first = ClassicGameOver();
 		Assert.True(first.ChallengeFriends.activeInHierarchy);
-		Func<bool> shown = () =>
-		{
-			GameObject g = (GameObject)Object.Instantiate(GameStatusNormal.instance.GameOver);
-			bool a = g.GetComponent<GameOver>().ChallengeFriends.activeInHierarchy;
-			Object.DestroyImmediate(g);
-			return a;
-		};
 		PlayerPrefs.SetInt("Challenge_" + Classic, 120);
-		Assert.False(shown());
+		Assert.False(ChallengeShown());
 		PlayerPrefs.SetInt("Challenge_" + Classic, 119);
-		Assert.True(shown());
+		Assert.True(ChallengeShown());
 		Application.internetReachability = NetworkReachability.NotReachable;
-		Assert.False(shown());
+		Assert.False(ChallengeShown());
 		Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
 		GameCenterBinding.Reset();
-		Assert.False(shown());
+		Assert.False(ChallengeShown());
 		NoErrors();
 	}
 
