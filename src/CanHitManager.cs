@@ -6,8 +6,9 @@
  * to the next word and starts the SlowMotion beside this component, during which every can hit
  * scores. Time cans add their seconds. The clock runs in real seconds while the game runs at its
  * stage speed (time scale 2, as on the stage panel), so slow motion and the dialogs that freeze
- * the game stop it. When it runs out the stage is over: a better score is stored under
- * CK3HiScore and reported to the CK2_Minigame board. An application pause shows the "Pause"
+ * the game stop it. When it runs out the stage is over. A stage that ends, by its time, by a
+ * confirmed restart or by leaving to the menu, stores a better score under CK3HiScore and
+ * reports it to the CK2_Minigame board. An application pause shows the "Pause"
  * dialog, whose button resumes; "back to main menu" confirmed loads the menu level.
  */
 using System;
@@ -112,6 +113,7 @@ public class CanHitManager : MonoBehaviour
     }
     void StartGame()
     {
+        StoreHiScore();
         m_COSlowMotion.Cancel();
 
         m_bStageRunning = true;
@@ -131,7 +133,13 @@ public class CanHitManager : MonoBehaviour
     void GameOver()
     {
         m_bStageRunning = false;
+        StoreHiScore();
 
+        if (EventGameOver != null)
+            EventGameOver();
+    }
+    void StoreHiScore()
+    {
         if (m_nPoints > m_nHiScore)
         {
             m_nHiScore = m_nPoints;
@@ -142,9 +150,6 @@ public class CanHitManager : MonoBehaviour
             if (EventNewHiScore != null)
                 EventNewHiScore(m_nHiScore);
         }
-
-        if (EventGameOver != null)
-            EventGameOver();
     }
     void EvHitCharCan(CharCan coCan)
     {
@@ -220,6 +225,7 @@ public class CanHitManager : MonoBehaviour
     }
     void EvYesBackToMainMenuPressed()
     {
+        StoreHiScore();
         Application.LoadLevel(1);
     }
 }

@@ -38,16 +38,6 @@ public class ClassicTests : GameTest
 		Assert.True(Over);
 	}
 
-	static long Board(string board)
-	{
-		long score = -1;
-		Action<List<GameCenterScore>> h = l => { if (l.Count > 0) score = l[0].value; };
-		GameCenterManager.scoresForPlayerIdLoaded += h;
-		GameCenterBinding.retrieveScoresForPlayerId(GameCenterBinding.LocalPlayerId, board);
-		GameCenterManager.scoresForPlayerIdLoaded -= h;
-		return score;
-	}
-
 	static List<string> Achieved()
 	{
 		List<string> ids = new List<string>();

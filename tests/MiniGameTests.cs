@@ -142,6 +142,32 @@ public class MiniGameTests : GameTest
 	}
 
 	[Fact]
+	public void BestKeptByAStageLeftByMenuOrRestart()
+	{
+		GameCenterBinding.authenticateLocalPlayer();
+		Play(20);
+		Hit("C", "A", "N");
+		Press(P, "IAP");
+		Press(Dialog("Are You Sure"), "Yes");
+		Load(5);
+		Assert.Equal("30", P._MyBest.text);
+		Press(Dialog("CK3Zajawka"), "Play");
+		Hit("C", "A", "N", "T");
+		Press(P, "Restart");
+		Press(Dialog("Are You Sure"), "Yes");
+		Levels.Run(0.5f);
+		Assert.Equal("50", P._MyBest.text);
+		Hit("C", "A", "N");
+		Levels.Run(65f);
+		Assert.True(Dialog("GameOver").Visible);
+		Assert.Equal(new[] { "30", "50" }, new[] { P._Points.text, P._MyBest.text });
+		Assert.False(P._NewHiScore.activeSelf);
+		Assert.Equal(50, PlayerPrefs.GetInt("CK3HiScore"));
+		Assert.Equal(50, Board("CK2_Minigame"));
+		NoErrors();
+	}
+
+	[Fact]
 	public void MuteAndRestartAskFirst()
 	{
 		Play();

@@ -37,6 +37,17 @@ public abstract class GameTest : IDisposable
 		Assert.True(errors.Count == 0, string.Join("\n", errors));
 	}
 
+	// The local player's score on a Game Center board, -1 for none.
+	protected static long Board(string board)
+	{
+		long score = -1;
+		Action<List<GameCenterScore>> h = l => { if (l.Count > 0) score = l[0].value; };
+		GameCenterManager.scoresForPlayerIdLoaded += h;
+		GameCenterBinding.retrieveScoresForPlayerId(GameCenterBinding.LocalPlayerId, board);
+		GameCenterManager.scoresForPlayerIdLoaded -= h;
+		return score;
+	}
+
 	// Runs a mode's clock to zero: one tick a second in the last 10 s, the pitch rising in the last 5.
 	protected static void PlayClockOut(Func<int> clock, AudioSource tick)
 	{
