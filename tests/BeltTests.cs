@@ -147,6 +147,23 @@ public class BeltTests : GameTest
 	}
 
 	[Fact]
+	public void BeltConveyorCanHitByABallIsKnockedOffAndScores()
+	{
+		Mode(60);
+		Box("Floor", null, V(0f, -0.5f)).GetComponent<BoxCollider>().size = V(30f, 1f, 1f);
+		GameObject belt = Box("Tasma", null, V(0f, 0.5f), typeof(Tasma2));
+		belt.collider.isTrigger = true;
+		((BoxCollider)belt.collider).size = V(30f, 1f, 1f);
+		GameObject can = Box("Can", null, V(0f, 0.5f), typeof(Rigidbody), typeof(Puszka));
+		Go();
+		Throw(can);
+		Assert.True(can.rigidbody.velocity.z > 5f);
+		Levels.Run(2.5f);
+		Assert.Equal("1", ta.PointsText.text);
+		NoErrors();
+	}
+
+	[Fact]
 	public void BeltCansScoreTimesBonusUntilTheClockEndsAndExitLeaves()
 	{
 		Mode(3);

@@ -190,7 +190,15 @@ public class MenuButtons : MenuTest
 		Levels.Tap(M.ButtonNews);
 		Levels.Run(0.5f);
 		string alert = "alert \"\": " + Text("ID_SYS_011") + " [" + Text("ID_SYS_009") + "]";
+		// Taps where the hidden Highscores and Google+ buttons sit do nothing.
+		foreach (GameObject hidden in new[] { M.ButtonHighscores, M.ButtonGooglePlus })
+		{
+			Vector3 s = Camera.main.WorldToScreenPoint(hidden.collider.bounds.center);
+			Levels.Tap(new Vector2(s.x, s.y));
+		}
+		Levels.Run(0.5f);
 		Assert.Equal(new[] { alert, alert }, EtceteraBinding.Shown);
+		Assert.DoesNotContain(Debug.Messages, m => m.StartsWith("Error"));
 		Assert.False(CommonStatus.instance.block);
 	}
 }

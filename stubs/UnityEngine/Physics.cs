@@ -169,11 +169,12 @@ namespace UnityEngine
             get { return Physics.WorldBox(transform, LocalCenter, LocalSize); }
         }
 
+        // A disabled collider, or one whose object is inactive, is not in the physics scene: no hit.
         public bool Raycast(Ray ray, out RaycastHit hit, float distance)
         {
             hit = new RaycastHit();
             float d; Vector3 n;
-            if (!Physics.Slab(bounds, ray.origin, ray.direction, out d, out n) || d > distance) return false;
+            if (!enabled || !gameObject.activeInHierarchy || !Physics.Slab(bounds, ray.origin, ray.direction, out d, out n) || d > distance) return false;
             hit.collider = this; hit.distance = d; hit.normal = n; hit.point = ray.origin + ray.direction * d;
             return true;
         }
@@ -292,10 +293,11 @@ namespace UnityEngine
                     Vector3 va = ra != null ? ra.velocity : Vector3.zero, vb = rb != null ? rb.velocity : Vector3.zero;
                     if (began)
                     {
+                        Vector3 ca = a.bounds.center, cb = b.bounds.center;
                         Send(a, ra, "OnCollisionEnter", new Collision { collider = b, relativeVelocity = va - vb });
                         Send(b, rb, "OnCollisionEnter", new Collision { collider = a, relativeVelocity = vb - va });
                         // A script that moved either side in its message has placed it: no response.
-                        if (!Alive(a) || !Alive(b) || a.bounds.center != box[i].center || b.bounds.center != box[j].center) continue;
+                        if (!Alive(a) || !Alive(b) || a.bounds.center != ca || b.bounds.center != cb) continue;
                     }
                     Resolve(a, ra, b, rb, began);
                     box[i] = a.bounds; box[j] = b.bounds;
