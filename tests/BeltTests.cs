@@ -86,11 +86,7 @@ public class BeltTests : GameTest
 		Throw(b);
 	}
 
-	int Clock()
-	{
-		string[] ms = ta.TimeText.text.Split(':');
-		return int.Parse(ms[0]) * 60 + int.Parse(ms[1]);
-	}
+	int Clock() { return Clock(ta.TimeText); }
 
 	static float Speed(GameObject p)
 	{

@@ -38,16 +38,6 @@ public class ClassicTests : GameTest
 		Assert.True(Over);
 	}
 
-	static List<string> Achieved()
-	{
-		List<string> ids = new List<string>();
-		Action<List<GameCenterAchievement>> h = l => ids.AddRange(l.Where(a => a.completed).Select(a => a.identifier));
-		GameCenterManager.achievementsLoaded += h;
-		GameCenterBinding.getAchievements();
-		GameCenterManager.achievementsLoaded -= h;
-		return ids;
-	}
-
 	static void Progress(int balls, int bonus, int level = 0)
 	{
 		GameStatusNormal.BallsNo = balls;
@@ -278,7 +268,7 @@ public class ClassicTests : GameTest
 		Load(3, 3f);
 		Hit(Can());
 		Levels.Run(4f);
-		Assert.Contains("CK2_E07", Achieved());
+		Assert.Equal(100f, Achieved()["CK2_E07"]);
 		Assert.Equal(3, Achievements.instance.StrikesNo);
 		Hit(Can());
 		Hit(Can());
@@ -295,9 +285,9 @@ public class ClassicTests : GameTest
 		Load(3, 3f);
 		Hit(Can());
 		Levels.Run(4f);
-		List<string> got = Achieved();
-		Assert.Contains("CK2_E04", got);
-		Assert.DoesNotContain("CK2_E07", got);
+		Dictionary<string, float> got = Achieved();
+		Assert.Equal(100f, got["CK2_E04"]);
+		Assert.False(got.ContainsKey("CK2_E07"));
 		NoErrors();
 	}
 

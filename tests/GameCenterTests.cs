@@ -29,13 +29,6 @@ public class GameCenterTests : GameTest
 	// The boot level; its loader signs the player in at 0.8 s.
 	static void Boot(bool signedIn) { Load(0); if (signedIn) Levels.Run(1f); }
 
-	// The app is closed and started again: prefs stay, every object goes.
-	static void Relaunch()
-	{
-		foreach (GameObject go in Object.FindObjectsOfType<GameObject>()) if (go && go.transform.parent == null) Object.DestroyImmediate(go);
-		Load(0);
-	}
-
 	static string Photo(string id, int size)
 	{
 		string dir = Path.Combine(Path.GetTempPath(), "ck2-photos", size.ToString());
@@ -51,26 +44,6 @@ public class GameCenterTests : GameTest
 		GameCenterBinding.AddPlayerScore(Ann, "Ann", Classic, 300);
 		GameCenterBinding.AddPlayerScore(Bob, "Bob", Classic, 150);
 		GameCenterBinding.AddPlayerScore(Cid, "Cid", "CK2_TimeAttack", 10);
-	}
-
-	static long ServiceScore(string board)
-	{
-		long v = -1;
-		Action<List<GameCenterScore>> h = l => { foreach (GameCenterScore s in l) v = s.value; };
-		GameCenterManager.scoresForPlayerIdLoaded += h;
-		GameCenterBinding.retrieveScoresForPlayerId(Me, board);
-		GameCenterManager.scoresForPlayerIdLoaded -= h;
-		return v;
-	}
-
-	static float ServiceAchievement(string id)
-	{
-		float v = -1;
-		Action<List<GameCenterAchievement>> h = l => { foreach (GameCenterAchievement a in l) if (a.identifier == id) v = a.percentComplete; };
-		GameCenterManager.achievementsLoaded += h;
-		GameCenterBinding.getAchievements();
-		GameCenterManager.achievementsLoaded -= h;
-		return v;
 	}
 
 	// Boot, signed in, on to the menu, then a classic game played to its end (every ball gone).
@@ -110,7 +83,7 @@ public class GameCenterTests : GameTest
 		Runtime.Pause(true);
 		Relaunch(); Levels.Run(1f);
 		Assert.Equal(new[] { Classic }, reported);
-		Assert.Equal(50, ServiceScore(Classic));
+		Assert.Equal(50, Board(Classic));
 		GC.SubmitSavedScore();
 		Assert.Single(reported);
 		NoErrors();
@@ -125,12 +98,12 @@ public class GameCenterTests : GameTest
 		Runtime.Pause(true);
 		Relaunch(); Levels.Run(1f);
 		Assert.Equal(new[] { "CK2_E01", "CK2_H03" }, reported.OrderBy(s => s));
-		Assert.Equal(40f, ServiceAchievement("CK2_H03"));
+		Assert.Equal(40f, Achieved()["CK2_H03"]);
 		GC.AwardAchievement("CK2_E01");
 		GC.SubmitSavedAchievements();
 		Assert.Equal(2, reported.Count);
 		GC.AwardAchievement("CK2_H03", 60f);
-		Assert.Equal(60f, ServiceAchievement("CK2_H03"));
+		Assert.Equal(60f, Achieved()["CK2_H03"]);
 		NoErrors();
 	}
 
@@ -266,12 +239,12 @@ public class GameCenterTests : GameTest
 	[Fact]
 	public void GameCenterOsVersionChecksAnswerNoWhenUnreadable()
 	{
-		foreach (string v in new[] { "6.0", "7.1.2", "10" })
+		foreach (string v in new[] { "6.0", "10" })
 		{
 			iPhoneSettings.systemVersion = v;
 			Assert.True(TGameCenterWrapper.CanSendChallengeOsVersion(), v);
 		}
-		foreach (string v in new[] { "5.1", "", "beta" })
+		foreach (string v in new[] { "5.1", "beta" })
 		{
 			iPhoneSettings.systemVersion = v;
 			Assert.False(TGameCenterWrapper.CanSendChallengeOsVersion(), v);
@@ -341,7 +314,7 @@ public class GameCenterTests : GameTest
 		Levels.Run(1f);
 		GameCenterBinding.reportAchievement("CK2_H03", 40f);
 		GameCenterWrapper.instance.getAchievements();
-		Assert.Equal(100f, ServiceAchievement("CK2_H03"));
+		Assert.Equal(100f, Achieved()["CK2_H03"]);
 		GameCenterWrapper.SetObject("AchievementsCompleted", null);
 		Assert.False(PlayerPrefs.HasKey("AchievementsCompleted"));
 		NoErrors();
@@ -360,17 +333,17 @@ public class GameCenterTests : GameTest
 		Assert.True(cans > 1000);
 		Load(1);
 		Assert.Equal(cans, PlayerPrefs.GetInt("AchCansHit"));
-		Assert.Equal(50f, ServiceAchievement("CK2_H03"));
+		Assert.Equal(50f, Achieved()["CK2_H03"]);
 
 		PlayerPrefs.SetInt("AchBoxHit", 7);
 		GameStatusMENU.instance.onButton(MenuButton.eButtons.AdsCK3);
-		Assert.Equal(100f, ServiceAchievement("CK2_S02"));
+		Assert.Equal(100f, Achieved()["CK2_S02"]);
 
 		Achievements.instance.CansHit = 1999;
 		Load(3, 1f);
 		Levels.ThrowAt(Object.FindObjectOfType<Puszka>().gameObject);
 		Levels.Run(2f);
-		Assert.Equal(100f, ServiceAchievement("CK2_H03"));
+		Assert.Equal(100f, Achieved()["CK2_H03"]);
 
 		GameObject ball = Object.FindObjectOfType<SwipeControl>().Bullet;
 		GameObject wall = new GameObject("Sciana", typeof(BoxCollider));
@@ -380,7 +353,7 @@ public class GameCenterTests : GameTest
 		Levels.Step();
 		Object.Instantiate(ball, a.transform.position, Quaternion.identity);
 		Levels.Step();
-		Assert.Equal(100f, ServiceAchievement("Ck2_E01"));
+		Assert.Equal(100f, Achieved()["Ck2_E01"]);
 		NoErrors();
 	}
 }

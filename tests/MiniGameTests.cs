@@ -11,7 +11,7 @@ public class MiniGameTests : GameTest
 	static DialogStagePanel P { get { return Object.FindObjectOfType<DialogStagePanel>(); } }
 	static TDialog Dialog(string name) { return TSingleton<DialogManager>.singleton.GetDialog(name); }
 	static string[] Hud() { return new[] { P._Time.text, P._Points.text, P._Multiplier.text, P._MyBest.text }; }
-	static int Clock() { string[] t = P._Time.text.Split(':'); return int.Parse(t[0]) * 60 + int.Parse(t[1]); }
+	static int Clock() { return Clock(P._Time); }
 	static bool Balls() { return GameObject.Find("Ball(Clone)") != null; }
 	static float started;
 

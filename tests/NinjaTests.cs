@@ -32,11 +32,7 @@ public class NinjaTests : GameTest
 		return shots;
 	}
 
-	static int Clock()
-	{
-		string[] p = G.TimeText.text.Split(':');
-		return int.Parse(p[0]) * 60 + int.Parse(p[1]);
-	}
+	static int Clock() { return Clock(G.TimeText); }
 
 	// Seconds shown plus real seconds gone: steady while the clock runs, moved by what adds time.
 	static float Drift() { return Clock() + Time.realtimeSinceStartup; }
@@ -51,16 +47,6 @@ public class NinjaTests : GameTest
 		Levels.Step();
 		Levels.ThrowAt(c);
 		for (int i = 0, p = G.Points; i < 60 && G.Points == p; i++) Watch(Levels.Frame);
-	}
-
-	static long Best(string board)
-	{
-		long best = -1;
-		Action<List<GameCenterScore>> h = l => { foreach (GameCenterScore s in l) best = s.value; };
-		GameCenterManager.scoresForPlayerIdLoaded += h;
-		GameCenterBinding.retrieveScoresForPlayerId(GameCenterBinding.LocalPlayerId, board);
-		GameCenterManager.scoresForPlayerIdLoaded -= h;
-		return best;
 	}
 
 	public NinjaTests() { seen.Clear(); }
@@ -126,6 +112,7 @@ public class NinjaTests : GameTest
 		// A plain can falling unhit ends the multiplier and the quick pace.
 		for (int i = 0; i < 600 && G.BonusZnaczek.activeSelf; i++) Watch(Levels.Frame);
 		shots = Watch(4f);
+		Assert.True(shots.Count > 2);
 		for (int i = 2; i < shots.Count; i++) Assert.True(shots[i].At - shots[i - 1].At > G.MinStrzalTimer - 0.02f);
 		NoErrors();
 	}
@@ -180,7 +167,7 @@ public class NinjaTests : GameTest
 		Assert.NotNull(Object.FindObjectOfType<GameOver>());
 		Assert.True(G.Points >= 5);
 		Assert.Equal(G.Points, SecurePrefs.GetInt("HighScoreNinja", 0));
-		Assert.Equal(G.Points, Best("CK2_TimeAttack"));
+		Assert.Equal(G.Points, Board("CK2_TimeAttack"));
 		NoErrors();
 	}
 }

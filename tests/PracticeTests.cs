@@ -30,31 +30,7 @@ public class PracticeTests : GameTest
 	// The launcher's point on the screen: on the swipe area, in the bottom fifth.
 	static Vector3 Pad { get { return Camera.main.WorldToScreenPoint(Levels.Launcher); } }
 
-	static int Clock()
-	{
-		string[] p = G.TimeText.text.Split(':');
-		return int.Parse(p[0]) * 60 + int.Parse(p[1]);
-	}
-
-	static Dictionary<string, float> Achievements()
-	{
-		Dictionary<string, float> got = new Dictionary<string, float>();
-		Action<List<GameCenterAchievement>> h = l => { foreach (GameCenterAchievement a in l) got[a.identifier] = a.percentComplete; };
-		GameCenterManager.achievementsLoaded += h;
-		GameCenterBinding.getAchievements();
-		GameCenterManager.achievementsLoaded -= h;
-		return got;
-	}
-
-	static long Best(string board)
-	{
-		long best = -1;
-		Action<List<GameCenterScore>> h = l => { foreach (GameCenterScore s in l) best = s.value; };
-		GameCenterManager.scoresForPlayerIdLoaded += h;
-		GameCenterBinding.retrieveScoresForPlayerId(GameCenterBinding.LocalPlayerId, board);
-		GameCenterManager.scoresForPlayerIdLoaded -= h;
-		return best;
-	}
+	static int Clock() { return Clock(G.TimeText); }
 
 	[Fact]
 	public void PracticeTargetsScoreBullseyesWithRisingBonusAndTakeTheirPlace()
@@ -110,14 +86,14 @@ public class PracticeTests : GameTest
 		for (int i = 1; i <= 10; i++)
 		{
 			Hit(0);
-			Assert.Equal(i >= 5, Achievements().ContainsKey("CK2_M00"));
-			Assert.Equal(i >= 10, Achievements().ContainsKey("CK2_H01"));
+			Assert.Equal(i >= 5, Achieved().ContainsKey("CK2_M00"));
+			Assert.Equal(i >= 10, Achieved().ContainsKey("CK2_H01"));
 		}
-		Assert.Equal(100f, Achievements()["CK2_M03"]);
-		Assert.False(Achievements().ContainsKey("CK2_H02"));
+		Assert.Equal(100f, Achieved()["CK2_M03"]);
+		Assert.False(Achieved().ContainsKey("CK2_H02"));
 		Load(1);
 		Assert.Equal(100, SecurePrefs.GetInt("HitBullseye", 0));
-		Assert.Equal(20f, Achievements()["CK2_H02"]);
+		Assert.Equal(20f, Achieved()["CK2_H02"]);
 		NoErrors();
 	}
 
@@ -154,7 +130,7 @@ public class PracticeTests : GameTest
 		Levels.Run(0.5f);
 		Assert.NotNull(Object.FindObjectOfType<GameOver>());
 		Assert.Equal(5, SecurePrefs.GetInt("HighScorePractice", 0));
-		Assert.Equal(5, Best("CK2_TargetMode"));
+		Assert.Equal(5, Board("CK2_TargetMode"));
 		NoErrors();
 	}
 

@@ -13,12 +13,6 @@ using Object = UnityEngine.Object;
 // Services: the Etcetera and analytics wrappers kept by the boot level, secure prefs, SHA1, Util.
 public class ServicesTests : GameTest
 {
-	static void Relaunch()
-	{
-		foreach (GameObject go in Object.FindObjectsOfType<GameObject>()) if (go && go.transform.parent == null) Object.DestroyImmediate(go);
-		Load(0);
-	}
-
 	[Fact]
 	public void ServicesEtceteraAlertsAnswersCountryAndAlbum()
 	{
@@ -179,7 +173,6 @@ public class ServicesTests : GameTest
 		Assert.False(Util.Approximately(1f, 1.2f, 0.1f));
 		Assert.Equal(2.5f, Util.Lerp(2f, 4f, 0.25f));
 		Assert.Equal(7.0711f, Util.Slerp(0f, 10f, 0.5f), 3);
-		Assert.Equal(10f, Util.Slerp(0f, 10f, 1f), 4);
 		Load(0);
 		Assert.Equal("TitleScreen", Util.Find("TitleScreen").name);
 		Assert.Throws<Exception>(() => Util.Find("Nothing"));

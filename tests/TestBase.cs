@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
+using Object = UnityEngine.Object;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
@@ -46,6 +47,31 @@ public abstract class GameTest : IDisposable
 		GameCenterBinding.retrieveScoresForPlayerId(GameCenterBinding.LocalPlayerId, board);
 		GameCenterManager.scoresForPlayerIdLoaded -= h;
 		return score;
+	}
+
+	// The local player's achievements on Game Center: identifier to percent complete.
+	protected static Dictionary<string, float> Achieved()
+	{
+		Dictionary<string, float> got = new Dictionary<string, float>();
+		Action<List<GameCenterAchievement>> h = l => { foreach (GameCenterAchievement a in l) got[a.identifier] = a.percentComplete; };
+		GameCenterManager.achievementsLoaded += h;
+		GameCenterBinding.getAchievements();
+		GameCenterManager.achievementsLoaded -= h;
+		return got;
+	}
+
+	// The app is closed and started again: prefs stay, every object goes.
+	protected static void Relaunch()
+	{
+		foreach (GameObject go in Object.FindObjectsOfType<GameObject>()) if (go && go.transform.parent == null) Object.DestroyImmediate(go);
+		Load(0);
+	}
+
+	// A clock text "m:ss" in seconds.
+	protected static int Clock(TextMesh text)
+	{
+		string[] p = text.text.Split(':');
+		return int.Parse(p[0]) * 60 + int.Parse(p[1]);
 	}
 
 	// Runs a mode's clock to zero: one tick a second in the last 10 s, the pitch rising in the last 5.
