@@ -137,7 +137,7 @@ public class BeltTests : GameTest
 		belt.collider.isTrigger = true;
 		((BoxCollider)belt.collider).size = V(30f, 1f, 1f);
 		GameObject body = Box("Body", null, Vector3.zero, typeof(Rigidbody));
-		body.rigidbody.isKinematic = true;
+		Physics.gravity = Vector3.zero; // the body stays on the belt
 		Go();
 		Assert.Equal(2f, Speed(body), 1);
 		Levels.Run(2.5f);

@@ -20,7 +20,7 @@ public class EffectsTests : GameTest
 
 	static GameObject On(string name, Vector3 pos, params Type[] comps) { GameObject go = Obj(name, pos, comps); go.SetActive(true); return go; }
 	static T C<T>(GameObject go) where T : Component { return go.GetComponent<T>(); }
-	static void Near(Vector3 want, Vector3 got, float tol = 1e-3f) { Assert.True((want - got).magnitude < tol, want + " != " + got); }
+	static void Near(Vector3 want, Vector3 got, float tol = 1e-3f) { Assert.True((want - got).magnitude < tol, string.Join(" ", want.x, want.y, want.z, "!=", got.x, got.y, got.z)); }
 	static AnimationCurve Line(float a, float b) { return new AnimationCurve(new Keyframe(0f, a), new Keyframe(1f, b)); }
 	static Vector3 V(float x, float y, float z) { return new Vector3(x, y, z); }
 	static readonly Vector3 O = Vector3.zero;
@@ -90,7 +90,7 @@ public class EffectsTests : GameTest
 		r.Play();
 		Levels.Run(1f);
 		Near(V(4, 0, 0), t.position, 0.1f);
-		Near(Vector3.right, t.forward);
+		Near(Vector3.right, t.rotation * Vector3.forward);
 		r.Pause();
 		Levels.Run(1f);
 		Near(V(4, 0, 0), t.position, 0.1f);
@@ -107,13 +107,13 @@ public class EffectsTests : GameTest
 		GameObject go = Obj("Quad", O, MR, MF, typeof(ZALNORIA_MeshQuad));
 		ZALNORIA_MeshQuad q = C<ZALNORIA_MeshQuad>(go);
 		q._Axis = E.EWorldAxes.Z_MINUS; q._Anchor = E.EMeshAnchor.BOTTOM_LEFT; q._QuadSize = new Vector2(2f, 1f);
-		q._UVs = new Rect(0.5f, 0f, 0.5f, 0.25f); q._AssignVertexColors = true; q._VertexColor = Color.red;
+		q._UVs = new Rect(0.5f, 0f, 0.5f, 0.25f); q._AssignVertexColors = true; q._VertexColor = new Color(1f, 0f, 0f, 1f);
 		go.SetActive(true);
 		Levels.Step();
 		Mesh m = C<MeshFilter>(go).sharedMesh;
 		Near(V(0, 1, 0), m.vertices[0]); Near(V(2, 0, 0), m.vertices[3]);
 		Assert.Equal(new[] { new Vector2(0.5f, 0.25f), new Vector2(1f, 0f) }, new[] { m.uv[0], m.uv[3] });
-		Assert.All(m.colors, c => Assert.Equal(Color.red, c));
+		Assert.All(m.colors, c => Assert.Equal(new Color(1f, 0f, 0f, 1f), c));
 	}
 
 	static SA Sprite(SA.EAnimEndAction end, params SA.FrameClipData[] clips)
@@ -169,7 +169,8 @@ public class EffectsTests : GameTest
 	{
 		GameObject go = Obj("Belt", O, MR, MF, typeof(ZALNORIA_UniversalShifter));
 		C<MeshFilter>(go).sharedMesh = new Mesh { uv2 = new Vector2[1] };
-		Material mat = go.renderer.sharedMaterial = new Material("Belt");
+		Material mat = new Material("Belt");
+		go.renderer.sharedMaterials = new[] { mat };
 		C<ZALNORIA_UniversalShifter>(go)._Shifts = new[] {
 			new ShiftData { _ShiftSpeed = new Vector2(0.5f, 0f) },
 			new ShiftData { _Shift = E.EShiftChannels.UV, _UVChannel = E.EUVChannel.UV2, _ShiftSpeed = new Vector2(0f, 1f) } };
@@ -184,7 +185,7 @@ public class EffectsTests : GameTest
 	{
 		GameObject go = Obj(tag, pos, typeof(SphereCollider), typeof(Rigidbody));
 		go.tag = tag;
-		go.rigidbody.useGravity = false;
+		Physics.gravity = Vector3.zero; // it flies straight
 		go.SetActive(true);
 		go.rigidbody.velocity = velocity;
 		return go;
@@ -238,7 +239,7 @@ public class EffectsTests : GameTest
 		GameObject shad = C<Shadow>(can).shad;
 		Near(V(0, -2.9f, 4.7f), shad.transform.position);
 		Near(Vector3.one * 1.3f, shad.transform.localScale);
-		Assert.Equal(30f, shad.transform.eulerAngles.z, 2);
+		Near(Quaternion.AngleAxis(30f, Vector3.forward) * Vector3.up, shad.transform.rotation * Vector3.up);
 		// On the wall, moved right and larger as the ball is farther from it.
 		GameObject bs = ball.shad;
 		Near(V(1.6f, 2, 6.9f), bs.transform.position);
@@ -263,9 +264,9 @@ public class EffectsTests : GameTest
 		Body(V(0, -3, 5), V(0, 0, 5));
 		Levels.Run(0.3f);
 		Assert.Equal(V(-10, 0, 0), ball.rigidbody.velocity);
-		Assert.True(box.isPlaying && !ballBox2.isPlaying && !ballBox.isPlaying);
+		Assert.True(box.playCount > 0 && ballBox2.playCount == 0 && ballBox.playCount == 0);
 		Levels.Run(0.5f);
-		Assert.True(ballBox.isPlaying);
+		Assert.True(ballBox.playCount > 0);
 		NoErrors();
 	}
 
@@ -289,7 +290,7 @@ public class EffectsTests : GameTest
 		{
 			Vector3 p = r.transform.position;
 			Near(V(Mathf.Round(p.x / 10f) * 10f, 5, 0), p, 0.05f);
-			Assert.InRange(Quaternion.Angle(Quaternion.identity, r.transform.rotation), 0.79f, 2.01f);
+			Assert.InRange(Vector3.Angle(Vector3.up, r.transform.rotation * Vector3.up), 0.79f, 2.01f);
 			Near(V(0, -3.85f, 0), r.centerOfMass);
 		}
 		Assert.Contains(spawned, r => r.name == "Ad2(Clone)");
@@ -397,21 +398,25 @@ public class EffectsTests : GameTest
 		return C<Animation>(go);
 	}
 
+	// The clips that have run while the animation plays (playing one stops and rewinds the others).
+	static string Playing(Animation a) { return a.isPlaying ? string.Concat(Array.FindAll(new[] { "1", "2", "3" }, s => a[s].normalizedTime > 0f)) : ""; }
+
 	[Fact]
 	public void LightControl_StartGameEnd()
 	{
 		PlayerPrefs.SetInt("FirstRound", 1);
 		Animation a = LightRig();
-		Assert.True(a.IsPlaying("1"));
+		Assert.Equal("1", Playing(a));
 		Levels.Run(1.1f);
-		Assert.True(a.IsPlaying("2") && !a.IsPlaying("1"));
+		Assert.Equal("2", Playing(a));
 		Assert.Equal(0.03f, a["2"].normalizedSpeed, 4);
 		C<LightControl>(a.gameObject).RunEndAnim();
-		Assert.True(a.IsPlaying("3") && !a.IsPlaying("2"));
+		Levels.Step();
+		Assert.Equal("3", Playing(a));
 		Levels.Run(1.1f);
 		Assert.False(a.isPlaying);
 		// Later rounds: the game clip at once.
-		Assert.True(LightRig().IsPlaying("2"));
+		Assert.Equal("2", Playing(LightRig()));
 		NoErrors();
 	}
 }

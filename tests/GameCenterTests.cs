@@ -294,7 +294,7 @@ public class GameCenterTests : GameTest
 		Application.internetReachability = NetworkReachability.NotReachable;
 		Assert.False(TGameCenterWrapper.CanSubmitData(true));
 		Assert.Equal("alert \"Error!\": No internet connection! [OK]", EtceteraBinding.Shown.Last());
-		Application.internetReachability = NetworkReachability.ReachableViaCarrierDataNetwork;
+		Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
 		Assert.False(TGameCenterWrapper.CanSubmitData(true));
 		Assert.Equal("alert \"Error!\": Please login to Game Center! [OK]", EtceteraBinding.Shown.Last());
 		Assert.False(TGameCenterWrapper.CanSubmitData(false));
@@ -373,7 +373,8 @@ public class GameCenterTests : GameTest
 		Assert.Equal(100f, ServiceAchievement("CK2_H03"));
 
 		GameObject ball = Object.FindObjectOfType<SwipeControl>().Bullet;
-		GameObject wall = new GameObject("Sciana", typeof(BoxCollider));
+		GameObject wall = new GameObject("Sciana");
+		wall.AddComponent<BoxCollider>();
 		wall.tag = "wall";
 		wall.transform.position = new Vector3(0f, 30f, 30f);
 		GameObject a = (GameObject)Object.Instantiate(ball, wall.transform.position, Quaternion.identity);

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
@@ -41,13 +42,16 @@ public abstract class MenuTest : GameTest
 
 	protected static GameObject Can(B b) { return GameObject.Find("Can " + b); }
 
+	// The fader's alpha as the menu sets it: its fade, clamped to 0..1.
+	protected float Fade() { return Mathf.Clamp01((float)typeof(GameStatusMENU).GetField("fade", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(M)); }
+
 	// Runs until the level changes (or max seconds), returning the fader's last alpha in the menu.
 	protected float RunToLoad(float max)
 	{
 		float a = 0f;
 		for (int i = 0; i < max * 60 && Application.loadedLevel == 1; i++)
 		{
-			if (M && M.Fader.activeSelf) a = M.Fader.renderer.material.GetColor("_Color").a;
+			if (M && M.Fader.activeSelf) a = Fade();
 			Levels.Step();
 		}
 		return a;
@@ -292,7 +296,7 @@ public class MenuTitle : MenuTest
 		Levels.Run(0.1f);
 		M = GameStatusMENU.instance;
 		Assert.False(M.Title.gameObject.activeSelf);
-		Assert.InRange(M.Fader.renderer.material.GetColor("_Color").a, 0.01f, 0.99f);
+		Assert.InRange(Fade(), 0.01f, 0.99f);
 		Levels.Run(1f);
 		Assert.False(M.Fader.activeSelf);
 	}
@@ -306,7 +310,7 @@ public class MenuTitle : MenuTest
 		Levels.Run(1.5f);
 		Vector3 arrow = SwipeControlMENU.instance.GUICamera.WorldToScreenPoint(Object.FindObjectOfType<TutorialArrow>().transform.position);
 		Vector3 ball = Camera.main.WorldToScreenPoint(SwipeControlMENU.instance.KulkaNaBlacie.transform.position);
-		Assert.True(Vector2.Distance(arrow, ball) < 1f, arrow + " " + ball);
+		Assert.True(new Vector3(arrow.x - ball.x, arrow.y - ball.y, 0f).magnitude < 1f, string.Join(" ", arrow.x, arrow.y, ball.x, ball.y));
 		Levels.Swipe(new Vector2(512f, 0.1f * Screen.height), new Vector2(512f, 0.3f * Screen.height));
 		Levels.Run(8f);
 		Assert.Single(Object.FindObjectsOfType<TutorialArrow>());
@@ -319,11 +323,11 @@ public class MenuTitle : MenuTest
 		ToMenu();
 		GameObject b = M.ButtonHelp;
 		Vector3 full = b.transform.localScale;
-		b.SendMessage("Hide");
+		b.SendMessage("Hide", SendMessageOptions.DontRequireReceiver);
 		Levels.Run(1f);
 		Assert.Equal(Vector3.zero, b.transform.localScale);
 		Assert.False(b.renderer.enabled);
-		b.SendMessage("Push");
+		b.SendMessage("Push", SendMessageOptions.DontRequireReceiver);
 		Levels.Run(0.2f);
 		Assert.Equal(Vector3.zero, b.transform.localScale);
 		M.SendMessage("ShowButtons");

@@ -285,7 +285,7 @@ public class MiniGameTests : GameTest
 		Levels.Run(0.3f);
 		Transform sure = Dialog("Are You Sure").transform;
 		Assert.Equal(Vector3.one, sure.localScale);
-		Assert.True(Levels.Tap(sure.Find("No").gameObject));
+		Assert.True(Levels.Tap(Array.Find(sure.GetComponentsInChildren<Transform>(), c => c.name == "No").gameObject));
 		Levels.Run(0.1f);
 		Assert.InRange(sure.localScale.x, 0.1f, 0.9f);
 		Levels.Run(0.2f);

@@ -21,7 +21,7 @@ public class PracticeTests : GameTest
 	static void Hit(int ring)
 	{
 		Transform t = Target();
-		Vector3 at = t.position + new Vector3(new[] { 0f, 0.6f, 0.92f, 1.3f, 3f }[ring], 0f, Mathf.Min(ring, 3) * 0.3f);
+		Vector3 at = t.position + new Vector3(new[] { 0f, 0.6f, 0.92f, 1.3f, 3f }[ring], 0f, Math.Min(ring, 3) * 0.3f);
 		Levels.Throw(Levels.Aim(new Bounds(at, new Vector3(0.1f, 0.1f, 0.3f)), Vector3.zero, t));
 		for (int i = 0; i < 600 && Object.FindObjectOfType<Ball>() != null; i++) Levels.Step();
 		Levels.Run(0.6f);

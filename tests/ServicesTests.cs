@@ -111,7 +111,7 @@ public class ServicesTests : GameTest
 		Application.internetReachability = NetworkReachability.NotReachable;
 		Load(0);
 		Assert.DoesNotContain("event: Fresh install", FlurryAnalytics.Events);
-		Application.internetReachability = NetworkReachability.ReachableViaCarrierDataNetwork;
+		Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
 		Relaunch();
 		Assert.Single(FlurryAnalytics.Events, "event: Fresh install");
 		NoErrors();
@@ -134,7 +134,7 @@ public class ServicesTests : GameTest
 		Assert.False(SecurePrefs.HasKey("Lives"));
 		Assert.Equal(7, SecurePrefs.GetInt("Lives", 7));
 		PlayerPrefsWrapper.SetFloat("Plain", 2.5f);
-		Assert.Equal(2.5f, PlayerPrefs.GetFloat("Plain"));
+		Assert.Equal(2.5f, PlayerPrefs.GetFloat("Plain", 0f));
 		NoErrors();
 	}
 

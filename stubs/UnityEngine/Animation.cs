@@ -1,38 +1,24 @@
 // Stand-in for the engine's legacy animation (UnityEngine): named states with clocks and clip events; no curves are applied.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 
 namespace UnityEngine
 {
-    public enum PlayMode { StopSameLayer = 0, StopAll = 4 }
-
     public class AnimationEvent
     {
         public float time;
         public string functionName;
-        public int intParameter;
-        public float floatParameter;
-        public string stringParameter;
-        public Object objectReferenceParameter;
-        public SendMessageOptions messageOptions = SendMessageOptions.DontRequireReceiver;
     }
 
     public class AnimationClip : Object
     {
         public float length = 1f;
-        public WrapMode wrapMode = WrapMode.Default;
-        List<AnimationEvent> m_events = new List<AnimationEvent>();
+        internal List<AnimationEvent> m_events = new List<AnimationEvent>();
 
         public AnimationClip(string name, float length) { this.name = name; this.length = length; }
 
         public void AddEvent(AnimationEvent evt) { m_events.Add(evt); }
-        public AnimationEvent[] events
-        {
-            get { return m_events.ToArray(); }
-            set { m_events = new List<AnimationEvent>(value ?? new AnimationEvent[0]); }
-        }
     }
 
     public class AnimationState
@@ -44,9 +30,6 @@ namespace UnityEngine
         public float speed = 1f;
         public float length = 1f;
         public bool enabled;
-        public float weight;
-        public int layer;
-        public WrapMode wrapMode = WrapMode.Default;
 
         public float normalizedTime
         {
@@ -59,43 +42,21 @@ namespace UnityEngine
             set { speed = value * length; }
         }
 
-        internal WrapMode Wrap
-        {
-            get
-            {
-                if (wrapMode != WrapMode.Default) return wrapMode;
-                if (clip != null && clip.wrapMode != WrapMode.Default) return clip.wrapMode;
-                return WrapMode.Once;
-            }
-        }
-
-        // Moves the playhead by dt * speed, firing the clip's events it passes, then wraps or stops by the wrap mode.
+        // Moves the playhead by dt * speed, firing the clip's events it passes; at either end the state stops (it plays once).
         internal void Advance(float dt)
         {
             float from = time, to = time + dt * speed;
             if (to == from) return;
-            WrapMode w = Wrap;
-            bool wraps = w == WrapMode.Loop || w == WrapMode.PingPong;
-            float lo = Math.Min(from, to), hi = Math.Max(from, to);
-            if (!wraps) { lo = Math.Max(lo, 0f); hi = Math.Min(hi, length); }
+            float lo = Math.Max(Math.Min(from, to), 0f), hi = Math.Min(Math.Max(from, to), length);
             List<AnimationEvent> fire = new List<AnimationEvent>();
             if (clip != null)
-                foreach (AnimationEvent e in clip.events)
-                {
-                    if (!wraps || length <= 0f) { if (Passed(e.time, from, to, lo, hi)) fire.Add(e); continue; }
-                    for (int k = (int)Math.Floor(lo / length) - 1; k <= (int)Math.Floor(hi / length) + 1; k++)
-                        if (Passed(e.time + k * length, from, to, lo, hi)) fire.Add(e);
-                }
+                foreach (AnimationEvent e in clip.m_events)
+                    if (Passed(e.time, from, to, lo, hi)) fire.Add(e);
             time = to;
-            if (wraps && length > 0f)
-            {
-                time %= length;
-                if (time < 0f) time += length;
-            }
-            else if (time >= length || time <= 0f && to < from)
+            if (time >= length || time <= 0f && to < from)
             {
                 time = Mathf.Clamp(time, 0f, length);
-                if (w != WrapMode.ClampForever) enabled = false;
+                enabled = false;
             }
             foreach (AnimationEvent e in fire) owner.Fire(e);
         }
@@ -108,7 +69,7 @@ namespace UnityEngine
         }
     }
 
-    public class Animation : Behaviour, IEnumerable
+    public class Animation : Behaviour
     {
         public AnimationClip clip;
         public bool playAutomatically = true;
@@ -147,25 +108,17 @@ namespace UnityEngine
         public AnimationState this[string name] { get { return Find(name, true); } }
 
         public bool isPlaying { get { foreach (AnimationState s in States) if (s.enabled) return true; return false; } }
-        public bool IsPlaying(string name) { AnimationState s = Find(name, false); return s != null && s.enabled; }
 
         public bool Play() { return clip != null && Play(clip.name); }
-        public bool Play(string animation) { return Play(animation, PlayMode.StopSameLayer); }
-        public bool Play(string animation, PlayMode mode)
+        public bool Play(string animation)
         {
             AnimationState st = Find(animation, true);
             foreach (AnimationState s in States)
-                if (s != st && (mode == PlayMode.StopAll || s.layer == st.layer)) { s.enabled = false; s.time = 0f; }
-            Start(st, 1f);
-            return true;
-        }
-
-        void Start(AnimationState st, float weight)
-        {
-            if (!st.enabled && st.Wrap != WrapMode.Loop && st.Wrap != WrapMode.PingPong && (st.speed >= 0f ? st.time >= st.length : st.time <= 0f))
+                if (s != st) { s.enabled = false; s.time = 0f; }
+            if (!st.enabled && (st.speed >= 0f ? st.time >= st.length : st.time <= 0f))
                 st.time = st.speed >= 0f ? 0f : st.length;
             st.enabled = true;
-            st.weight = weight;
+            return true;
         }
 
         public void CrossFade(string animation, float fadeLength) { Play(animation); }
@@ -190,17 +143,10 @@ namespace UnityEngine
             return i >= 0 ? m_clips[i] : null;
         }
 
-        public IEnumerator GetEnumerator() { return States.ToArray().GetEnumerator(); }
-
         internal void Fire(AnimationEvent e)
         {
             if (string.IsNullOrEmpty(e.functionName) || gameObject == null) return;
-            object arg = e.objectReferenceParameter != null ? e.objectReferenceParameter
-                : !string.IsNullOrEmpty(e.stringParameter) ? e.stringParameter
-                : e.floatParameter != 0f ? e.floatParameter
-                : e.intParameter != 0 ? (object)e.intParameter : null;
-            if (arg == null) gameObject.SendMessage(e.functionName, e.messageOptions);
-            else gameObject.SendMessage(e.functionName, arg, e.messageOptions);
+            gameObject.SendMessage(e.functionName, SendMessageOptions.DontRequireReceiver);
         }
 
         // Each enabled animation on a live object moves its playing states on by dt.

@@ -5,15 +5,13 @@ using System.IO;
 
 namespace UnityEngine
 {
-    public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
-    public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13 }
-    public enum iPhoneGeneration { Unknown, iPhone, iPhone3G, iPhone3GS, iPodTouch1Gen, iPodTouch2Gen, iPodTouch3Gen, iPad1Gen, iPhone4, iPodTouch4Gen, iPad2Gen, iPhone4S, iPad3Gen, iPhone5, iPodTouch5Gen, iPadMini1Gen, iPad4Gen }
+    public enum NetworkReachability { NotReachable, ReachableViaLocalAreaNetwork }
+    public enum iPhoneGeneration { iPad2Gen }
 
     public class AsyncOperation : YieldInstruction
     {
         internal int frame;
         public bool isDone { get; internal set; }
-        public float progress { get; internal set; }
     }
 
     public static class Application
@@ -24,7 +22,6 @@ namespace UnityEngine
         public static int loadedLevel { get; internal set; }
         public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
         public static int targetFrameRate { get; set; } = -1;
-        public static RuntimePlatform platform { get; set; } = RuntimePlatform.IPhonePlayer;
         // The app's sandbox: the bundle's data, with the Documents folder beside the bundle.
         public static string dataPath { get { Dir(root + "/Documents"); return Dir(root + "/Game.app/Data"); } }
         static string Dir(string p) { Directory.CreateDirectory(p); return p; }
@@ -54,10 +51,8 @@ namespace UnityEngine
             loadedLevel = 0;
             internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
             targetFrameRate = -1;
-            platform = RuntimePlatform.IPhonePlayer;
             SystemInfo.operatingSystem = "iPhone OS 6.1";
             iPhoneSettings.systemVersion = "6.1";
-            iPhoneSettings.generation = iPhoneGeneration.iPad2Gen;
         }
     }
 
@@ -69,6 +64,6 @@ namespace UnityEngine
     public static class iPhoneSettings
     {
         public static string systemVersion { get; set; } = "6.1";
-        public static iPhoneGeneration generation { get; set; } = iPhoneGeneration.iPad2Gen;
+        public static iPhoneGeneration generation { get { return iPhoneGeneration.iPad2Gen; } }
     }
 }

@@ -5,7 +5,7 @@ using System.Runtime.CompilerServices;
 
 namespace UnityEngine
 {
-    public enum RenderingPath { UsePlayerSettings = -1, VertexLit = 0, Forward = 1, DeferredLighting = 2 }
+    public enum RenderingPath { UsePlayerSettings = -1, VertexLit = 0 }
 
     public class Camera : Behaviour
     {
@@ -17,7 +17,6 @@ namespace UnityEngine
         public Rect rect = new Rect(0f, 0f, 1f, 1f);
         public RenderingPath renderingPath = RenderingPath.UsePlayerSettings;
         public RenderTexture targetTexture;
-        float m_aspect = -1f;
 
         // The first enabled camera on a live object tagged "MainCamera".
         public static Camera main
@@ -41,18 +40,15 @@ namespace UnityEngine
         public Rect pixelRect
         {
             get { return new Rect(rect.x * TargetWidth, rect.y * TargetHeight, rect.width * TargetWidth, rect.height * TargetHeight); }
-            set { rect = new Rect(value.x / TargetWidth, value.y / TargetHeight, value.width / TargetWidth, value.height / TargetHeight); }
         }
 
         public float aspect
         {
-            get { if (m_aspect > 0f) return m_aspect; Rect r = pixelRect; return r.height > 0f ? r.width / r.height : 1f; }
-            set { m_aspect = value; }
+            get { Rect r = pixelRect; return r.height > 0f ? r.width / r.height : 1f; }
         }
-        public void ResetAspect() { m_aspect = -1f; }
+        public void ResetAspect() { }
 
-        public int renderCount;
-        public void Render() { renderCount++; }
+        public void Render() { }
 
         // Half sizes of the view at distance 1 (perspective) or at any distance (orthographic).
         float HalfH(float z) { return orthographic ? orthographicSize : z * (float)Math.Tan(fieldOfView * 0.5f * Math.PI / 180.0); }

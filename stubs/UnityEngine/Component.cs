@@ -5,8 +5,6 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum Space { World, Self }
-
     public class MissingComponentException : Exception { public MissingComponentException(string message) : base(message) { } }
 
     public class Component : Object
@@ -31,8 +29,8 @@ namespace UnityEngine
         public T[] GetComponentsInChildren<T>() { return go.GetComponentsInChildren<T>(); }
         public T[] GetComponentsInChildren<T>(bool includeInactive) { return go.GetComponentsInChildren<T>(includeInactive); }
 
-        public void SendMessage(string methodName) { go.SendMessage(methodName); }
-        public void SendMessage(string methodName, object value) { go.SendMessage(methodName, value); }
+        public void SendMessage(string methodName) { Runtime.Send(go, methodName, null, false, SendMessageOptions.RequireReceiver, false); }
+        public void SendMessage(string methodName, object value) { Runtime.Send(go, methodName, value, true, SendMessageOptions.RequireReceiver, false); }
         public void SendMessage(string methodName, SendMessageOptions options) { go.SendMessage(methodName, options); }
     }
 
@@ -68,26 +66,25 @@ namespace UnityEngine
             get { return (object)parentT == null ? lr : parentT.rotation * lr; }
             set { lr = (object)parentT == null ? value : Quaternion.Inverse(parentT.rotation) * value; }
         }
-        public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
         public Vector3 lossyScale { get { return (object)parentT == null ? ls : Vector3.Scale(parentT.lossyScale, ls); } }
 
-        public Vector3 forward { get { return rotation * Vector3.forward; } set { rotation = Quaternion.LookRotation(value); } }
         public Vector3 up { get { return rotation * Vector3.up; } set { rotation = Quaternion.FromToRotation(Vector3.up, value); } }
 
-        public Transform parent { get { return parentT; } set { SetParent(value, true); } }
-        public void SetParent(Transform p, bool worldPositionStays)
+        // A new parent keeps the world position, rotation and scale.
+        public Transform parent
         {
-            if ((object)p != null && (p == this || p.IsChildOf(this))) { Debug.LogError("Cannot make " + name + " a child of itself."); return; }
-            Vector3 wp = position, wsc = lossyScale;
-            Quaternion wr = rotation;
-            SetParentRaw(p);
-            if (worldPositionStays)
+            get { return parentT; }
+            set
             {
+                if ((object)value != null && (value == this || value.IsChildOf(this))) { Debug.LogError("Cannot make " + name + " a child of itself."); return; }
+                Vector3 wp = position, wsc = lossyScale;
+                Quaternion wr = rotation;
+                SetParentRaw(value);
                 position = wp;
                 rotation = wr;
-                localScale = (object)p == null ? wsc : Div(wsc, p.lossyScale);
+                localScale = (object)value == null ? wsc : Div(wsc, value.lossyScale);
+                go.Refresh();
             }
-            go.Refresh();
         }
         internal void SetParentRaw(Transform p)
         {
@@ -103,19 +100,6 @@ namespace UnityEngine
         public bool IsChildOf(Transform p) { for (Transform t = this; (object)t != null; t = t.parentT) if (ReferenceEquals(t, p)) return true; return false; }
         public IEnumerator GetEnumerator() { return children.ToArray().GetEnumerator(); }
 
-        public Transform Find(string name)
-        {
-            Transform t = this;
-            foreach (string part in name.Split('/'))
-            {
-                Transform next = null;
-                foreach (Transform c in t.children) if (c.go.name == part) { next = c; break; }
-                if ((object)next == null) return null;
-                t = next;
-            }
-            return t;
-        }
-
         public Vector3 TransformPoint(Vector3 p)
         {
             Vector3 q = lp + lr * Vector3.Scale(ls, p);
@@ -126,20 +110,17 @@ namespace UnityEngine
             Vector3 q = (object)parentT == null ? p : parentT.InverseTransformPoint(p);
             return Div(Quaternion.Inverse(lr) * (q - lp), ls);
         }
-        public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
 
-        public void Translate(Vector3 translation) { Translate(translation, Space.Self); }
-        public void Translate(Vector3 translation, Space relativeTo) { position += relativeTo == Space.World ? translation : TransformDirection(translation); }
-        public void Translate(float x, float y, float z) { Translate(new Vector3(x, y, z), Space.Self); }
+        // Along the transform's own axes; a turn about its own axis.
+        public void Translate(Vector3 translation) { position += rotation * translation; }
+        public void Translate(float x, float y, float z) { Translate(new Vector3(x, y, z)); }
 
-        public void Rotate(Vector3 axis, float angle) { Rotate(Quaternion.AngleAxis(angle, axis), Space.Self); }
-        void Rotate(Quaternion q, Space relativeTo) { if (relativeTo == Space.Self) lr = lr * q; else rotation = q * rotation; }
+        public void Rotate(Vector3 axis, float angle) { lr = lr * Quaternion.AngleAxis(angle, axis); }
 
-        public void LookAt(Vector3 worldPosition) { LookAt(worldPosition, Vector3.up); }
-        public void LookAt(Vector3 worldPosition, Vector3 worldUp)
+        public void LookAt(Vector3 worldPosition)
         {
             Vector3 d = worldPosition - position;
-            if (d.sqrMagnitude > 1e-12f) rotation = Quaternion.LookRotation(d, worldUp);
+            if (d.sqrMagnitude > 1e-12f) rotation = Quaternion.LookRotation(d, Vector3.up);
         }
 
         static float Div(float a, float b) { return b == 0f ? 0f : a / b; }

@@ -1,4 +1,4 @@
-// Stand-in for the engine's scene object (UnityEngine.GameObject): components, tag, layer, activation, Find, messages.
+// Stand-in for the engine's scene object (UnityEngine.GameObject): components, tag, activation, Find, messages.
 using System;
 using System.Collections.Generic;
 
@@ -14,7 +14,6 @@ namespace UnityEngine
         readonly Transform tr;
 
         public GameObject(string name) : this(name, false) { }
-        public GameObject(string name, params Type[] components) : this(name, false) { foreach (Type t in components) AddComponent(t); }
         internal GameObject(string name, bool building)
         {
             this.name = name;
@@ -25,7 +24,6 @@ namespace UnityEngine
 
         public Transform transform { get { return tr; } }
         public string tag { get; set; } = "Untagged";
-        public int layer { get; set; }
 
         public bool activeSelf { get { return selfActive; } }
         public bool activeInHierarchy
@@ -60,8 +58,7 @@ namespace UnityEngine
         public Component AddComponent(Type componentType)
         {
             foreach (RequireComponent r in componentType.GetCustomAttributes(typeof(RequireComponent), true))
-                foreach (Type t in new[] { r.m_Type0, r.m_Type1, r.m_Type2 })
-                    if (t != null && GetComponent(t) == null) AddComponent(t);
+                if (GetComponent(r.m_Type0) == null) AddComponent(r.m_Type0);
             Component c = AddComponentRaw(componentType);
             if (c is MonoBehaviour) Runtime.Refresh((MonoBehaviour)c);
             return c;
@@ -114,10 +111,7 @@ namespace UnityEngine
         public Renderer renderer { get { return GetComponent<Renderer>(); } }
         public Animation animation { get { return GetComponent<Animation>(); } }
 
-        public void SendMessage(string methodName) { Runtime.Send(this, methodName, null, false, SendMessageOptions.RequireReceiver, false); }
-        public void SendMessage(string methodName, object value) { Runtime.Send(this, methodName, value, true, SendMessageOptions.RequireReceiver, false); }
         public void SendMessage(string methodName, SendMessageOptions options) { Runtime.Send(this, methodName, null, false, options, false); }
-        public void SendMessage(string methodName, object value, SendMessageOptions options) { Runtime.Send(this, methodName, value, true, options, false); }
         public void BroadcastMessage(string methodName, SendMessageOptions options) { Runtime.Send(this, methodName, null, false, options, true); }
 
         // Active objects by name, or by path "a/b/c" ("/a/b" from a root).

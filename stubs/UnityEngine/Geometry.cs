@@ -1,7 +1,4 @@
 // Stand-in for the engine's geometric values (UnityEngine): Rect, Bounds, Ray, Plane.
-using System;
-using System.Globalization;
-
 namespace UnityEngine
 {
     public struct Rect
@@ -17,15 +14,6 @@ namespace UnityEngine
         public float yMin { get { return m_y; } set { float ymax = yMax; m_y = value; m_h = ymax - m_y; } }
         public float xMax { get { return m_x + m_w; } set { m_w = value - m_x; } }
         public float yMax { get { return m_y + m_h; } set { m_h = value - m_y; } }
-
-        public static bool operator ==(Rect a, Rect b) { return a.m_x == b.m_x && a.m_y == b.m_y && a.m_w == b.m_w && a.m_h == b.m_h; }
-        public static bool operator !=(Rect a, Rect b) { return !(a == b); }
-        public override bool Equals(object o) { return o is Rect && this == (Rect)o; }
-        public override int GetHashCode() { return m_x.GetHashCode() ^ (m_w.GetHashCode() << 2) ^ (m_y.GetHashCode() >> 2) ^ (m_h.GetHashCode() >> 1); }
-        public override string ToString()
-        {
-            return string.Format(CultureInfo.InvariantCulture, "(x:{0:F2}, y:{1:F2}, width:{2:F2}, height:{3:F2})", m_x, m_y, m_w, m_h);
-        }
     }
 
     public struct Bounds
@@ -48,10 +36,6 @@ namespace UnityEngine
         }
         public float SqrDistance(Vector3 p) { return (ClosestPoint(p) - p).sqrMagnitude; }
         public Vector3 ClosestPoint(Vector3 p) { return Vector3.Min(Vector3.Max(p, min), max); }
-
-        public override bool Equals(object o) { return o is Bounds && m_center.Equals(((Bounds)o).m_center) && m_extents.Equals(((Bounds)o).m_extents); }
-        public override int GetHashCode() { return m_center.GetHashCode() ^ (m_extents.GetHashCode() << 2); }
-        public override string ToString() { return "Center: " + m_center + ", Extents: " + m_extents; }
     }
 
     public struct Ray
@@ -60,7 +44,6 @@ namespace UnityEngine
         public Ray(Vector3 origin, Vector3 direction) { m_origin = origin; m_direction = direction.normalized; }
         public Vector3 origin { get { return m_origin; } set { m_origin = value; } }
         public Vector3 direction { get { return m_direction; } set { m_direction = value.normalized; } }
-        public override string ToString() { return "Origin: " + m_origin + ", Dir: " + m_direction; }
     }
 
     public struct Plane
@@ -74,10 +57,9 @@ namespace UnityEngine
         {
             float along = Vector3.Dot(ray.direction, m_normal);
             float toPlane = -Vector3.Dot(ray.origin, m_normal) - m_distance;
-            if (Mathf.Approximately(along, 0f)) { enter = 0f; return false; }
+            if (along == 0f) { enter = 0f; return false; }
             enter = toPlane / along;
             return enter > 0f;
         }
-        public override string ToString() { return "(normal:" + m_normal + ", distance:" + m_distance.ToString("F1", CultureInfo.InvariantCulture) + ")"; }
     }
 }

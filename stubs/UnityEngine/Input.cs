@@ -3,20 +3,13 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum KeyCode
-    {
-        None = 0, Backspace = 8, Tab = 9, Return = 13, Pause = 19, Escape = 27, Space = 32,
-        Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
-        A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
-        Delete = 127, UpArrow = 273, DownArrow, RightArrow, LeftArrow, Menu = 319,
-        Mouse0 = 323, Mouse1, Mouse2
-    }
+    public enum KeyCode { Escape = 27 }
 
     public static class Input
     {
         static Vector3 mouse;
         static bool held, down, up;
-        static readonly HashSet<KeyCode> keys = new HashSet<KeyCode>(), keysDown = new HashSet<KeyCode>(), keysUp = new HashSet<KeyCode>();
+        static readonly HashSet<KeyCode> keys = new HashSet<KeyCode>(), keysUp = new HashSet<KeyCode>();
 
         public static Vector3 mousePosition { get { return mouse; } }
         public static bool GetMouseButton(int button) { return button == 0 && held; }
@@ -28,10 +21,10 @@ namespace UnityEngine
         public static void MouseDown(Vector3 position) { mouse = position; held = true; down = true; }
         public static void MouseMove(Vector3 position) { mouse = position; }
         public static void MouseUp(Vector3 position) { mouse = position; held = false; up = true; }
-        public static void KeyDown(KeyCode key) { if (keys.Add(key)) keysDown.Add(key); }
-        public static void KeyUp(KeyCode key) { keys.Remove(key); keysUp.Add(key); }
+        public static void KeyDown(KeyCode key) { keys.Add(key); }
+        public static void KeyUp(KeyCode key) { if (keys.Remove(key)) keysUp.Add(key); }
 
-        internal static void ClearEdges() { down = up = false; keysDown.Clear(); keysUp.Clear(); }
+        internal static void ClearEdges() { down = up = false; keysUp.Clear(); }
         internal static void Reset() { ClearEdges(); held = false; keys.Clear(); mouse = new Vector3(0f, 0f, 0f); }
     }
 
@@ -49,10 +42,8 @@ namespace UnityEngine
         public static float time { get { return (float)t; } }
         public static float realtimeSinceStartup { get { return (float)rt; } }
         public static float deltaTime { get; internal set; }
-        public static float unscaledDeltaTime { get; internal set; }
         public static float timeScale { get; set; } = 1f;
         public static int frameCount { get; internal set; }
-        public static float fixedDeltaTime { get; set; } = 0.02f;
-        internal static void Reset() { t = rt = 0; deltaTime = unscaledDeltaTime = 0f; timeScale = 1f; frameCount = 0; fixedDeltaTime = 0.02f; }
+        internal static void Reset() { t = rt = 0; deltaTime = 0f; timeScale = 1f; frameCount = 0; }
     }
 }

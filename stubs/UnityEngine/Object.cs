@@ -21,7 +21,6 @@ namespace UnityEngine
         }
 
         public int GetInstanceID() { return instanceId; }
-        public override string ToString() { return Alive(this) ? name + " (" + GetType().FullName + ")" : "null"; }
         public override bool Equals(object o) { return o is Object ? this == (Object)o : o == null && !Alive(this); }
         public override int GetHashCode() { return instanceId; }
 
@@ -69,7 +68,7 @@ namespace UnityEngine
         public static T Instantiate<T>(T original) where T : Object { return (T)Clone(original, false, default(Vector3), default(Quaternion)); }
 
         // Copy of a hierarchy: each component is a new instance (initialisers run); game scripts get their serialized
-        // (public / [SerializeField]) fields, engine components all their fields; references into the hierarchy point at the copies.
+        // (public) fields, engine components all their fields; references into the hierarchy point at the copies.
         static Object Clone(Object original, bool placed, Vector3 pos, Quaternion rot)
         {
             if (!Alive(original)) throw new ArgumentException("The Object you want to instantiate is null.");
@@ -88,7 +87,7 @@ namespace UnityEngine
             foreach (GameObject s in srcs)
             {
                 GameObject d = new GameObject(s.name, s == srcGo);
-                d.tag = s.tag; d.layer = s.layer; d.selfActive = s.selfActive;
+                d.tag = s.tag; d.selfActive = s.selfActive;
                 map[s] = d; map[s.transform] = d.transform;
                 d.transform.lp = s.transform.lp; d.transform.lr = s.transform.lr; d.transform.ls = s.transform.ls;
                 if (s != srcGo) d.transform.SetParentRaw((Transform)map[s.transform.parentT]);
@@ -129,7 +128,7 @@ namespace UnityEngine
                 bool engineType = engine || t.Assembly == typeof(Object).Assembly;
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    if (!engineType && (f.IsInitOnly || f.IsDefined(typeof(NonSerializedAttribute), false) || !(f.IsPublic || f.IsDefined(typeof(SerializeField), false)))) continue;
+                    if (!engineType && (f.IsInitOnly || f.IsDefined(typeof(NonSerializedAttribute), false) || !f.IsPublic)) continue;
                     object v = CopyValue(f.GetValue(src), map, engineType);
                     if (v != Skip) f.SetValue(dst, v);
                 }

@@ -5,15 +5,9 @@ using System.Runtime.CompilerServices;
 
 namespace UnityEngine
 {
-    public enum ForceMode { Force, Acceleration, Impulse, VelocityChange }
+    public enum ForceMode { Force, Impulse, VelocityChange }
 
-    [Flags]
-    public enum RigidbodyConstraints
-    {
-        None = 0, FreezePositionX = 2, FreezePositionY = 4, FreezePositionZ = 8,
-        FreezeRotationX = 16, FreezeRotationY = 32, FreezeRotationZ = 64,
-        FreezePosition = 14, FreezeRotation = 112, FreezeAll = 126
-    }
+    public enum RigidbodyConstraints { None = 0 }
 
     public class Rigidbody : Component
     {
@@ -22,12 +16,7 @@ namespace UnityEngine
         float m_restTime;
 
         public float mass = 1f;
-        public float drag = 0f;
         public float angularDrag = 0.05f;
-        public bool useGravity = true;
-        public bool isKinematic;
-        public bool detectCollisions = true;
-        public bool freezeRotation;
         public float maxAngularVelocity = 7f;
         public Vector3 centerOfMass;
         public RigidbodyConstraints constraints;
@@ -55,7 +44,6 @@ namespace UnityEngine
             switch (mode)
             {
                 case ForceMode.Force: m_accel += force / m; break;
-                case ForceMode.Acceleration: m_accel += force; break;
                 case ForceMode.Impulse: m_velocity += force / m; break;
                 default: m_velocity += force; break;
             }
@@ -70,7 +58,6 @@ namespace UnityEngine
             switch (mode)
             {
                 case ForceMode.Force: m_angAccel += torque / m; break;
-                case ForceMode.Acceleration: m_angAccel += torque; break;
                 case ForceMode.Impulse: m_angularVelocity += torque / m; break;
                 default: m_angularVelocity += torque; break;
             }
@@ -85,8 +72,7 @@ namespace UnityEngine
 
         // Force falls off linearly from the explosion to its radius; upwardsModifier lowers the
         // explosion's centre, which tilts the push upwards.
-        public void AddExplosionForce(float force, Vector3 pos, float radius, float upwardsModifier) { AddExplosionForce(force, pos, radius, upwardsModifier, ForceMode.Force); }
-        public void AddExplosionForce(float force, Vector3 pos, float radius, float upwardsModifier, ForceMode mode)
+        public void AddExplosionForce(float force, Vector3 pos, float radius, float upwardsModifier)
         {
             Vector3 d = transform.position - pos;
             float dist = d.magnitude;
@@ -94,32 +80,20 @@ namespace UnityEngine
             Vector3 dir = (d + Vector3.up * upwardsModifier).normalized;
             if (dir == Vector3.zero) dir = Vector3.up;
             float f = radius > 0f ? force * (1f - dist / radius) : force;
-            AddForce(dir * f, mode);
+            AddForce(dir * f);
         }
 
         public void MovePosition(Vector3 pos) { transform.position = pos; WakeUp(); }
 
-        bool Freezes(RigidbodyConstraints c) { return (constraints & c) != 0; }
-
-        internal bool Dynamic { get { return !isKinematic; } }
-
         internal void Integrate(float dt)
         {
-            if (isKinematic || m_sleeping) { m_accel = m_angAccel = Vector3.zero; return; }
-            if (useGravity) m_velocity += Physics.gravity * dt;
+            if (m_sleeping) { m_accel = m_angAccel = Vector3.zero; return; }
+            m_velocity += Physics.gravity * dt;
             m_velocity += m_accel * dt;
             m_angularVelocity += m_angAccel * dt;
             m_accel = m_angAccel = Vector3.zero;
-            m_velocity *= Math.Max(0f, 1f - drag * dt);
             m_angularVelocity *= Math.Max(0f, 1f - angularDrag * dt);
             if (m_angularVelocity.magnitude > maxAngularVelocity) m_angularVelocity = m_angularVelocity.normalized * maxAngularVelocity;
-            if (Freezes(RigidbodyConstraints.FreezePositionX)) m_velocity.x = 0f;
-            if (Freezes(RigidbodyConstraints.FreezePositionY)) m_velocity.y = 0f;
-            if (Freezes(RigidbodyConstraints.FreezePositionZ)) m_velocity.z = 0f;
-            if (freezeRotation) m_angularVelocity = Vector3.zero;
-            if (Freezes(RigidbodyConstraints.FreezeRotationX)) m_angularVelocity.x = 0f;
-            if (Freezes(RigidbodyConstraints.FreezeRotationY)) m_angularVelocity.y = 0f;
-            if (Freezes(RigidbodyConstraints.FreezeRotationZ)) m_angularVelocity.z = 0f;
             Transform t = transform;
             t.position = t.position + m_velocity * dt;
             float w = m_angularVelocity.magnitude;
@@ -129,7 +103,7 @@ namespace UnityEngine
         // Comes to rest when its speed stays very small for half a second.
         internal void CheckRest(float dt)
         {
-            if (isKinematic || m_sleeping) return;
+            if (m_sleeping) return;
             if (m_velocity.sqrMagnitude < 0.04f && m_angularVelocity.sqrMagnitude < 0.09f)
             {
                 m_restTime += dt;
@@ -160,22 +134,21 @@ namespace UnityEngine
             }
         }
 
-        internal virtual Vector3 LocalCenter { get { return Vector3.zero; } }
         internal virtual Vector3 LocalSize { get { return Vector3.one; } }
 
         // World box of the collider: its centre and size through the transform's position, rotation and scale.
         public virtual Bounds bounds
         {
-            get { return Physics.WorldBox(transform, LocalCenter, LocalSize); }
+            get { return Physics.WorldBox(transform, Vector3.zero, LocalSize); }
         }
 
         // A disabled collider, or one whose object is inactive, is not in the physics scene: no hit.
         public bool Raycast(Ray ray, out RaycastHit hit, float distance)
         {
             hit = new RaycastHit();
-            float d; Vector3 n;
-            if (!enabled || !gameObject.activeInHierarchy || !Physics.Slab(bounds, ray.origin, ray.direction, out d, out n) || d > distance) return false;
-            hit.collider = this; hit.distance = d; hit.normal = n; hit.point = ray.origin + ray.direction * d;
+            float d;
+            if (!enabled || !gameObject.activeInHierarchy || !Physics.Slab(bounds, ray.origin, ray.direction, out d) || d > distance) return false;
+            hit.distance = d; hit.point = ray.origin + ray.direction * d;
             return true;
         }
     }
@@ -183,22 +156,19 @@ namespace UnityEngine
     public class BoxCollider : Collider
     {
         public Vector3 size = Vector3.one;
-        public Vector3 center;
-        internal override Vector3 LocalCenter { get { return center; } }
         internal override Vector3 LocalSize { get { return size; } }
     }
 
     public class SphereCollider : Collider
     {
         public float radius = 0.5f;
-        public Vector3 center;
         public override Bounds bounds
         {
             get
             {
                 Vector3 s = transform.lossyScale;
                 float k = Math.Max(Math.Abs(s.x), Math.Max(Math.Abs(s.y), Math.Abs(s.z)));
-                return new Bounds(transform.TransformPoint(center), Vector3.one * (2f * radius * k));
+                return new Bounds(transform.position, Vector3.one * (2f * radius * k));
             }
         }
     }
@@ -206,15 +176,12 @@ namespace UnityEngine
     public struct RaycastHit
     {
         public Vector3 point;
-        public Vector3 normal;
         public float distance;
-        public Collider collider;
     }
 
     public class Collision
     {
         public Collider collider;
-        public Vector3 relativeVelocity;
         public GameObject gameObject { get { return collider != null ? collider.gameObject : null; } }
     }
 
@@ -245,9 +212,9 @@ namespace UnityEngine
         static void Send(Collider c, Rigidbody body, string msg, object arg)
         {
             if (!Alive(c)) return;
-            c.gameObject.SendMessage(msg, arg, SendMessageOptions.DontRequireReceiver);
+            Runtime.Send(c.gameObject, msg, arg, true, SendMessageOptions.DontRequireReceiver, false);
             if (body != null && Alive(body) && body.gameObject != c.gameObject)
-                body.gameObject.SendMessage(msg, arg, SendMessageOptions.DontRequireReceiver);
+                Runtime.Send(body.gameObject, msg, arg, true, SendMessageOptions.DontRequireReceiver, false);
         }
 
         internal static void Simulate(float dt)
@@ -270,7 +237,6 @@ namespace UnityEngine
                     Rigidbody ra = body[i], rb = body[j];
                     if (ra == null && rb == null) continue;
                     if (ReferenceEquals(ra, rb)) continue;
-                    if ((ra != null && !ra.detectCollisions) || (rb != null && !rb.detectCollisions)) continue;
                     if (!Alive(a) || !Alive(b) || !a.enabled || !b.enabled) continue;
                     // A pair begins on a real overlap (with the messages), or silently on mere touching when
                     // neither side moves (a resting contact); it lasts while the boxes touch.
@@ -290,12 +256,11 @@ namespace UnityEngine
                         Send(b, rb, msg, a);
                         continue;
                     }
-                    Vector3 va = ra != null ? ra.velocity : Vector3.zero, vb = rb != null ? rb.velocity : Vector3.zero;
                     if (began)
                     {
                         Vector3 ca = a.bounds.center, cb = b.bounds.center;
-                        Send(a, ra, "OnCollisionEnter", new Collision { collider = b, relativeVelocity = va - vb });
-                        Send(b, rb, "OnCollisionEnter", new Collision { collider = a, relativeVelocity = vb - va });
+                        Send(a, ra, "OnCollisionEnter", new Collision { collider = b });
+                        Send(b, rb, "OnCollisionEnter", new Collision { collider = a });
                         // A script that moved either side in its message has placed it: no response.
                         if (!Alive(a) || !Alive(b) || a.bounds.center != ca || b.bounds.center != cb) continue;
                     }
@@ -327,7 +292,7 @@ namespace UnityEngine
             foreach (Rigidbody r in Runtime.Live<Rigidbody>()) r.CheckRest(dt);
         }
 
-        static bool Resting(Rigidbody r) { return r == null || r.isKinematic || r.IsSleeping(); }
+        static bool Resting(Rigidbody r) { return r == null || r.IsSleeping(); }
 
         static bool Touch(Bounds a, Bounds b, float e)
         {
@@ -340,7 +305,7 @@ namespace UnityEngine
         // and loses its motion into it, with a little friction along it.
         static void Resolve(Collider a, Rigidbody ra, Collider b, Rigidbody rb, bool began)
         {
-            bool da = ra != null && ra.Dynamic, db = rb != null && rb.Dynamic;
+            bool da = ra != null, db = rb != null;
             if (!da && !db) return;
             if (began && da && db && (ra.velocity - rb.velocity).sqrMagnitude > 0.01f)
             {
@@ -404,43 +369,37 @@ namespace UnityEngine
         }
 
         // Ray against a box (slab test); no hit when the ray starts inside it.
-        internal static bool Slab(Bounds b, Vector3 o, Vector3 dir, out float dist, out Vector3 normal)
+        internal static bool Slab(Bounds b, Vector3 o, Vector3 dir, out float dist)
         {
-            dist = 0f; normal = Vector3.zero;
+            dist = 0f;
             Vector3 lo = b.min, hi = b.max;
             float tmin = float.NegativeInfinity, tmax = float.PositiveInfinity;
-            int axis = -1; float sign = 0f;
+            int axis = -1;
             for (int i = 0; i < 3; i++)
             {
                 float oi = o[i], di = dir[i];
                 if (Math.Abs(di) < 1e-9f) { if (oi < lo[i] || oi > hi[i]) return false; continue; }
                 float t1 = (lo[i] - oi) / di, t2 = (hi[i] - oi) / di;
-                float sg = -1f;
-                if (t1 > t2) { float x = t1; t1 = t2; t2 = x; sg = 1f; }
-                if (t1 > tmin) { tmin = t1; axis = i; sign = sg; }
+                if (t1 > t2) { float x = t1; t1 = t2; t2 = x; }
+                if (t1 > tmin) { tmin = t1; axis = i; }
                 if (t2 < tmax) tmax = t2;
                 if (tmin > tmax) return false;
             }
             if (axis < 0 || tmin < 0f) return false;
             dist = tmin;
-            Vector3 nrm = Vector3.zero; nrm[axis] = sign; normal = nrm;
             return true;
         }
 
-        public static bool Raycast(Vector3 origin, Vector3 direction, float distance) { RaycastHit h; return Raycast(origin, direction, out h, distance); }
-
-        // The nearest hit of the ray against the enabled colliders' bounds.
-        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hit, float distance)
+        // Whether the ray hits any enabled collider's bounds.
+        public static bool Raycast(Vector3 origin, Vector3 direction, float distance)
         {
             Ray ray = new Ray(origin, direction);
-            bool any = false;
-            hit = new RaycastHit();
             foreach (Collider c in Runtime.Live<Collider>())
             {
                 RaycastHit h;
-                if (c.enabled && c.Raycast(ray, out h, distance) && (!any || h.distance < hit.distance)) { hit = h; any = true; }
+                if (c.enabled && c.Raycast(ray, out h, distance)) return true;
             }
-            return any;
+            return false;
         }
 
         public static Collider[] OverlapSphere(Vector3 position, float radius)

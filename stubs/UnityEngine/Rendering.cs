@@ -1,4 +1,4 @@
-// Stand-in for the engine's rendering types (UnityEngine): renderers, materials, meshes and textures only store what they are given; lights and particles are bare types; nothing is drawn.
+// Stand-in for the engine's rendering types (UnityEngine): renderers, materials, meshes and textures only store what they are given (not colours of materials nor normals); lights and particles are bare types; nothing is drawn.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -7,7 +7,7 @@ using System.Runtime.CompilerServices;
 
 namespace UnityEngine
 {
-    public enum TextureFormat { Alpha8 = 1, ARGB4444 = 2, RGB24 = 3, RGBA32 = 4, ARGB32 = 5, RGB565 = 7 }
+    public enum TextureFormat { ARGB32 = 5 }
 
     public class Renderer : Component
     {
@@ -17,12 +17,6 @@ namespace UnityEngine
         // Renderers whose materials are already their own copies (kept outside the fields, so a copy made by Instantiate makes its own).
         static readonly ConditionalWeakTable<Renderer, object> s_own = new ConditionalWeakTable<Renderer, object>();
         static readonly object s_mark = new object();
-
-        public Material sharedMaterial
-        {
-            get { return sharedMaterials.Length > 0 ? sharedMaterials[0] : null; }
-            set { if (sharedMaterials.Length == 0) sharedMaterials = new Material[1]; sharedMaterials[0] = value; }
-        }
 
         // This renderer's own copies of its materials, made on first access.
         public Material[] materials
@@ -50,7 +44,7 @@ namespace UnityEngine
         public Material material
         {
             get { Material[] m = materials; return m.Length > 0 ? m[0] : null; }
-            set { sharedMaterial = value; s_own.AddOrUpdate(this, s_mark); }
+            set { if (sharedMaterials.Length == 0) sharedMaterials = new Material[1]; sharedMaterials[0] = value; s_own.AddOrUpdate(this, s_mark); }
         }
 
         // From the mesh of a MeshFilter on the object if any, else a unit box at the transform; scaled and rotated with it.
@@ -82,10 +76,7 @@ namespace UnityEngine
 
     public class Material : Object
     {
-        public string shaderName = "Diffuse";
         Dictionary<string, Texture> m_tex = new Dictionary<string, Texture>();
-        Dictionary<string, Color> m_col = new Dictionary<string, Color>();
-        Dictionary<string, float> m_float = new Dictionary<string, float>();
         Dictionary<string, Vector2> m_offset = new Dictionary<string, Vector2>();
         Dictionary<string, Vector2> m_scale = new Dictionary<string, Vector2>();
 
@@ -93,10 +84,7 @@ namespace UnityEngine
         public Material(Material source)
         {
             name = source.name;
-            shaderName = source.shaderName;
             m_tex = new Dictionary<string, Texture>(source.m_tex);
-            m_col = new Dictionary<string, Color>(source.m_col);
-            m_float = new Dictionary<string, float>(source.m_float);
             m_offset = new Dictionary<string, Vector2>(source.m_offset);
             m_scale = new Dictionary<string, Vector2>(source.m_scale);
         }
@@ -107,8 +95,7 @@ namespace UnityEngine
 
         public Texture GetTexture(string propertyName) { Texture t; return m_tex.TryGetValue(propertyName, out t) ? t : null; }
         public void SetTexture(string propertyName, Texture texture) { m_tex[propertyName] = texture; }
-        public Color GetColor(string propertyName) { Color c; return m_col.TryGetValue(propertyName, out c) ? c : Color.white; }
-        public void SetColor(string propertyName, Color color) { m_col[propertyName] = color; }
+        public void SetColor(string propertyName, Color color) { }
         public Vector2 GetTextureOffset(string propertyName) { Vector2 v; return m_offset.TryGetValue(propertyName, out v) ? v : Vector2.zero; }
         public void SetTextureOffset(string propertyName, Vector2 offset) { m_offset[propertyName] = offset; }
         public Vector2 GetTextureScale(string propertyName) { Vector2 v; return m_scale.TryGetValue(propertyName, out v) ? v : Vector2.one; }
@@ -117,7 +104,7 @@ namespace UnityEngine
 
     public class Mesh : Object
     {
-        Vector3[] m_vertices = new Vector3[0], m_normals = new Vector3[0];
+        Vector3[] m_vertices = new Vector3[0];
         Vector2[] m_uv = new Vector2[0], m_uv2 = new Vector2[0];
         Color[] m_colors = new Color[0];
         int[][] m_sub = new int[][] { new int[0] };
@@ -127,7 +114,7 @@ namespace UnityEngine
         internal Mesh(Mesh m)
         {
             name = m.name; bounds = m.bounds;
-            m_vertices = m.vertices; m_normals = m.normals; m_uv = m.uv; m_uv2 = m.uv2; m_colors = m.colors;
+            m_vertices = m.vertices; m_uv = m.uv; m_uv2 = m.uv2; m_colors = m.colors;
             m_sub = new int[m.m_sub.Length][];
             for (int i = 0; i < m_sub.Length; i++) m_sub[i] = (int[])m.m_sub[i].Clone();
         }
@@ -136,7 +123,6 @@ namespace UnityEngine
 
         // Setting the vertices recalculates the bounds, as in the engine; the arrays are copied both ways.
         public Vector3[] vertices { get { return Copy(m_vertices); } set { m_vertices = Copy(value); RecalculateBounds(); } }
-        public Vector3[] normals { get { return Copy(m_normals); } set { m_normals = Copy(value); } }
         public Vector2[] uv { get { return Copy(m_uv); } set { m_uv = Copy(value); } }
         public Vector2[] uv2 { get { return Copy(m_uv2); } set { m_uv2 = Copy(value); } }
         public Color[] colors { get { return Copy(m_colors); } set { m_colors = Copy(value); } }
@@ -160,7 +146,7 @@ namespace UnityEngine
 
         public void Clear()
         {
-            m_vertices = new Vector3[0]; m_normals = new Vector3[0]; m_uv = new Vector2[0]; m_uv2 = new Vector2[0];
+            m_vertices = new Vector3[0]; m_uv = new Vector2[0]; m_uv2 = new Vector2[0];
             m_colors = new Color[0]; m_sub = new int[][] { new int[0] }; bounds = new Bounds();
         }
 
@@ -172,20 +158,7 @@ namespace UnityEngine
             Bounds b = new Bounds(); b.SetMinMax(lo, hi); bounds = b;
         }
 
-        // Vertex normals as the normalised sum of the normals of the triangles that use the vertex.
-        public void RecalculateNormals()
-        {
-            Vector3[] n = new Vector3[m_vertices.Length];
-            foreach (int[] t in m_sub)
-                for (int i = 0; i + 2 < t.Length; i += 3)
-                {
-                    Vector3 f = Vector3.Cross(m_vertices[t[i + 1]] - m_vertices[t[i]], m_vertices[t[i + 2]] - m_vertices[t[i]]);
-                    n[t[i]] += f; n[t[i + 1]] += f; n[t[i + 2]] += f;
-                }
-            for (int i = 0; i < n.Length; i++) n[i] = n[i].normalized;
-            m_normals = n;
-        }
-
+        public void RecalculateNormals() { }
         public void Optimize() { }
     }
 
@@ -217,24 +190,10 @@ namespace UnityEngine
         public string text = "";
     }
 
-    public class GUIElement : Behaviour
-    {
-        public virtual Rect GetScreenRect() { return new Rect(0f, 0f, 0f, 0f); }
-    }
-
-    public class GUITexture : GUIElement
+    public class GUITexture : Behaviour
     {
         public Texture texture;
         public Color color = new Color(0.5f, 0.5f, 0.5f, 0.5f);
-        public Rect pixelInset;
-
-        // Placed by the transform's position and scale in screen fractions, plus the pixel inset.
-        public override Rect GetScreenRect()
-        {
-            Vector3 p = transform.position, s = transform.localScale;
-            return new Rect(p.x * Screen.width + pixelInset.x, p.y * Screen.height + pixelInset.y,
-                            s.x * Screen.width + pixelInset.width, s.y * Screen.height + pixelInset.height);
-        }
     }
 
     public class Texture : Object
@@ -246,14 +205,8 @@ namespace UnityEngine
 
     public class Texture2D : Texture
     {
-        public TextureFormat format = TextureFormat.RGBA32;
-        public bool mipmap = true;
-
         public Texture2D(int width, int height) { m_width = width; m_height = height; }
-        public Texture2D(int width, int height, TextureFormat format, bool mipmap)
-        {
-            m_width = width; m_height = height; this.format = format; this.mipmap = mipmap;
-        }
+        public Texture2D(int width, int height, TextureFormat format, bool mipmap) { m_width = width; m_height = height; }
 
         // Takes the size from a PNG's IHDR chunk or a JPEG's frame header; the pixels are not kept.
         public bool LoadImage(byte[] data)
@@ -334,15 +287,10 @@ namespace UnityEngine
 
     public class RenderTexture : Texture
     {
-        public int depth;
         public static RenderTexture active;
 
-        public RenderTexture(int width, int height, int depth) { m_width = width; m_height = height; this.depth = depth; }
-
-        public static RenderTexture GetTemporary(int width, int height, int depthBuffer) { return new RenderTexture(width, height, depthBuffer); }
-        public static void ReleaseTemporary(RenderTexture temp) { if (temp != null) temp.Release(); }
-
-        public void Release() { }
+        public static RenderTexture GetTemporary(int width, int height, int depthBuffer) { return new RenderTexture { m_width = width, m_height = height }; }
+        public static void ReleaseTemporary(RenderTexture temp) { }
     }
 
     public class Light : Behaviour { }

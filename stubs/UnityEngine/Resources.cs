@@ -11,7 +11,6 @@ namespace UnityEngine
         byte[] data = new byte[0];
         internal TextAsset(byte[] bytes) { data = bytes; }
         public string text { get { return Encoding.UTF8.GetString(data); } }
-        public override string ToString() { return text; }
     }
 
     public static class Resources
@@ -22,12 +21,10 @@ namespace UnityEngine
         // Host: what Load(path) answers.
         public static void Register(string path, Object asset) { registered[path] = asset; }
 
-        public static Object Load(string path) { return Load(path, typeof(Object)); }
-        public static Object Load(string path, Type systemTypeInstance)
+        public static Object Load(string path)
         {
             Object o;
-            if (registered.TryGetValue(path, out o) && Object.Alive(o) && systemTypeInstance.IsInstanceOfType(o)) return o;
-            if (!systemTypeInstance.IsAssignableFrom(typeof(TextAsset))) return null;
+            if (registered.TryGetValue(path, out o) && Object.Alive(o)) return o;
             foreach (string ext in extensions)
             {
                 string file = Path.Combine(AppContext.BaseDirectory, "Resources", path + ext);

@@ -22,18 +22,11 @@ namespace UnityEngine
         internal static bool inFrame;
         internal static int pendingLevel = -1;
 
-        public static void Run(float seconds, float frame = 1f / 60f)
-        {
-            int n = (int)Math.Ceiling(seconds / frame - 1e-4);
-            for (int i = 0; i < n; i++) Step(frame);
-        }
-
         public static void Step(float seconds)
         {
             inFrame = true;
             try
             {
-                Time.unscaledDeltaTime = seconds;
                 Time.rt += seconds;
                 Time.deltaTime = seconds * Time.timeScale;
                 Time.t += Time.deltaTime;
@@ -54,7 +47,6 @@ namespace UnityEngine
                     {
                         asyncLoads.Remove(a);
                         LoadLevelNow(a.Value);
-                        a.Key.progress = 1f;
                         a.Key.isDone = true;
                     }
                 Input.ClearEdges();

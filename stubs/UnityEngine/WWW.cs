@@ -7,13 +7,12 @@ using System.Threading.Tasks;
 
 namespace UnityEngine
 {
-    public sealed class WWW : IDisposable
+    public sealed class WWW
     {
         static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(30) };
         volatile bool done;
         byte[] data = new byte[0];
 
-        public string url { get; private set; }
         public string error { get; private set; }
         public bool isDone { get { return done; } }
         public string text { get { return Encoding.UTF8.GetString(data); } }
@@ -21,7 +20,6 @@ namespace UnityEngine
 
         public WWW(string url)
         {
-            this.url = url;
             Task.Run(() => Fetch(url));
         }
 
@@ -43,7 +41,5 @@ namespace UnityEngine
             catch (Exception e) { error = e.InnerException != null ? e.InnerException.Message : e.Message; }
             done = true;
         }
-
-        public void Dispose() { }
     }
 }
