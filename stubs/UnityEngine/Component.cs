@@ -68,7 +68,7 @@ namespace UnityEngine
         }
         public Vector3 lossyScale { get { return (object)parentT == null ? ls : Vector3.Scale(parentT.lossyScale, ls); } }
 
-        public Vector3 up { get { return rotation * Vector3.up; } set { rotation = Quaternion.FromToRotation(Vector3.up, value); } }
+        public Vector3 up { get { return rotation * Vector3.up; } }
 
         // A new parent keeps the world position, rotation and scale.
         public Transform parent

@@ -30,7 +30,7 @@ namespace UnityEngine
         {
             get { return !destroyed && selfActive && !building && ((object)tr.parentT == null || tr.parentT.go.activeInHierarchy); }
         }
-        public bool active { get { return activeInHierarchy; } set { SetActive(value); } }
+        public bool active { get { return activeInHierarchy; } }
         public void SetActive(bool value) { if (selfActive == value) return; selfActive = value; Refresh(); }
         public void SetActiveRecursively(bool state)
         {

@@ -38,13 +38,11 @@ namespace UnityEngine
                 }
                 return (Material[])sharedMaterials.Clone();
             }
-            set { sharedMaterials = (Material[])value.Clone(); s_own.AddOrUpdate(this, s_mark); }
         }
 
         public Material material
         {
             get { Material[] m = materials; return m.Length > 0 ? m[0] : null; }
-            set { if (sharedMaterials.Length == 0) sharedMaterials = new Material[1]; sharedMaterials[0] = value; s_own.AddOrUpdate(this, s_mark); }
         }
 
         // From the mesh of a MeshFilter on the object if any, else a unit box at the transform; scaled and rotated with it.
@@ -199,8 +197,8 @@ namespace UnityEngine
     public class Texture : Object
     {
         internal int m_width, m_height;
-        public virtual int width { get { return m_width; } set { m_width = value; } }
-        public virtual int height { get { return m_height; } set { m_height = value; } }
+        public virtual int width { get { return m_width; } }
+        public virtual int height { get { return m_height; } }
     }
 
     public class Texture2D : Texture
