@@ -1,4 +1,4 @@
-// Stand-in for the engine's rendering types (UnityEngine): renderers, materials, meshes and textures only store what they are given (not colours of materials nor normals); lights and particles are bare types; nothing is drawn.
+// Stand-in for the engine's rendering types (UnityEngine): renderers, materials, meshes and textures only store what they are given (material colours and mesh normals are dropped); lights and particles are bare types; nothing is drawn.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -287,7 +287,9 @@ namespace UnityEngine
     {
         public static RenderTexture active;
 
-        public static RenderTexture GetTemporary(int width, int height, int depthBuffer) { return new RenderTexture { m_width = width, m_height = height }; }
+        RenderTexture(int width, int height) { m_width = width; m_height = height; }
+
+        public static RenderTexture GetTemporary(int width, int height, int depthBuffer) { return new RenderTexture(width, height); }
         public static void ReleaseTemporary(RenderTexture temp) { }
     }
 
