@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
@@ -42,16 +41,13 @@ public abstract class MenuTest : GameTest
 
 	protected static GameObject Can(B b) { return GameObject.Find("Can " + b); }
 
-	// The fader's alpha as the menu sets it: its fade, clamped to 0..1.
-	protected float Fade() { return Mathf.Clamp01((float)typeof(GameStatusMENU).GetField("fade", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(M)); }
-
 	// Runs until the level changes (or max seconds), returning the fader's last alpha in the menu.
 	protected float RunToLoad(float max)
 	{
 		float a = 0f;
 		for (int i = 0; i < max * 60 && Application.loadedLevel == 1; i++)
 		{
-			if (M && M.Fader.activeSelf) a = Fade();
+			if (M && M.Fader.activeSelf) a = M.Fader.renderer.material.GetColor("_Color").a;
 			Levels.Step();
 		}
 		return a;
@@ -296,7 +292,7 @@ public class MenuTitle : MenuTest
 		Levels.Run(0.1f);
 		M = GameStatusMENU.instance;
 		Assert.False(M.Title.gameObject.activeSelf);
-		Assert.InRange(Fade(), 0.01f, 0.99f);
+		Assert.InRange(M.Fader.renderer.material.GetColor("_Color").a, 0.01f, 0.99f);
 		Levels.Run(1f);
 		Assert.False(M.Fader.activeSelf);
 	}

@@ -1,4 +1,4 @@
-// Stand-in for the engine's rendering types (UnityEngine): renderers, materials, meshes and textures only store what they are given (material colours and mesh normals are dropped); lights and particles are bare types; nothing is drawn.
+// Stand-in for the engine's rendering types (UnityEngine): renderers, materials, meshes and textures only store what they are given (mesh normals are dropped); lights and particles are bare types; nothing is drawn.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -75,6 +75,7 @@ namespace UnityEngine
     public class Material : Object
     {
         Dictionary<string, Texture> m_tex = new Dictionary<string, Texture>();
+        Dictionary<string, Color> m_col = new Dictionary<string, Color>();
         Dictionary<string, Vector2> m_offset = new Dictionary<string, Vector2>();
         Dictionary<string, Vector2> m_scale = new Dictionary<string, Vector2>();
 
@@ -83,6 +84,7 @@ namespace UnityEngine
         {
             name = source.name;
             m_tex = new Dictionary<string, Texture>(source.m_tex);
+            m_col = new Dictionary<string, Color>(source.m_col);
             m_offset = new Dictionary<string, Vector2>(source.m_offset);
             m_scale = new Dictionary<string, Vector2>(source.m_scale);
         }
@@ -93,7 +95,8 @@ namespace UnityEngine
 
         public Texture GetTexture(string propertyName) { Texture t; return m_tex.TryGetValue(propertyName, out t) ? t : null; }
         public void SetTexture(string propertyName, Texture texture) { m_tex[propertyName] = texture; }
-        public void SetColor(string propertyName, Color color) { }
+        public Color GetColor(string propertyName) { Color c; return m_col.TryGetValue(propertyName, out c) ? c : Color.white; }
+        public void SetColor(string propertyName, Color color) { m_col[propertyName] = color; }
         public Vector2 GetTextureOffset(string propertyName) { Vector2 v; return m_offset.TryGetValue(propertyName, out v) ? v : Vector2.zero; }
         public void SetTextureOffset(string propertyName, Vector2 offset) { m_offset[propertyName] = offset; }
         public Vector2 GetTextureScale(string propertyName) { Vector2 v; return m_scale.TryGetValue(propertyName, out v) ? v : Vector2.one; }
