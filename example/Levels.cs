@@ -18,7 +18,7 @@ public static class Levels
 	public const float ShelfZ = 0f;
 	public static readonly Vector3 Launcher = new Vector3(0f, 0f, ShelfZ - 11.1f);
 	static readonly Vector3 CameraPos = Launcher + new Vector3(0f, 1.5f, -4f);
-	static readonly Vector3 DisplayBallPos = Launcher + new Vector3(-3f, 0.26f, -1.5f);
+	static readonly Vector3 DisplayBallPos = Launcher + new Vector3(-2.3f, 0.26f, -1.1f);
 	const float BallRadius = 0.2f;
 
 	public static int Frames;
@@ -171,13 +171,17 @@ public static class Levels
 		return b;
 	}
 
-	// The ball waiting on the counter, with its shadow and the counter under it.
+	// The ball waiting on the counter, with its shadow and the counter under it. It starts at the
+	// view's left edge and its script pushes it in: heavy enough that the push (one frame's force
+	// at the modes' time scale) rolls it to near the middle, where it stops; wherever the push's
+	// random sideways part takes it, it stays on the counter and in view.
 	static GameObject DisplayBall(Type script)
 	{
-		Box("Blat", null, new Vector3(0f, 0f, DisplayBallPos.z), new Vector3(16f, 0.1f, 1f));
+		Box("Blat", null, new Vector3(0f, 0f, DisplayBallPos.z), new Vector3(16f, 0.1f, 1.2f));
 		GameObject cien = Obj("Cien", null, new Vector3(DisplayBallPos.x, 0.06f, DisplayBallPos.z), typeof(MeshRenderer));
 		GameObject b = Obj("PilkaNaBlacie", null, DisplayBallPos, typeof(MeshRenderer), typeof(SphereCollider), typeof(Rigidbody), script);
 		C<SphereCollider>(b).radius = BallRadius;
+		C<Rigidbody>(b).mass = 2f;
 		C<Renderer>(b).material.SetTexture("_MainTex", Tex());
 		if (script == typeof(PilkaNaBlacie)) C<PilkaNaBlacie>(b).Cien = cien;
 		else
@@ -188,12 +192,14 @@ public static class Levels
 		return b;
 	}
 
-	// The swipe area in front of the player: a flat trigger the finger's ray lands on.
+	// The swipe area in front of the player: a flat trigger the finger's ray lands on. Its script
+	// moves it to the finger's x (up to about 4.5 either way), so it is wide enough to span the
+	// bottom of the screen from wherever the last swipe left it.
 	static GameObject SwipeArea(Type script)
 	{
 		GameObject go = Obj("SwipeControl", null, Launcher, typeof(BoxCollider), script);
 		BoxCollider bc = C<BoxCollider>(go);
-		bc.size = new Vector3(12f, 0.1f, 3.6f);
+		bc.size = new Vector3(20f, 0.1f, 3.6f);
 		bc.isTrigger = true;
 		return go;
 	}
