@@ -211,7 +211,8 @@ public static class Levels
 		return s;
 	}
 
-	// A can: deep collider so that a fast ball cannot pass between two physics steps unseen.
+	// A can: deep collider so that a fast ball cannot pass between two physics steps unseen. The
+	// modes' cans are given BallHitSound (with its AudioSource): they sound when a ball hits them.
 	static GameObject Can(string name, GameObject parent, Vector3 pos, params Type[] comps)
 	{
 		GameObject c = Box(name, parent, pos, new Vector3(0.4f, 0.6f, 0.8f), comps);
@@ -331,9 +332,10 @@ public static class Levels
 
 		GameObject world = Obj("Menu", null, Vector3.zero);
 		Shelf(world, 8.5f);
+		// The mode and ad boxes (Achievements.BoxHit counts them) sound at any hit (BoxHitSound).
 		foreach (KeyValuePair<MenuButton.eButtons, float> kv in MenuCans)
 		{
-			GameObject can = Can("Can " + kv.Key, world, new Vector3(kv.Value, 0.31f, ShelfZ), typeof(AudioSource), typeof(MenuButton));
+			GameObject can = Can("Can " + kv.Key, world, new Vector3(kv.Value, 0.31f, ShelfZ), typeof(AudioSource), typeof(MenuButton), typeof(BoxHitSound));
 			C<MenuButton>(can).Button = kv.Key;
 			// Ad cans leave the throws free (the menu stays); mode cans block them until the load.
 			C<MenuButton>(can).block_balls = kv.Key != MenuButton.eButtons.AdsRandom && kv.Key != MenuButton.eButtons.AdsIDPage;
@@ -410,8 +412,8 @@ public static class Levels
 			Shelf(lvl, 8f);
 			int cans = n;
 			for (int i = 0; i < cans; i++)
-				Can("Puszka", lvl, new Vector3((i - (cans - 1) * 0.5f) * 1.1f, 0.31f, ShelfZ), typeof(Puszka));
-			if (n == 1) C<Bonus>(Can("ExtraBall", lvl, new Vector3(2.5f, 0.31f, ShelfZ), typeof(Bonus))).ExtraBall = true;
+				Can("Puszka", lvl, new Vector3((i - (cans - 1) * 0.5f) * 1.1f, 0.31f, ShelfZ), typeof(Puszka), typeof(AudioSource), typeof(BallHitSound));
+			if (n == 1) C<Bonus>(Can("ExtraBall", lvl, new Vector3(2.5f, 0.31f, ShelfZ), typeof(Bonus), typeof(AudioSource), typeof(BallHitSound))).ExtraBall = true;
 			Resources.Register("Levels/Level" + n, lvl);
 		}
 		LevelSpawner ls = C<LevelSpawner>(Obj("LevelSpawner", null, Vector3.zero, typeof(LevelSpawner)));
@@ -484,7 +486,7 @@ public static class Levels
 		g.Fader = Fader();
 		g.ZegarPitch = Curve(0f, 1f, 1f, 1.5f);
 		g.TargetPrefab = TargetPrefab();
-		GameObject bonus = Can("BonusCan", prefabs, new Vector3(0f, -8f, ShelfZ), typeof(Bonus));
+		GameObject bonus = Can("BonusCan", prefabs, new Vector3(0f, -8f, ShelfZ), typeof(Bonus), typeof(AudioSource), typeof(BallHitSound));
 		g.BonusCan = bonus;
 
 		// The ball on the counter first: it notes its place before the swipe script respawns it.
@@ -575,7 +577,7 @@ public static class Levels
 
 	static GameObject NinjaCan(string name, int points, params Type[] extra)
 	{
-		GameObject c = Can(name, prefabs, new Vector3(0f, -7f, ShelfZ), typeof(Puszka));
+		GameObject c = Can(name, prefabs, new Vector3(0f, -7f, ShelfZ), typeof(Puszka), typeof(AudioSource), typeof(BallHitSound));
 		foreach (Type t in extra) c.AddComponent(t);
 		C<Puszka>(c).Points = points;
 		return c;
@@ -602,8 +604,8 @@ public static class Levels
 		for (int i = 0; i < MiniLetters.Length; i++)
 		{
 			Vector3 p = new Vector3((i - 3) * 1.1f, 0.31f, ShelfZ);
-			if (MiniLetters[i] == "") C<TimeCan>(Can("TimeCan", world, p, typeof(TimeCan)))._ExtraSeconds = 5;
-			else C<CharCan>(Can("Can " + MiniLetters[i], world, p, typeof(CharCan)))._Letter = MiniLetters[i];
+			if (MiniLetters[i] == "") C<TimeCan>(Can("TimeCan", world, p, typeof(TimeCan), typeof(AudioSource), typeof(BallHitSound)))._ExtraSeconds = 5;
+			else C<CharCan>(Can("Can " + MiniLetters[i], world, p, typeof(CharCan), typeof(AudioSource), typeof(BallHitSound)))._Letter = MiniLetters[i];
 		}
 		GameObject wall = Box("Sciana", null, new Vector3(0f, 2f, ShelfZ + 2.5f), new Vector3(10f, 8f, 0.5f));
 		wall.tag = "wall";
