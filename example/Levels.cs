@@ -595,7 +595,9 @@ public static class Levels
 		GameObject cam = GuiCamera().gameObject;
 		Common();
 
-		// The shelf of letter cans (and one time can), with a wall behind that goes at game over.
+		// The shelf of letter cans (and one time can), with a wall behind that goes at game over: it
+		// spans the view above the shelf and is deep enough that a thrown ball (up to 1.7 a physics
+		// step) always meets its front and is pushed back out of it there.
 		// Drawn only: the cans rest asleep and come back to their places by themselves, while a
 		// ball stopped by a can (it hands its speed over) falls away instead of lying where the
 		// can comes back.
@@ -607,7 +609,7 @@ public static class Levels
 			if (MiniLetters[i] == "") C<TimeCan>(Can("TimeCan", world, p, typeof(TimeCan), typeof(AudioSource), typeof(BallHitSound)))._ExtraSeconds = 5;
 			else C<CharCan>(Can("Can " + MiniLetters[i], world, p, typeof(CharCan), typeof(AudioSource), typeof(BallHitSound)))._Letter = MiniLetters[i];
 		}
-		GameObject wall = Box("Sciana", null, new Vector3(0f, 2f, ShelfZ + 2.5f), new Vector3(10f, 8f, 0.5f));
+		GameObject wall = Box("Sciana", null, new Vector3(0f, 6f, ShelfZ + 4.25f), new Vector3(30f, 16f, 4f));
 		wall.tag = "wall";
 		Obj("CanHitManager", null, Vector3.zero, typeof(SlowMotion), typeof(CanHitManager));
 

@@ -102,6 +102,19 @@ public class MiniGameTests : GameTest
 	}
 
 	[Fact]
+	public void TheWallStopsABallThatSoundsItsHit()
+	{
+		Play();
+		// Over the cans, at the wall.
+		Levels.Throw(Levels.Aim(new Bounds(new Vector3(0f, 1.5f, 1.5f), Vector3.one * 0.1f), Vector3.zero));
+		Levels.Run(0.5f);
+		GameObject ball = GameObject.Find("Ball(Clone)");
+		Assert.Equal(1, ball.GetComponent<AudioSource>().playCount);
+		Assert.True(ball.transform.position.z < GameObject.Find("Sciana").collider.bounds.min.z);
+		NoErrors();
+	}
+
+	[Fact]
 	public void ClockEndsTheStageAndContinueStartsAnew()
 	{
 		GameCenterBinding.authenticateLocalPlayer();
