@@ -502,17 +502,20 @@ public static class Levels
 		sw.linia = s;
 	}
 
-	// The target: rings in front of a board; a ball reports the zone it lands in. Its own place
-	// (where it stays at bonus 8) is above the launcher, within a throw's reach.
+	// The target: rings on a board; a ball reports the zone it lands in. Its own place (where it
+	// stays at bonus 8) is above the launcher, within a throw's reach.
 	static GameObject TargetPrefab()
 	{
 		Vector3 p = new Vector3(0f, 0.5f, ShelfZ);
 		GameObject t = Prefab("Tarcza", p);
-		// Rings stand one behind the other, smallest in front, so the ball meets the best first.
-		float[] size = { 0.5f, 1.1f, 1.8f, 2.6f };
-		int[] zone = { 1, 2, 3, 102 };
-		for (int i = 0; i < 4; i++)
-			C<Tarcza>(Box(i < 3 ? "Zone" + zone[i] : "Board", t, p + new Vector3(0f, 0f, i * 0.3f), new Vector3(size[i], size[i], 0.3f), typeof(Tarcza))).Zone = zone[i];
+		// Rings and board share their face, each inside the next, so a ball touches every zone it
+		// lands in and the best counts, with no step between them for a ball to stop on; deep enough
+		// that no ball passes them between two physics steps. Behind them, past a gap a stopped
+		// ball falls through, the miss area catches a ball passing beside or over them.
+		float[] size = { 0.5f, 1.1f, 1.8f, 2.6f, 40f };
+		int[] zone = { 1, 2, 3, 102, 102 };
+		for (int i = 0; i < 5; i++)
+			C<Tarcza>(Box(i < 3 ? "Zone" + zone[i] : i == 3 ? "Board" : "Miss", t, p + new Vector3(0f, 0f, i < 4 ? 0.6f : 2.75f), new Vector3(size[i], size[i], 1.5f), typeof(Tarcza))).Zone = zone[i];
 		return t;
 	}
 

@@ -16,12 +16,12 @@ public class PracticeTests : GameTest
 		return t != null ? t.transform.root : null;
 	}
 
-	// Throws at the live target's ring (0 bullseye, 1 zone 2, 2 zone 3, 3 board, 4 wide of it),
-	// at that ring's depth, and waits for the ball to be lost and the next target to stand.
+	// Throws at the live target's ring (0 bullseye, 1 zone 2, 2 zone 3, 3 board, 4 wide of it)
+	// and waits for the ball to be lost and the next target to stand.
 	static void Hit(int ring)
 	{
 		Transform t = Target();
-		Vector3 at = t.position + new Vector3(new[] { 0f, 0.6f, 0.92f, 1.3f, 3f }[ring], 0f, Mathf.Min(ring, 3) * 0.3f);
+		Vector3 at = t.position + new Vector3(new[] { 0f, 0.6f, 0.92f, 1.3f, 3f }[ring], 0f, 0f);
 		Levels.Throw(Levels.Aim(new Bounds(at, new Vector3(0.1f, 0.1f, 0.3f)), Vector3.zero, t));
 		for (int i = 0; i < 600 && Object.FindObjectOfType<Ball>() != null; i++) Levels.Step();
 		Levels.Run(0.6f);
@@ -118,6 +118,16 @@ public class PracticeTests : GameTest
 		Load(1);
 		Assert.Equal(100, SecurePrefs.GetInt("HitBullseye", 0));
 		Assert.Equal(20f, Achievements()["CK2_H02"]);
+		NoErrors();
+	}
+
+	[Fact]
+	public void PracticeAWideBallBreaksTheBullseyeRow()
+	{
+		GameCenterBinding.authenticateLocalPlayer();
+		Load(2, 1.2f);
+		foreach (int ring in new[] { 0, 0, 0, 0, 4, 0 }) Hit(ring);
+		Assert.False(Achievements().ContainsKey("CK2_M00"));
 		NoErrors();
 	}
 
