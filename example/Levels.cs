@@ -18,7 +18,7 @@ public static class Levels
 	public const float ShelfZ = 0f;
 	public static readonly Vector3 Launcher = new Vector3(0f, 0f, ShelfZ - 11.1f);
 	static readonly Vector3 CameraPos = Launcher + new Vector3(0f, 1.5f, -4f);
-	static readonly Vector3 DisplayBallPos = Launcher + new Vector3(-3f, 0.26f, -1.5f);
+	static readonly Vector3 DisplayBallPos = Launcher + new Vector3(-2.3f, 0.26f, -1.1f);
 	const float BallRadius = 0.2f;
 
 	public static int Frames;
@@ -171,13 +171,17 @@ public static class Levels
 		return b;
 	}
 
-	// The ball waiting on the counter, with its shadow and the counter under it.
+	// The ball waiting on the counter, with its shadow and the counter under it. It starts at the
+	// view's left edge and its script pushes it in: heavy enough that the push (one frame's force
+	// at the modes' time scale) rolls it to near the middle, where it stops; wherever the push's
+	// random sideways part takes it, it stays on the counter and in view.
 	static GameObject DisplayBall(Type script)
 	{
-		Box("Blat", null, new Vector3(0f, 0f, DisplayBallPos.z), new Vector3(16f, 0.1f, 1f));
+		Box("Blat", null, new Vector3(0f, 0f, DisplayBallPos.z), new Vector3(16f, 0.1f, 1.2f));
 		GameObject cien = Obj("Cien", null, new Vector3(DisplayBallPos.x, 0.06f, DisplayBallPos.z), typeof(MeshRenderer));
 		GameObject b = Obj("PilkaNaBlacie", null, DisplayBallPos, typeof(MeshRenderer), typeof(SphereCollider), typeof(Rigidbody), script);
 		C<SphereCollider>(b).radius = BallRadius;
+		C<Rigidbody>(b).mass = 2f;
 		C<Renderer>(b).material.SetTexture("_MainTex", Tex());
 		if (script == typeof(PilkaNaBlacie)) C<PilkaNaBlacie>(b).Cien = cien;
 		else
@@ -188,12 +192,14 @@ public static class Levels
 		return b;
 	}
 
-	// The swipe area in front of the player: a flat trigger the finger's ray lands on.
+	// The swipe area in front of the player: a flat trigger the finger's ray lands on. Its script
+	// moves it to the finger's x (up to about 4.5 either way), so it is wide enough to span the
+	// bottom of the screen from wherever the last swipe left it.
 	static GameObject SwipeArea(Type script)
 	{
 		GameObject go = Obj("SwipeControl", null, Launcher, typeof(BoxCollider), script);
 		BoxCollider bc = C<BoxCollider>(go);
-		bc.size = new Vector3(12f, 0.1f, 3.6f);
+		bc.size = new Vector3(20f, 0.1f, 3.6f);
 		bc.isTrigger = true;
 		return go;
 	}
@@ -205,7 +211,8 @@ public static class Levels
 		return s;
 	}
 
-	// A can: deep collider so that a fast ball cannot pass between two physics steps unseen.
+	// A can: deep collider so that a fast ball cannot pass between two physics steps unseen. The
+	// modes' cans are given BallHitSound (with its AudioSource): they sound when a ball hits them.
 	static GameObject Can(string name, GameObject parent, Vector3 pos, params Type[] comps)
 	{
 		GameObject c = Box(name, parent, pos, new Vector3(0.4f, 0.6f, 0.8f), comps);
@@ -325,9 +332,10 @@ public static class Levels
 
 		GameObject world = Obj("Menu", null, Vector3.zero);
 		Shelf(world, 8.5f);
+		// The mode and ad boxes (Achievements.BoxHit counts them) sound at any hit (BoxHitSound).
 		foreach (KeyValuePair<MenuButton.eButtons, float> kv in MenuCans)
 		{
-			GameObject can = Can("Can " + kv.Key, world, new Vector3(kv.Value, 0.31f, ShelfZ), typeof(AudioSource), typeof(MenuButton));
+			GameObject can = Can("Can " + kv.Key, world, new Vector3(kv.Value, 0.31f, ShelfZ), typeof(AudioSource), typeof(MenuButton), typeof(BoxHitSound));
 			C<MenuButton>(can).Button = kv.Key;
 			// Ad cans leave the throws free (the menu stays); mode cans block them until the load.
 			C<MenuButton>(can).block_balls = kv.Key != MenuButton.eButtons.AdsRandom && kv.Key != MenuButton.eButtons.AdsIDPage;
@@ -404,8 +412,8 @@ public static class Levels
 			Shelf(lvl, 8f);
 			int cans = n;
 			for (int i = 0; i < cans; i++)
-				Can("Puszka", lvl, new Vector3((i - (cans - 1) * 0.5f) * 1.1f, 0.31f, ShelfZ), typeof(Puszka));
-			if (n == 1) C<Bonus>(Can("ExtraBall", lvl, new Vector3(2.5f, 0.31f, ShelfZ), typeof(Bonus))).ExtraBall = true;
+				Can("Puszka", lvl, new Vector3((i - (cans - 1) * 0.5f) * 1.1f, 0.31f, ShelfZ), typeof(Puszka), typeof(AudioSource), typeof(BallHitSound));
+			if (n == 1) C<Bonus>(Can("ExtraBall", lvl, new Vector3(2.5f, 0.31f, ShelfZ), typeof(Bonus), typeof(AudioSource), typeof(BallHitSound))).ExtraBall = true;
 			Resources.Register("Levels/Level" + n, lvl);
 		}
 		LevelSpawner ls = C<LevelSpawner>(Obj("LevelSpawner", null, Vector3.zero, typeof(LevelSpawner)));
@@ -478,7 +486,7 @@ public static class Levels
 		g.Fader = Fader();
 		g.ZegarPitch = Curve(0f, 1f, 1f, 1.5f);
 		g.TargetPrefab = TargetPrefab();
-		GameObject bonus = Can("BonusCan", prefabs, new Vector3(0f, -8f, ShelfZ), typeof(Bonus));
+		GameObject bonus = Can("BonusCan", prefabs, new Vector3(0f, -8f, ShelfZ), typeof(Bonus), typeof(AudioSource), typeof(BallHitSound));
 		g.BonusCan = bonus;
 
 		// The ball on the counter first: it notes its place before the swipe script respawns it.
@@ -494,17 +502,20 @@ public static class Levels
 		sw.linia = s;
 	}
 
-	// The target: rings in front of a board; a ball reports the zone it lands in. Its own place
-	// (where it stays at bonus 8) is above the launcher, within a throw's reach.
+	// The target: rings on a board; a ball reports the zone it lands in. Its own place (where it
+	// stays at bonus 8) is above the launcher, within a throw's reach.
 	static GameObject TargetPrefab()
 	{
 		Vector3 p = new Vector3(0f, 0.5f, ShelfZ);
 		GameObject t = Prefab("Tarcza", p);
-		// Rings stand one behind the other, smallest in front, so the ball meets the best first.
-		float[] size = { 0.5f, 1.1f, 1.8f, 2.6f };
-		int[] zone = { 1, 2, 3, 102 };
-		for (int i = 0; i < 4; i++)
-			C<Tarcza>(Box(i < 3 ? "Zone" + zone[i] : "Board", t, p + new Vector3(0f, 0f, i * 0.3f), new Vector3(size[i], size[i], 0.3f), typeof(Tarcza))).Zone = zone[i];
+		// Rings and board share their face, each inside the next, so a ball touches every zone it
+		// lands in and the best counts, with no step between them for a ball to stop on; deep enough
+		// that no ball passes them between two physics steps. Behind them, past a gap a stopped
+		// ball falls through, the miss area catches a ball passing beside or over them.
+		float[] size = { 0.5f, 1.1f, 1.8f, 2.6f, 40f };
+		int[] zone = { 1, 2, 3, 102, 102 };
+		for (int i = 0; i < 5; i++)
+			C<Tarcza>(Box(i < 3 ? "Zone" + zone[i] : i == 3 ? "Board" : "Miss", t, p + new Vector3(0f, 0f, i < 4 ? 0.6f : 2.75f), new Vector3(size[i], size[i], 1.5f), typeof(Tarcza))).Zone = zone[i];
 		return t;
 	}
 
@@ -569,7 +580,7 @@ public static class Levels
 
 	static GameObject NinjaCan(string name, int points, params Type[] extra)
 	{
-		GameObject c = Can(name, prefabs, new Vector3(0f, -7f, ShelfZ), typeof(Puszka));
+		GameObject c = Can(name, prefabs, new Vector3(0f, -7f, ShelfZ), typeof(Puszka), typeof(AudioSource), typeof(BallHitSound));
 		foreach (Type t in extra) c.AddComponent(t);
 		C<Puszka>(c).Points = points;
 		return c;
@@ -587,7 +598,9 @@ public static class Levels
 		GameObject cam = GuiCamera().gameObject;
 		Common();
 
-		// The shelf of letter cans (and one time can), with a wall behind that goes at game over.
+		// The shelf of letter cans (and one time can), with a wall behind that goes at game over: it
+		// spans the view above the shelf and is deep enough that a thrown ball (up to 1.7 a physics
+		// step) always meets its front and is pushed back out of it there.
 		// Drawn only: the cans rest asleep and come back to their places by themselves, while a
 		// ball stopped by a can (it hands its speed over) falls away instead of lying where the
 		// can comes back.
@@ -596,10 +609,10 @@ public static class Levels
 		for (int i = 0; i < MiniLetters.Length; i++)
 		{
 			Vector3 p = new Vector3((i - 3) * 1.1f, 0.31f, ShelfZ);
-			if (MiniLetters[i] == "") C<TimeCan>(Can("TimeCan", world, p, typeof(TimeCan)))._ExtraSeconds = 5;
-			else C<CharCan>(Can("Can " + MiniLetters[i], world, p, typeof(CharCan)))._Letter = MiniLetters[i];
+			if (MiniLetters[i] == "") C<TimeCan>(Can("TimeCan", world, p, typeof(TimeCan), typeof(AudioSource), typeof(BallHitSound)))._ExtraSeconds = 5;
+			else C<CharCan>(Can("Can " + MiniLetters[i], world, p, typeof(CharCan), typeof(AudioSource), typeof(BallHitSound)))._Letter = MiniLetters[i];
 		}
-		GameObject wall = Box("Sciana", null, new Vector3(0f, 2f, ShelfZ + 2.5f), new Vector3(10f, 8f, 0.5f));
+		GameObject wall = Box("Sciana", null, new Vector3(0f, 6f, ShelfZ + 4.25f), new Vector3(30f, 16f, 4f));
 		wall.tag = "wall";
 		Obj("CanHitManager", null, Vector3.zero, typeof(SlowMotion), typeof(CanHitManager));
 
