@@ -397,7 +397,7 @@ namespace UnityEngine
             foreach (Collider c in Runtime.Live<Collider>())
             {
                 RaycastHit h;
-                if (c.enabled && c.Raycast(ray, out h, distance)) return true;
+                if (c.Raycast(ray, out h, distance)) return true;
             }
             return false;
         }
