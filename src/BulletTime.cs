@@ -69,7 +69,7 @@ public class BulletTime : MonoBehaviour
 					if ( other.gameObject.tag == "ball" )
 					{
 						// Make sure that the ball is flying up to trigger slowmo
-						if ( other.gameObject.transform.position.z < ( transform.position.y ) )
+						if ( other.gameObject.transform.position.y < ( transform.position.y ) )
 						{
 							on_run = true;
 						

@@ -206,7 +206,7 @@ public class GameCenterWrapper : MonoBehaviour
 
             if (challengedFriends.Count > 0)
             {
-                GameCenterBinding.issueScoreChallenge(score, context, boardName, challengedFriends.ToArray(), " ");
+                GameCenterBinding.issueScoreChallenge(score, context, boardName, challengedFriends.ToArray(), message);
             }
 
             PlayerPrefs.SetInt("Challenge_" + boardName, score);
@@ -542,7 +542,7 @@ public class GameCenterWrapper : MonoBehaviour
                 using (MemoryStream ms   = new MemoryStream())
                 {
                     serializer.Serialize(ms, value);
-                    xmlString            = Encoding.ASCII.GetString(ms.ToArray());
+                    xmlString            = Encoding.UTF8.GetString(ms.ToArray());
                     int trim             = xmlString.IndexOfAny(new char[] { '<' });
                     if (trim > 0)
                     {

@@ -248,6 +248,8 @@ public class GameGUI : MonoBehaviour
 				if(YesButton.collider.Raycast(GUICamera.ScreenPointToRay(Input.mousePosition), out hit, 100.0f))
 				{
 					audio.Play();
+					if(time_scale == 0f)
+						time_scale = 2f;
 					Time.timeScale = time_scale;
 					
 					are_you_sure_dir = -0.03f;

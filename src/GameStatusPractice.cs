@@ -406,7 +406,7 @@ public class GameStatusPractice : MonoBehaviour
 	
 	public void UpdateBonus ()
 	{
-		if (Bonus == 1 && BonusZnaczek.active == false)
+		if (Bonus == 1)
 		{
 			BonusZnaczek.SetActiveRecursively (false);
 			BonusText.text = string.Empty;

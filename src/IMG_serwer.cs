@@ -108,7 +108,9 @@ public class IMG_serwer : MonoBehaviour {
 		
 		if(www.error == null)
 		{
-			version 					  = int.Parse(www.text);
+			int newVersion;
+			if(int.TryParse(www.text, out newVersion))
+				version 				  = newVersion;
 		}
 		else
 		{

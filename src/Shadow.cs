@@ -1,7 +1,7 @@
 /*
  * Fakes a cast shadow: each LateUpdate, a spawned copy of the shadow prefab is placed where a ray
  * from the object along the configured light direction meets a plane, then turned to follow the
- * object's up axis. The copy is destroyed when the component is disabled.
+ * object's up axis. The copy is hidden while the component is disabled and destroyed with it.
  */
 using UnityEngine;
 
@@ -78,7 +78,19 @@ public class Shadow : MonoBehaviour
 		}
 	}
 	
+	void OnEnable()
+	{
+		if ( shad )
+			shad.SetActive( true );
+	}
+	
 	void OnDisable()
+	{
+		if ( shad )
+			shad.SetActive( false );
+	}
+	
+	void OnDestroy()
 	{
 		Destroy( shad );
 	}

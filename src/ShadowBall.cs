@@ -39,10 +39,10 @@ public class ShadowBall : MonoBehaviour
 				Destroy( shad );
 			
 			// Skaluj troche
-			float val = Mathf.Clamp( 6.9f - bp.z, 0, 30 ) / 30f;
+			float val = Mathf.Clamp( WallDistance - bp.z, 0, 30 ) / 30f;
 			
 			// Pokaz/usun cien?
-			if ( val > MaxShadowDistance )
+			if ( WallDistance - bp.z > MaxShadowDistance )
 				shad.renderer.enabled = false;
 			else
 				shad.renderer.enabled = true;

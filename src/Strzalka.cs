@@ -67,8 +67,10 @@ public class Strzalka : MonoBehaviour {
 	void Update () {
 		if(release_timer >0)
 		{
-			// Dividing by timeScale keeps the fade near real-time speed while the game is slowed.
-			release_timer -= Time.deltaTime / Time.timeScale;
+			// Dividing by timeScale keeps the fade near real-time speed while the game is slowed;
+			// while it is paused (scale 0) the fade waits.
+			if(Time.timeScale > 0)
+				release_timer -= Time.deltaTime / Time.timeScale;
 			if(release_timer < 0.7)
 			{
 				blend = release_timer;

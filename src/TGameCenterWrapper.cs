@@ -111,6 +111,7 @@ public class TGameCenterWrapper : TSingleton<TGameCenterWrapper> {
 
 			DontDestroyOnLoad (gameObject);
 			GameCenterManager.playerAuthenticated += EvPlayerAuthenticated;
+			GameCenterManager.playerFailedToAuthenticate += EvAuthenticationFailed;
 			GameCenterManager.reportScoreFinished += EvReportScoreFinished;
 			GameCenterManager.reportScoreFailed += EvReportScoreFailed;
 			GameCenterManager.scoresLoaded += EvRetrieveFriendsToBeatDidLoad;
@@ -129,6 +130,7 @@ public class TGameCenterWrapper : TSingleton<TGameCenterWrapper> {
 	protected override void OnDestroy() {
 		if( this == singleton) {
 			GameCenterManager.playerAuthenticated -= EvPlayerAuthenticated;
+			GameCenterManager.playerFailedToAuthenticate -= EvAuthenticationFailed;
 			GameCenterManager.reportScoreFinished -= EvReportScoreFinished;
 			GameCenterManager.reportScoreFailed -= EvReportScoreFailed;
 			GameCenterManager.scoresLoaded -= EvRetrieveFriendsToBeatDidLoad;
@@ -637,7 +639,9 @@ public class TGameCenterWrapper : TSingleton<TGameCenterWrapper> {
 	
 	/*challenge API%%---------------------------------------*/
 	public void ChallengeFriends(long lScore, int nContext, string strLeaderboard, string strMessage) {
-		GameCenterBinding.issueScoreChallenge(lScore, 0, strLeaderboard, new string[] { string.Empty }, strMessage);
+		List<string> vFriendIDs = new List<string>(m_vFriends.Keys);
+		vFriendIDs.Remove(GetPlayerIdentifier());
+		GameCenterBinding.issueScoreChallenge(lScore, nContext, strLeaderboard, vFriendIDs.ToArray(), strMessage);
 		PlayerPrefs.SetInt("Challenge_" + strLeaderboard, (int)lScore);
 	}
 

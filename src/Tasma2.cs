@@ -24,6 +24,6 @@ public class Tasma2 : MonoBehaviour
 	void OnTriggerStay( Collider other )
 	{
 		if ( other.attachedRigidbody )
-			other.attachedRigidbody.MovePosition( other.transform.position + Vector3.right * Time.deltaTime * Predkosc );
+			other.attachedRigidbody.MovePosition( other.attachedRigidbody.position + Vector3.right * Time.deltaTime * Predkosc );
 	}
 }

@@ -16,7 +16,7 @@ public class TitleShadow : MonoBehaviour
 	private void Update()
 	{
 		Vector3 position = base.transform.position;
-		float t = Mathf.Clamp(5.02f - position.y, 0f, 30f) / 30f;
+		float t = Mathf.Clamp(position.y - 5.02f, 0f, 30f) / 30f;
 		position.y = 5.02f;
 		position.x += t * 10f;
 		this.shad.transform.position = position;

@@ -57,6 +57,7 @@ public class ZALNORIA_RNSRider : MonoBehaviour
                 {
                     m_fCurrentRelativePosition = 0;
                     m_EState = ZALNORIA_Enums.ERNSRiderState.PLAYING;
+                    enabled = true;
                 }
                 break;
             case ZALNORIA_Enums.ERNSRiderState.PAUSED:

@@ -1,8 +1,6 @@
 using UnityEngine;
 
 [System.Serializable]
-[RequireComponent(typeof(MeshFilter))]
-[RequireComponent(typeof(MeshRenderer))]
 public class ShiftData
 {
     public ZALNORIA_Enums.EShiftChannels _Shift = ZALNORIA_Enums.EShiftChannels.MATERIAL;
@@ -16,6 +14,8 @@ public class ShiftData
 	public Material m_Material;
 }
 
+[RequireComponent(typeof(MeshFilter))]
+[RequireComponent(typeof(MeshRenderer))]
 public class ZALNORIA_UniversalShifter : MonoBehaviour
 {
 	public ShiftData[] _Shifts;
@@ -107,14 +107,16 @@ public class ZALNORIA_UniversalShifter : MonoBehaviour
     {
         if (m_CoRenderer)
         {
-            //dla sharedow sie chyba dzieje shit, wiec je wyrzucam
+            //instanced copies belong to this object, so they go with it; shared ones stay for the other renderers
             foreach (ShiftData shiftData in _Shifts)
             {
-                if (shiftData._Shift == ZALNORIA_Enums.EShiftChannels.MATERIAL && shiftData._MaterialType == ZALNORIA_Enums.EMaterialInstance.SHARED)
+                if (shiftData._Shift == ZALNORIA_Enums.EShiftChannels.MATERIAL && shiftData._MaterialType == ZALNORIA_Enums.EMaterialInstance.INSTANCE)
                 {
                     DestroyImmediate(shiftData.m_Material);
                 }
             }
+            if (m_Mesh)
+                DestroyImmediate(m_Mesh);
         }
     }
 }

@@ -69,10 +69,10 @@ public class BeltTests : GameTest
 		return p;
 	}
 
-	// A ball thrown at a thing along z: it meets it within a few frames.
-	static void Throw(GameObject at)
+	// A ball thrown at a thing along z (from above its centre by "above"): it meets it within a few frames.
+	static void Throw(GameObject at, float above = 0f)
 	{
-		GameObject b = Levels.Obj("Ball", null, at.transform.position + V(0f, 0f, -1.5f), typeof(SphereCollider), typeof(Rigidbody));
+		GameObject b = Levels.Obj("Ball", null, at.transform.position + V(0f, above, -1.5f), typeof(SphereCollider), typeof(Rigidbody));
 		b.tag = "ball";
 		b.GetComponent<SphereCollider>().radius = 0.2f;
 		b.rigidbody.velocity = V(0f, 0f, 15f);
@@ -133,9 +133,12 @@ public class BeltTests : GameTest
 		belt.collider.isTrigger = true;
 		((BoxCollider)belt.collider).size = V(30f, 1f, 1f);
 		GameObject body = Box("Body", null, Vector3.zero, typeof(Rigidbody));
+		GameObject held = Levels.Obj("Held", scene, V(5f, 0f), typeof(Rigidbody));
+		Box("Part", held, V(6f, 0f)); // its collider sits on a child, 1 to the right
 		Physics.gravity = Vector3.zero; // the body stays on the belt
 		Go();
 		Assert.Equal(2f, Speed(body), 1);
+		Assert.Equal(2f, Speed(held), 1);
 		Levels.Run(2.5f);
 		Assert.Null(belt.GetComponent<Tasma2>());
 		Assert.Equal(0f, Speed(body));
@@ -249,7 +252,7 @@ public class BeltTests : GameTest
 	}
 
 	[Fact]
-	public void BeltBulletTimeInNormalModeNeedsTheDrawAndTheBallInFront()
+	public void BeltBulletTimeInNormalModeNeedsTheDrawAndTheBallBelowIt()
 	{
 		Mode(60);
 		GameObject t = Trigger(true);
@@ -257,12 +260,10 @@ public class BeltTests : GameTest
 		Draw(false);
 		Throw(t);
 		Levels.Run(0.5f);
-		t.transform.position = V(0f, -1f);
 		Draw(true);
-		Throw(t);
+		Throw(t, 0.4f);
 		Levels.Run(0.5f);
 		Assert.Equal(1.8f, Time.timeScale);
-		t.transform.position = Vector3.zero;
 		Draw(true);
 		Throw(t);
 		Levels.Run(0.5f);

@@ -98,6 +98,9 @@ public class EffectsTests : GameTest
 		Levels.Run(1.5f);
 		Near(V(8, 0, 0), t.position);
 		Assert.False(r.enabled);
+		r.Play();
+		Levels.Run(1f);
+		Near(V(4, 0, 0), t.position, 0.1f);
 		NoErrors();
 	}
 
@@ -178,6 +181,9 @@ public class EffectsTests : GameTest
 		Levels.Run(3f);
 		Assert.Equal(0.5f, mat.GetTextureOffset("_MainTex").x, 2);
 		Assert.Equal(3f, C<MeshFilter>(go).sharedMesh.uv2[0].y, 2);
+		Object.Destroy(go);
+		Levels.Step();
+		Assert.True(mat != null); // the shared material stays for the other renderers
 		NoErrors();
 	}
 
@@ -229,7 +235,7 @@ public class EffectsTests : GameTest
 		C<Shadow>(can).shadow = prefab;
 		ShadowBall ball = C<ShadowBall>(Obj("Ball", V(1, 2, 0.9f), typeof(ShadowBall)));
 		ball.shadow = prefab;
-		GameObject title = Obj("Title", V(2, 2.02f, 0), typeof(TitleShadow));
+		GameObject title = Obj("Title", V(2, 8.02f, 0), typeof(TitleShadow));
 		Transform holder = new GameObject("Holder").transform;
 		title.transform.parent = holder;
 		C<TitleShadow>(title).shadow = prefab;
@@ -248,7 +254,7 @@ public class EffectsTests : GameTest
 		ball.transform.position = V(0, 0, 7);
 		can.SetActive(false);
 		Levels.Step();
-		Assert.True(bs == null && shad == null);
+		Assert.True(bs == null && !shad.activeSelf);
 		NoErrors();
 	}
 

@@ -43,7 +43,7 @@ public class GameCenterTests : GameTest
 	{
 		GameCenterBinding.AddPlayerScore(Ann, "Ann", Classic, 300);
 		GameCenterBinding.AddPlayerScore(Bob, "Bob", Classic, 150);
-		GameCenterBinding.AddPlayerScore(Cid, "Cid", "CK2_TimeAttack", 10);
+		GameCenterBinding.AddPlayerScore(Cid, "Cíd", "CK2_TimeAttack", 10);
 	}
 
 	// Boot, signed in, on to the menu, then a classic game played to its end (every ball gone).
@@ -189,13 +189,15 @@ public class GameCenterTests : GameTest
 	{
 		iPhoneSettings.systemVersion = "7.0";
 		SystemInfo.operatingSystem = "iPhone OS 7.0.3";
+		Friends();
+		Photo(Me, 64);
 		GameOver go = ClassicGameOver();
 		Assert.True(go.ChallengeFriends.activeInHierarchy);
 		Assert.True(Levels.Tap(go.ChallengeFriends));
 		Assert.Contains("event: Button pressed: Challenge Friends", FlurryAnalytics.Events);
 		Assert.Equal(0, Challenges());
 		Levels.Run(1.6f);
-		Assert.Contains("score challenge 120 on CK2_ClassicMode to []: ", GameCenterBinding.Shown);
+		Assert.Contains("score challenge 120 on CK2_ClassicMode to [" + Ann + ", " + Bob + ", " + Cid + "]: ", GameCenterBinding.Shown);
 		NoErrors();
 	}
 
@@ -293,13 +295,15 @@ public class GameCenterTests : GameTest
 		Assert.Equal("Bob", w.GetHiscoreToBeat(100).alias);
 		Assert.Equal("Ann", w.GetHiscoreToBeat(150).alias);
 		w.challengeFriends(200, 0, Classic, "beat me");
-		Assert.Equal("score challenge 200 on CK2_ClassicMode to [" + Bob + ", " + Cid + "]:  ", GameCenterBinding.Shown.Last());
+		Assert.Equal("score challenge 200 on CK2_ClassicMode to [" + Bob + ", " + Cid + "]: beat me", GameCenterBinding.Shown.Last());
 		Assert.Equal(200, PlayerPrefs.GetInt("Challenge_" + Classic));
 		Relaunch();
 		w = GameCenterWrapper.instance;
 		w.ResetHiscores();
 		Assert.Equal("Bob", w.GetHiscoreToBeat(100).alias);
-		Assert.Equal(3, ((List<GCFriend>)GameCenterWrapper.GetObject("GC_Friends", typeof(List<GCFriend>))).Count);
+		List<GCFriend> saved = (List<GCFriend>)GameCenterWrapper.GetObject("GC_Friends", typeof(List<GCFriend>));
+		Assert.Equal(3, saved.Count);
+		Assert.Equal("Cíd", saved.Find(f => f.id == Cid).alias);
 		NoErrors();
 	}
 

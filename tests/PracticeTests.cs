@@ -72,7 +72,7 @@ public class PracticeTests : GameTest
 			Hit(ring);
 			points += 5 + 2 * Mathf.Max(3 - ring, 0);
 			Assert.Equal(points.ToString(), G.PointsText.text);
-			Assert.Equal("1", G.BonusText.text);
+			Assert.Equal("", G.BonusText.text);
 		}
 		NoErrors();
 	}

@@ -30,6 +30,7 @@ public class GameCenterAchievement
 public static class GameCenterManager
 {
 	public static event Action playerAuthenticated;
+	public static event Action<string> playerFailedToAuthenticate;
 	public static event Action<string> reportScoreFinished;
 	public static event Action<string> reportScoreFailed;
 	public static event Action<string> reportAchievementFinished;

@@ -32,6 +32,8 @@ namespace UnityEngine
             set { m_angularVelocity = value; if (value.sqrMagnitude > 0f) WakeUp(); }
         }
 
+        public Vector3 position { get { return transform.position; } }
+
         public bool IsSleeping() { return m_sleeping; }
         public void Sleep() { m_sleeping = true; m_velocity = m_angularVelocity = m_accel = m_angAccel = Vector3.zero; m_restTime = 0f; }
         public void WakeUp() { m_sleeping = false; m_restTime = 0f; }
