@@ -128,14 +128,14 @@ public class GameStatusNinja : MonoBehaviour
 		this.timer_shoot = 1.5f;
 		this.prev_armata = -1;
 		this.HighScore = SecurePrefs.GetInt("HighScoreNinja", 0);
-		TGameCenterWrapper.EventRetrieveFriendsToBeatFinished += new Action<string, List<TGameCenterWrapper.GCFriend>>(this.EvRetrieveFriendsToBeatFinished);
+		TGameCenterWrapper.EventRetrieveFriendsToBeatFinished += this.EvRetrieveFriendsToBeatFinished;
 	}
 
 	private void Start()
 	{
 		CommonStatus.GameStatus = this;
 		this.current_timer = 0;
-		this.timer = (float)this.GameTime;
+		this.timer = this.GameTime;
 		this.fade = 3f;
 		this.fade_dir = -0.15f;
 		this.reload_target = 4;
@@ -182,9 +182,9 @@ public class GameStatusNinja : MonoBehaviour
 		{
 			if (this.puszki[i].transform.position.y < -15f)
 			{
-				Puszka component = this.puszki[i].GetComponent<Puszka>();
-				Bonus component2 = this.puszki[i].GetComponent<Bonus>();
-				if (!component.was_hit && !component2)
+				Puszka puszka = this.puszki[i].GetComponent<Puszka>();
+				Bonus bonus = this.puszki[i].GetComponent<Bonus>();
+				if (!puszka.was_hit && !bonus)
 				{
 					this.ResetBonus();
 				}
@@ -221,16 +221,15 @@ public class GameStatusNinja : MonoBehaviour
 		if (this.current_timer != Mathf.CeilToInt(this.timer) && !this.game_over)
 		{
 			this.current_timer = Mathf.Clamp(Mathf.CeilToInt(this.timer), 0, 10000);
-			int num = Mathf.FloorToInt((float)(this.current_timer / 60));
-			int num2 = this.current_timer - num * 60;
-			this.TimeText.text = string.Format(this.timertext_org, num, num2);
-			if (num == 0 && num2 <= 10)
+			int minuty = Mathf.FloorToInt(this.current_timer / 60);
+			int sekundy = this.current_timer - minuty * 60;
+			this.TimeText.text = string.Format(this.timertext_org, minuty, sekundy);
+			if (minuty == 0 && sekundy <= 10)
 			{
-				float num3 = 1f - (float)Mathf.Clamp(num2, 0, 5) / 5f;
-				base.audio.pitch = this.ZegarPitch.Evaluate(num3);
+				base.audio.pitch = this.ZegarPitch.Evaluate(1f - Mathf.Clamp(sekundy, 0, 5) / 5f);
 				base.audio.Play();
 			}
-			if (num == 0 && num2 == 0)
+			if (minuty == 0 && sekundy == 0)
 			{
 				this.TimeUp();
 			}
@@ -269,7 +268,7 @@ public class GameStatusNinja : MonoBehaviour
 
 	private void OnDestroy()
 	{
-		TGameCenterWrapper.EventRetrieveFriendsToBeatFinished -= new Action<string, List<TGameCenterWrapper.GCFriend>>(this.EvRetrieveFriendsToBeatFinished);
+		TGameCenterWrapper.EventRetrieveFriendsToBeatFinished -= this.EvRetrieveFriendsToBeatFinished;
 		GameStatusNinja.instance = null;
 	}
 
@@ -319,59 +318,59 @@ public class GameStatusNinja : MonoBehaviour
 	{
 		if (this.timer > 0f)
 		{
-			float num = UnityEngine.Random.Range(this.MinStrzalTimer, this.MaxStrzalTimer);
-			this.timer_shoot = Mathf.Clamp(num - this.delay_weight, 0.1f, 5f);
+			float delay = UnityEngine.Random.Range(this.MinStrzalTimer, this.MaxStrzalTimer);
+			this.timer_shoot = Mathf.Clamp(delay - this.delay_weight, 0.1f, 5f);
 			this.FireArmata();
 		}
 	}
 
 	private void FireArmata()
 	{
-		int num = UnityEngine.Random.Range(0, this.Armaty.Length);
-		if (num == this.prev_armata)
+		int armata = UnityEngine.Random.Range(0, this.Armaty.Length);
+		if (armata == this.prev_armata)
 		{
-			num = (num + 1) % this.Armaty.Length;
+			armata = (armata + 1) % this.Armaty.Length;
 		}
 		for (int i = 0; i != 10; i++)
 		{
-			if (Physics.Raycast(this.Armaty[num].transform.position, Vector3.up, 20f))
+			if (Physics.Raycast(this.Armaty[armata].transform.position, Vector3.up, 20f))
 			{
-				num = (num + 1) % this.Armaty.Length;
+				armata = (armata + 1) % this.Armaty.Length;
 			}
 		}
-		this.prev_armata = num;
-		GameObject gameObject;
+		this.prev_armata = armata;
+		GameObject can;
 		if (UnityEngine.Random.value > 0.2f)
 		{
-			gameObject = (UnityEngine.Object.Instantiate(this.CanZwykly) as GameObject);
+			can = (UnityEngine.Object.Instantiate(this.CanZwykly) as GameObject);
 		}
 		else
 		{
-			gameObject = (UnityEngine.Object.Instantiate(this.BonusCans[UnityEngine.Random.Range(0, this.BonusCans.Length)]) as GameObject);
+			can = (UnityEngine.Object.Instantiate(this.BonusCans[UnityEngine.Random.Range(0, this.BonusCans.Length)]) as GameObject);
 		}
 		if (UnityEngine.Random.value > 0.5f)
 		{
-			gameObject.transform.position = this.Armaty[num].transform.position;
-			gameObject.rigidbody.velocity = new Vector3(UnityEngine.Random.Range(-0.1f, 0.1f), UnityEngine.Random.Range(this.MinVelocity, this.MaxVelocity), 0f);
-			gameObject.rigidbody.AddTorque(UnityEngine.Random.onUnitSphere * 1000f);
+			can.transform.position = this.Armaty[armata].transform.position;
+			can.rigidbody.velocity = new Vector3(UnityEngine.Random.Range(-0.1f, 0.1f), UnityEngine.Random.Range(this.MinVelocity, this.MaxVelocity), 0f);
+			can.rigidbody.AddTorque(UnityEngine.Random.onUnitSphere * 1000f);
 		}
 		else
 		{
-			gameObject.transform.position = this.Armaty[num].transform.position;
-			gameObject.rigidbody.velocity = new Vector3(-UnityEngine.Random.Range(-0.1f, 0.1f), UnityEngine.Random.Range(this.MinVelocity, this.MaxVelocity), 0f);
-			gameObject.rigidbody.AddTorque(UnityEngine.Random.onUnitSphere * 1000f);
+			can.transform.position = this.Armaty[armata].transform.position;
+			can.rigidbody.velocity = new Vector3(-UnityEngine.Random.Range(-0.1f, 0.1f), UnityEngine.Random.Range(this.MinVelocity, this.MaxVelocity), 0f);
+			can.rigidbody.AddTorque(UnityEngine.Random.onUnitSphere * 1000f);
 		}
-		UnityEngine.Object.Instantiate(this.ArmataEmitter, this.Armaty[num].transform.position, Quaternion.identity);
+		UnityEngine.Object.Instantiate(this.ArmataEmitter, this.Armaty[armata].transform.position, Quaternion.identity);
 	}
 
 	private void FireAllArmata5Points()
 	{
 		for (int i = 0; i != this.Armaty.Length; i++)
 		{
-			GameObject gameObject = UnityEngine.Object.Instantiate(this.Can5Points) as GameObject;
-			gameObject.transform.position = this.Armaty[i].transform.position;
-			gameObject.rigidbody.velocity = new Vector3(UnityEngine.Random.Range(-0.1f, 0.1f), UnityEngine.Random.Range(this.MinVelocity, this.MaxVelocity), 0f);
-			gameObject.rigidbody.AddTorque(UnityEngine.Random.onUnitSphere * 1000f);
+			GameObject can = UnityEngine.Object.Instantiate(this.Can5Points) as GameObject;
+			can.transform.position = this.Armaty[i].transform.position;
+			can.rigidbody.velocity = new Vector3(UnityEngine.Random.Range(-0.1f, 0.1f), UnityEngine.Random.Range(this.MinVelocity, this.MaxVelocity), 0f);
+			can.rigidbody.AddTorque(UnityEngine.Random.onUnitSphere * 1000f);
 			UnityEngine.Object.Instantiate(this.ArmataEmitter, this.Armaty[i].transform.position, Quaternion.identity);
 		}
 	}
@@ -380,10 +379,10 @@ public class GameStatusNinja : MonoBehaviour
 	{
 		for (int i = 0; i != this.Armaty.Length; i++)
 		{
-			GameObject gameObject = UnityEngine.Object.Instantiate(this.Can10Points) as GameObject;
-			gameObject.transform.position = this.Armaty[i].transform.position;
-			gameObject.rigidbody.velocity = new Vector3(UnityEngine.Random.Range(-0.1f, 0.1f), UnityEngine.Random.Range(this.MinVelocity, this.MaxVelocity), 0f);
-			gameObject.rigidbody.AddTorque(UnityEngine.Random.onUnitSphere * 1000f);
+			GameObject can = UnityEngine.Object.Instantiate(this.Can10Points) as GameObject;
+			can.transform.position = this.Armaty[i].transform.position;
+			can.rigidbody.velocity = new Vector3(UnityEngine.Random.Range(-0.1f, 0.1f), UnityEngine.Random.Range(this.MinVelocity, this.MaxVelocity), 0f);
+			can.rigidbody.AddTorque(UnityEngine.Random.onUnitSphere * 1000f);
 			UnityEngine.Object.Instantiate(this.ArmataEmitter, this.Armaty[i].transform.position, Quaternion.identity);
 		}
 	}
@@ -471,29 +470,29 @@ public class GameStatusNinja : MonoBehaviour
 
 	public void UpdateToBeatPhoto(string id)
 	{
-		Texture2D texture2D = (Texture2D)this.ToBeatAvatar.material.mainTexture;
-		Texture2D texture2D2 = null;
+		Texture2D avatar_tex = (Texture2D)this.ToBeatAvatar.material.mainTexture;
+		Texture2D tex = null;
 		if (id != null && id != string.Empty)
 		{
-			texture2D2 = TSingleton<TGameCenterWrapper>.singleton.GetPlayerPhoto(id);
+			tex = TSingleton<TGameCenterWrapper>.singleton.GetPlayerPhoto(id);
 		}
-		if (texture2D2)
+		if (tex)
 		{
-			this.ToBeatAvatar.material.mainTexture = texture2D2;
+			this.ToBeatAvatar.material.mainTexture = tex;
 		}
 		else
 		{
 			this.ToBeatAvatar.material.mainTexture = this.ToBeatDefaultTexture;
 		}
-		if (this.ToBeatAvatar.material.mainTexture != texture2D)
+		if (this.ToBeatAvatar.material.mainTexture != avatar_tex)
 		{
 			if (this.ToBeatAvatar.animation)
 			{
 				this.ToBeatAvatar.animation.Play();
 			}
-			if (texture2D != null && texture2D != this.ToBeatDefaultTexture)
+			if (avatar_tex != null && avatar_tex != this.ToBeatDefaultTexture)
 			{
-				UnityEngine.Object.Destroy(texture2D);
+				UnityEngine.Object.Destroy(avatar_tex);
 			}
 			if (GameStatusNinja.EventNewPlayerToBeat != null)
 			{
@@ -506,23 +505,23 @@ public class GameStatusNinja : MonoBehaviour
 	{
 		if (this._ScaleInOut.Visible)
 		{
-			int value = Mathf.Max(this.Points, this.HighScore);
-			this.ToBeat = TSingleton<TGameCenterWrapper>.singleton.GetFriendToBeat(value);
-			string text = string.Empty;
+			int last_score = Mathf.Max(this.Points, this.HighScore);
+			this.ToBeat = TSingleton<TGameCenterWrapper>.singleton.GetFriendToBeat(last_score);
+			string val_id = string.Empty;
 			if (this.ToBeat != null)
 			{
 				this.ToBeatText.text = string.Format(this.tobeattext_org, this.ToBeat._Value.ToString(), this.ToBeat._Alias);
-				text = this.ToBeat._Id;
+				val_id = this.ToBeat._Id;
 			}
 			else
 			{
-				this.ToBeatText.text = string.Format(this.tobeattext_org, value, TGameCenterWrapper.GetPlayerAlias());
-				text = TGameCenterWrapper.GetPlayerIdentifier();
+				this.ToBeatText.text = string.Format(this.tobeattext_org, last_score, TGameCenterWrapper.GetPlayerAlias());
+				val_id = TGameCenterWrapper.GetPlayerIdentifier();
 			}
-			if (this.ToBeatPrevID != text || force)
+			if (this.ToBeatPrevID != val_id || force)
 			{
-				this.ToBeatPrevID = text;
-				this.UpdateToBeatPhoto(text);
+				this.ToBeatPrevID = val_id;
+				this.UpdateToBeatPhoto(val_id);
 			}
 		}
 	}

@@ -102,23 +102,23 @@ public class SwipeControl : MonoBehaviour {
 					
 				Sila = 1f - ((Mathf.Clamp( Sila, 0.2f, 1.2f) -0.2f) / (1f));
 				
-				float wariat = (transform.position.x - armata_orginal.x) * 0.09f;
+				float prawo_lewo = (transform.position.x - armata_orginal.x) * 0.09f;
 				
-				dir.x = wariat - Kierunek1.x * MnoznikPrawoLewoStrzalu;
+				dir.x = prawo_lewo - Kierunek1.x * MnoznikPrawoLewoStrzalu;
 				dir.y = 0;
 				dir.z = 1f;
 				dir.Normalize();
-				float add = (Sila * MnoznikPredkosci + PredkoscMinimalna );
+				float predkosc = (Sila * MnoznikPredkosci + PredkoscMinimalna );
 				
-				add = Mathf.Clamp( add, PredkoscMinimalna, 200f);
+				predkosc = Mathf.Clamp( predkosc, PredkoscMinimalna, 200f);
 				
 				float rotation_up = 0f;
 				high_up -= 0.1f;
-				rotation_up = Converter.Evaluate(add);
+				rotation_up = Converter.Evaluate(predkosc);
 				rotation_up += Mathf.Clamp(high_up, 0f, 0.8f) / 0.8f * 13.5f;
 				dir = Quaternion.AngleAxis( -rotation_up, Vector3.right) * dir;
 	
-				dir *= add;
+				dir *= predkosc;
 				
 				pocisk = (GameObject) Instantiate( Bullet );
 				pocisk.rigidbody.velocity = dir;

@@ -154,14 +154,14 @@ public class SwipeControlMENU : MonoBehaviour
 				
 				predkosc = Mathf.Clamp(predkosc, PredkoscMinimalna, 200);
 				
-				float kory = 0;
+				float rotation_up = 0;
 				
 				Wysokosc -= 0.1f;
 				
-				kory =  Converter.Evaluate(predkosc);
-				kory += ( Mathf.Clamp(Wysokosc, 0, 0.8f) /0.8f) * 13.5f;
+				rotation_up =  Converter.Evaluate(predkosc);
+				rotation_up += ( Mathf.Clamp(Wysokosc, 0, 0.8f) /0.8f) * 13.5f;
 
-				dir = Quaternion.AngleAxis(-kory, Vector3.right) * dir;
+				dir = Quaternion.AngleAxis(-rotation_up, Vector3.right) * dir;
 
 				dir *= predkosc;
 

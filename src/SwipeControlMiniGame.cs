@@ -116,13 +116,13 @@ public class SwipeControlMiniGame : MonoBehaviour {
 
 				m_fForce = Vector3.Distance( m_vFingerStart, m_vFingerEnd );	
 				
-				float fContrainPlayer = sp.y - 0.2f;							
+				float fHighUp = sp.y - 0.2f;							
 				
 				m_fForce = Time.time - m_fTimer;
 				m_fForce = 1.0f - ( Mathf.Clamp( m_fForce, 0.2f, 1.2f ) - 0.2f ) / 1.0f;
 				
-				float ThrowSpeed = (transform.position.x - m_vInitPos.x) * 0.09f ;
-				m_vFinalThrowDir.x = ThrowSpeed - m_vThrowDir.x * MnoznikPrawoLewoStrzalu;
+				float fPrawoLewo = (transform.position.x - m_vInitPos.x) * 0.09f ;
+				m_vFinalThrowDir.x = fPrawoLewo - m_vThrowDir.x * MnoznikPrawoLewoStrzalu;
 				m_vFinalThrowDir.y = 0f;
 				m_vFinalThrowDir.z = 1f;
 				
@@ -133,13 +133,13 @@ public class SwipeControlMiniGame : MonoBehaviour {
 				
 				// ograniczenie siły na wszelki wypadek
 				m_fForce = Mathf.Clamp( m_fForce, PredkoscMinimalna, 200.0f);
-				float Value = 0.0f;
-				fContrainPlayer-=0.1f;
-				Value =Converter.Evaluate(m_fForce);
+				float fRotationUp = 0.0f;
+				fHighUp-=0.1f;
+				fRotationUp =Converter.Evaluate(m_fForce);
 				
-				Value+=(Mathf.Clamp(fContrainPlayer , 0.0f, 0.8f)/0.8f)*(13.5f);
+				fRotationUp+=(Mathf.Clamp(fHighUp , 0.0f, 0.8f)/0.8f)*(13.5f);
 				
-				m_vFinalThrowDir = Quaternion.AngleAxis(-Value, Vector3.right) * m_vFinalThrowDir;
+				m_vFinalThrowDir = Quaternion.AngleAxis(-fRotationUp, Vector3.right) * m_vFinalThrowDir;
 				m_vFinalThrowDir *= m_fForce;
 				
 				m_GOThrewBall = (GameObject)Instantiate( Bullet, Vector3.right * 10, Quaternion.identity );

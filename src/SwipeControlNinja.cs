@@ -58,10 +58,10 @@ public class SwipeControlNinja : MonoBehaviour
 		}
 		if (Input.GetMouseButtonDown(0))
 		{
-			Vector3 mousePosition = Input.mousePosition;
-			mousePosition.x /= (float)Screen.width;
-			mousePosition.y /= (float)Screen.height;
-			if (mousePosition.y < 0.2f)
+			Vector3 pMousePosition = Input.mousePosition;
+			pMousePosition.x /= Screen.width;
+			pMousePosition.y /= Screen.height;
+			if (pMousePosition.y < 0.2f)
 			{
 				this.button_down = true;
 				this.timer = Time.time;
@@ -69,48 +69,48 @@ public class SwipeControlNinja : MonoBehaviour
 		}
 		if (Input.GetMouseButton(0) && this.button_down)
 		{
-			Vector3 mousePosition2 = Input.mousePosition;
-			mousePosition2.x /= (float)Screen.width;
-			mousePosition2.y /= (float)Screen.height;
-			RaycastHit raycastHit = default(RaycastHit);
-			if (base.collider.Raycast(Camera.main.ScreenPointToRay(Input.mousePosition), out raycastHit, 10f))
+			Vector3 pMousePosition = Input.mousePosition;
+			pMousePosition.x /= Screen.width;
+			pMousePosition.y /= Screen.height;
+			RaycastHit hit;
+			if (base.collider.Raycast(Camera.main.ScreenPointToRay(Input.mousePosition), out hit, 10f))
 			{
-				this.KulkaNaBlacie.Move(raycastHit.point);
+				this.KulkaNaBlacie.Move(hit.point);
 				Vector3 position = this.armata_orginal;
-				position.x = raycastHit.point.x;
+				position.x = hit.point.x;
 				base.transform.position = position;
-				this.finger_start = mousePosition2;
-				mousePosition2.y = -0.4f;
+				this.finger_start = pMousePosition;
+				pMousePosition.y = -0.4f;
 				this.timer = Time.time;
 			}
-			this.finger_end = mousePosition2;
+			this.finger_end = pMousePosition;
 		}
 		if (Input.GetMouseButtonUp(0) && this.button_down)
 		{
 			this.button_down = false;
-			Vector3 mousePosition3 = Input.mousePosition;
-			mousePosition3.y /= (float)Screen.height;
-			if (mousePosition3.y > 0.2f)
+			Vector3 pMousePosition = Input.mousePosition;
+			pMousePosition.y /= Screen.height;
+			if (pMousePosition.y > 0.2f)
 			{
 				this.Sila = 0f;
 				this.Kierunek1 = this.finger_start - this.finger_end;
 				this.Sila = Vector3.Distance(this.finger_start, this.finger_end);
-				float num = mousePosition3.y - 0.2f;
+				float high_up = pMousePosition.y - 0.2f;
 				this.Sila = Time.time - this.timer;
 				this.Sila = 1f - (Mathf.Clamp(this.Sila, 0.2f, 1.2f) - 0.2f) / 1f;
-				float num2 = (base.transform.position.x - this.armata_orginal.x) * 0.09f;
-				this.dir.x = num2 - this.Kierunek1.x * this.MnoznikPrawoLewoStrzalu;
+				float prawo_lewo = (base.transform.position.x - this.armata_orginal.x) * 0.09f;
+				this.dir.x = prawo_lewo - this.Kierunek1.x * this.MnoznikPrawoLewoStrzalu;
 				this.dir.y = 0f;
 				this.dir.z = 1f;
 				this.dir.Normalize();
-				float num3 = this.Sila * this.MnoznikPredkosci + this.PredkoscMinimalna;
-				num3 = Mathf.Clamp(num3, this.PredkoscMinimalna, 200f);
-				float num4 = 0f;
-				num -= 0.1f;
-				num4 = this.Converter.Evaluate(num3);
-				num4 += Mathf.Clamp(num, 0f, 0.8f) / 0.8f * 13.5f;
-				this.dir = Quaternion.AngleAxis(-num4, new Vector3(1f, 0f, 0f)) * this.dir;
-				this.dir *= num3;
+				float predkosc = this.Sila * this.MnoznikPredkosci + this.PredkoscMinimalna;
+				predkosc = Mathf.Clamp(predkosc, this.PredkoscMinimalna, 200f);
+				float rotation_up = 0f;
+				high_up -= 0.1f;
+				rotation_up = this.Converter.Evaluate(predkosc);
+				rotation_up += Mathf.Clamp(high_up, 0f, 0.8f) / 0.8f * 13.5f;
+				this.dir = Quaternion.AngleAxis(-rotation_up, Vector3.right) * this.dir;
+				this.dir *= predkosc;
 				this.pocisk = (GameObject.Instantiate(this.Bullet) as GameObject);
 				this.pocisk.SetActiveRecursively(true);
 				this.pocisk.rigidbody.velocity = this.dir;

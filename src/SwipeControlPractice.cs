@@ -98,7 +98,7 @@ public class SwipeControlPractice : MonoBehaviour
 				Sila = 0f;
 				Kierunek1 = finger_start - finger_end;
 				Sila = Vector3.Distance (finger_start, finger_end);
-				float pitch = pos.y - 0.2f;
+				float high_up = pos.y - 0.2f;
 				
 				Sila = Time.time - timer;
 				Sila = 1 - (Mathf.Clamp (Sila, 0.2f, 1.2f) - 0.2f) / (1.0f);
@@ -114,14 +114,14 @@ public class SwipeControlPractice : MonoBehaviour
 				float velocity = Sila * MnoznikPredkosci + PredkoscMinimalna;
 				velocity = Mathf.Clamp (velocity, PredkoscMinimalna, 200f);
 				
-				float pitch2 = 0f;
+				float rotation_up = 0f;
 				
-				pitch -= 0.1f;
+				high_up -= 0.1f;
 				
-				pitch2 = Converter.Evaluate (velocity);
-				pitch2 += Mathf.Clamp (pitch, 0f, 0.8f) / 0.8f * 13.5f;
+				rotation_up = Converter.Evaluate (velocity);
+				rotation_up += Mathf.Clamp (high_up, 0f, 0.8f) / 0.8f * 13.5f;
 				
-				dir = Quaternion.AngleAxis (-pitch2, Vector3.right) * dir;
+				dir = Quaternion.AngleAxis (-rotation_up, Vector3.right) * dir;
 				dir *= velocity;
 				
 				pocisk = (GameObject)Instantiate (Bullet);
