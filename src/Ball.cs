@@ -15,7 +15,7 @@ public class Ball : MonoBehaviour
 	bool can_hit = false;
 	
 	int m_nNumHitCans = 0;
-	int born_counter = -1;
+	int hide_counter = -1;
 	
 	public int NumHitCans 
 	{
@@ -33,7 +33,7 @@ public class Ball : MonoBehaviour
 	{
 		// Hide only starts a countdown; Update decrements it and deactivates the ball on the third
 		// following frame.
-		born_counter = 3;
+		hide_counter = 3;
 	}
 	
 	// Update is called once per frame
@@ -41,11 +41,11 @@ public class Ball : MonoBehaviour
 	{
 		rigidbody.AddTorque( random_torque );
 		
-		if ( born_counter > 0 )
+		if ( hide_counter > 0 )
 		{
-			born_counter--;
+			hide_counter--;
 			
-			if ( born_counter == 0 )
+			if ( hide_counter == 0 )
 				gameObject.SetActiveRecursively( false );
 		}
 		

@@ -53,11 +53,11 @@ public class CommonStatus : MonoBehaviour
 			EventHideGUI();
 	}
 
-    private void alertButtonClickedEvent( string param )
+    private void alertButtonClickedEvent( string text )
     {
         EtceteraManager.alertButtonClickedEvent -= alertButtonClickedEvent;
 
-        if (param == "OK!")
+        if (text == "OK!")
         {
             PlayerPrefs.SetInt("ReviewSent", 1);
         }

@@ -107,8 +107,7 @@ public class DialogScaleInOut : DialogInOut
     }
     void SetScale()
     {
-        float fT = Mathf.SmoothStep(0, 1, m_fTimer);
-        transform.localScale = m_vScale * fT;
+        transform.localScale = m_vScale * Mathf.SmoothStep(0, 1, m_fTimer);
     }
     public void SetVisible(bool bVisible)
     {

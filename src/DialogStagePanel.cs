@@ -116,13 +116,13 @@ public class DialogStagePanel : TDialog
 	}
 	void Update ()
     {
-        float fTimeNow;
+        float fDeltaTime;
 
         if (Time.timeScale >= 2.0f)
         {
-            fTimeNow = Time.realtimeSinceStartup - m_fTimeLastFrame;
+            fDeltaTime = Time.realtimeSinceStartup - m_fTimeLastFrame;
 
-            m_fTimePassed += fTimeNow;
+            m_fTimePassed += fDeltaTime;
 
             int nSeconds = (int)((m_nPlayTime + m_nExtraTime - m_fTimePassed) + 1);
 
@@ -135,7 +135,7 @@ public class DialogStagePanel : TDialog
             {
                 if (nSeconds <= 10)
                 {
-                    m_fSecondPassed += fTimeNow ;
+                    m_fSecondPassed += fDeltaTime ;
                     if (m_fSecondPassed >= 1)
                     {
 
@@ -217,9 +217,9 @@ public class DialogStagePanel : TDialog
         if (nSeconds > 0)
         {
             int nMinutes = nSeconds / 60;
-            int nTemp = nSeconds - (nMinutes * 60);
+            int nSecondsPart = nSeconds - (nMinutes * 60);
 
-            _Time.text = nMinutes.ToString("D2") + ":" + nTemp.ToString("D2");
+            _Time.text = nMinutes.ToString("D2") + ":" + nSecondsPart.ToString("D2");
         }
         else
         {

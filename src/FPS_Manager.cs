@@ -6,7 +6,7 @@ using UnityEngine;
 
 public class FPS_Manager : MonoBehaviour 
 {
-	float t = 0;
+	float lastFrameTime = 0;
 	float currFps;
 	float maxFps;
 	float minFps = 1000000f;
@@ -34,8 +34,8 @@ public class FPS_Manager : MonoBehaviour
 		if ( !active )
 			return;
 		
-		currFps = 1f / ( Time.realtimeSinceStartup - t );
-		t = Time.realtimeSinceStartup;
+		currFps = 1f / ( Time.realtimeSinceStartup - lastFrameTime );
+		lastFrameTime = Time.realtimeSinceStartup;
 		
 		sum -= FPSs[ FPSIDX ];
 		FPSs[ FPSIDX ] = currFps;
@@ -51,7 +51,7 @@ public class FPS_Manager : MonoBehaviour
 		{
 			// 45 fps z 60
 			if ( FPS_avg >= 45 )
-				Application.targetFrameRate = 60;
+				Application.targetFrameRate = FPS_Limit;
 			else
 				Application.targetFrameRate = 30;
 			

@@ -64,14 +64,14 @@ public class IMG_serwer : MonoBehaviour {
 				{
 					FlurryWrapper.logEvent("News launched", false);
 					
-					string ref1					= "http://itunes.apple.com";
-					string ref2					= string.Empty;
+					string itunesPrefix					= "http://itunes.apple.com";
+					string linkPrefix					= string.Empty;
 					
-					if(ref1.Length <= linkAddress.Length)
+					if(itunesPrefix.Length <= linkAddress.Length)
 					{
-						ref2					= linkAddress.Substring(0, ref1.Length);
+						linkPrefix					= linkAddress.Substring(0, itunesPrefix.Length);
 					}
-					if(ref1 != ref2)
+					if(itunesPrefix != linkPrefix)
 					{
 						EtceteraBinding.showWebPage(linkAddress, true);
 					}

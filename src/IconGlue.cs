@@ -34,10 +34,10 @@ public class IconGlue : MonoBehaviour {
 		{
 			Vector3 pos						= GUICamera.WorldToScreenPoint(_renderer.bounds.max);
 			
-			Vector3 newpos					= GUICamera.ScreenToWorldPoint(new Vector3(pos.y, Screen.height, pos.z));
+			Vector3 edgepos					= GUICamera.ScreenToWorldPoint(new Vector3(pos.y, Screen.height, pos.z));
 			
 			Vector3 oldpos					= transform.position;
-			oldpos.y						+= (newpos.y - _renderer.bounds.max.y);
+			oldpos.y						+= (edgepos.y - _renderer.bounds.max.y);
 			
 			oldpos							+= Offset;
 			transform.position 				= oldpos;
@@ -46,10 +46,10 @@ public class IconGlue : MonoBehaviour {
 		{
 			Vector3 pos						= GUICamera.WorldToScreenPoint(_renderer.bounds.min);
 			
-			Vector3 newpos					= GUICamera.ScreenToWorldPoint(new Vector3(pos.y, 0, pos.z));
+			Vector3 edgepos					= GUICamera.ScreenToWorldPoint(new Vector3(pos.y, 0, pos.z));
 			
 			Vector3 oldpos					= transform.position;
-			oldpos.y						+= (newpos.y - _renderer.bounds.min.y);
+			oldpos.y						+= (edgepos.y - _renderer.bounds.min.y);
 			
 			oldpos							+= Offset;
 			transform.position 				= oldpos;
@@ -58,10 +58,10 @@ public class IconGlue : MonoBehaviour {
 		{
 			Vector3 pos						= GUICamera.WorldToScreenPoint(_renderer.bounds.max);
 			
-			Vector3 newpos					= GUICamera.ScreenToWorldPoint(new Vector3(Screen.width, pos.y, pos.z));
+			Vector3 edgepos					= GUICamera.ScreenToWorldPoint(new Vector3(Screen.width, pos.y, pos.z));
 			
 			Vector3 oldpos					= transform.position;
-			oldpos.x						+= (newpos.x - _renderer.bounds.max.x);
+			oldpos.x						+= (edgepos.x - _renderer.bounds.max.x);
 			
 			oldpos							+= Offset;
 			transform.position 				= oldpos;
@@ -70,10 +70,10 @@ public class IconGlue : MonoBehaviour {
 		{
 			Vector3 pos						= GUICamera.WorldToScreenPoint(_renderer.bounds.min);
 			
-			Vector3 newpos					= GUICamera.ScreenToWorldPoint(new Vector3(0, pos.y, pos.z));
+			Vector3 edgepos					= GUICamera.ScreenToWorldPoint(new Vector3(0, pos.y, pos.z));
 			
 			Vector3 oldpos					= transform.position;
-			oldpos.x						+= (newpos.x - _renderer.bounds.min.x);
+			oldpos.x						+= (edgepos.x - _renderer.bounds.min.x);
 			
 			oldpos							+= Offset;
 			transform.position 				= oldpos;

@@ -24,9 +24,9 @@ public class IconGlueCollider : MonoBehaviour
 		if (Vertical == eLepyVertical2.Gora)
 		{
 			Vector3 pos = GUICamera.WorldToScreenPoint(collider.bounds.max);
-			Vector3 pos2 = GUICamera.ScreenToWorldPoint( new Vector3(pos.y, Screen.height, pos.z));
+			Vector3 edge_pos = GUICamera.ScreenToWorldPoint( new Vector3(pos.y, Screen.height, pos.z));
 			Vector3 new_pos  = transform.position;
-			new_pos.y += pos2.y - collider.bounds.max.y; 
+			new_pos.y += edge_pos.y - collider.bounds.max.y; 
 			new_pos += Offset;
 			transform.position = new_pos;
 		}
@@ -34,9 +34,9 @@ public class IconGlueCollider : MonoBehaviour
 		if (Vertical == eLepyVertical2.Dol)
 		{
 			Vector3 pos = GUICamera.WorldToScreenPoint(collider.bounds.min);
-			Vector3 pos2 = GUICamera.ScreenToWorldPoint( new Vector3(pos.y, 0, pos.z));
+			Vector3 edge_pos = GUICamera.ScreenToWorldPoint( new Vector3(pos.y, 0, pos.z));
 			Vector3 new_pos  = transform.position;
-			new_pos.y += pos2.y - collider.bounds.min.y; 
+			new_pos.y += edge_pos.y - collider.bounds.min.y; 
 			new_pos += Offset;
 			transform.position = new_pos;
 		}
@@ -45,9 +45,9 @@ public class IconGlueCollider : MonoBehaviour
 		if (Horizontal == eLepyHorizontal2.Prawo)
 		{
 			Vector3 pos = GUICamera.WorldToScreenPoint(collider.bounds.max);
-			Vector3 pos2 = GUICamera.ScreenToWorldPoint( new Vector3(Screen.width, pos.y, pos.z));
+			Vector3 edge_pos = GUICamera.ScreenToWorldPoint( new Vector3(Screen.width, pos.y, pos.z));
 			Vector3 new_pos  = transform.position;
-			new_pos.x += pos2.x - collider.bounds.max.x; 
+			new_pos.x += edge_pos.x - collider.bounds.max.x; 
 			new_pos += Offset;
 			transform.position = new_pos;
 		}
@@ -55,9 +55,9 @@ public class IconGlueCollider : MonoBehaviour
 		if (Horizontal == eLepyHorizontal2.Lewo)
 		{
 			Vector3 pos = GUICamera.WorldToScreenPoint(collider.bounds.min);
-			Vector3 pos2 = GUICamera.ScreenToWorldPoint( new Vector3(0, pos.y, pos.z));
+			Vector3 edge_pos = GUICamera.ScreenToWorldPoint( new Vector3(0, pos.y, pos.z));
 			Vector3 new_pos  = transform.position;
-			new_pos.x += pos2.x - collider.bounds.min.x; 
+			new_pos.x += edge_pos.x - collider.bounds.min.x; 
 			new_pos += Offset;
 			transform.position = new_pos;
 		}		

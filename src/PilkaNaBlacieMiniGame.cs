@@ -46,13 +46,13 @@ public class PilkaNaBlacieMiniGame : MonoBehaviour {
 		m_vOrginalBallPosition = m_COBallTransform.position;
 		m_vOrginalBallPosition.x = vCameraPosition.x;
 		
-		float fT = (m_vOrginalBallPosition - vCameraPosition).magnitude;
+		float fDistance = (m_vOrginalBallPosition - vCameraPosition).magnitude;
 		
 		Vector3 vP = Camera.main.WorldToScreenPoint( m_vOrginalBallPosition );
 		vP.x = 0.0f;
 
 	
-		vP.z = fT;
+		vP.z = fDistance;
 		
 		m_vOrginalBallPosition.x = Camera.main.ScreenToWorldPoint( vP ).x;
 		

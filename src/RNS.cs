@@ -41,8 +41,7 @@ public class RNS : MonoBehaviour {
 		m_Nodes = new RNSData[nodes_no];
 		for(int i=0; i!=nodes_no; i++)
 		{
-			RNSData l_NodeData = new RNSData();
-			m_Nodes[nodeCount] = l_NodeData;
+			m_Nodes[nodeCount] = new RNSData();
 			nodeCount ++;
 		}
 		
@@ -166,10 +165,8 @@ public class RNS : MonoBehaviour {
 		
 		pt /= m_Nodes[i].distance;
 		
-		Matrix4x4 qm = m_Nodes[i].m;
-		
 		Vector4 t =new Vector4(pt*pt*pt, pt*pt, pt, 1);
-		return (Vector3)(qm * t);
+		return (Vector3)(m_Nodes[i].m * t);
 	}
 	
 	
@@ -181,8 +178,8 @@ public class RNS : MonoBehaviour {
 	
 	Vector3 GetEndVelocity(int index)
 	{
-		Vector3 start = 3*(m_Nodes[index].position- m_Nodes[index-1].position)/m_Nodes[index-1].distance;
-		return (start-m_Nodes[index-1].velocity) * 0.5f;
+		Vector3 end = 3*(m_Nodes[index].position- m_Nodes[index-1].position)/m_Nodes[index-1].distance;
+		return (end-m_Nodes[index-1].velocity) * 0.5f;
 	}
 	
 	

@@ -1,6 +1,6 @@
 /*
  * Turns text into a lowercase hex SHA-1 digest of its UTF-8 bytes, either as given (HashPure) or
- * with sol1 prepended (Hash).
+ * with salt prepended (Hash).
  */
 using System;
 using System.Text;
@@ -10,7 +10,7 @@ using UnityEngine;
 
 public class SHA1
 {
-    private static String sol1 = "YOUR_HASH_SALT";
+    private static String salt = "YOUR_HASH_SALT";
 	
     public static String HashPure(String data)
     {
@@ -19,16 +19,14 @@ public class SHA1
 	
 	public static String Hash(String data)
     {
-		return Encode (sol1+data);
+		return Encode (salt+data);
     }
 	
     private static String Encode(String unhashed)
     {
-        System.Text.UTF8Encoding ue = new UTF8Encoding(); 
-        byte[] bytes = ue.GetBytes(unhashed);
+        byte[] bytes = new UTF8Encoding().GetBytes(unhashed);
         // hash bytes 
-        SHA1Managed ssha1 = new SHA1Managed();   
-        byte[] hashedBytes = ssha1.ComputeHash(bytes);
+        byte[] hashedBytes = new SHA1Managed().ComputeHash(bytes);
         // Convert the hashed bytes to a string (base 16)
         System.Text.StringBuilder hashedString = new System.Text.StringBuilder();
         for (int i=0;  i < hashedBytes.Length; i++)

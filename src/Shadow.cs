@@ -48,8 +48,6 @@ public class Shadow : MonoBehaviour
 	{
 		if ( shad )
 		{
-			Vector3 v = transform.position;
-			
 			Ray r = new Ray( transform.position, light_dir );
 			float enter = 0.0f;
 
