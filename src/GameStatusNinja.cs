@@ -173,9 +173,9 @@ public class GameStatusNinja : MonoBehaviour
 				this.fade_dir = 0f;
 				Application.LoadLevel(this.reload_target);
 			}
-			Color white = Color.white;
-			white.a = Mathf.Clamp01(this.fade);
-			this.Fader.renderer.material.SetColor("_Color", white);
+			Color col = Color.white;
+			col.a = Mathf.Clamp01(this.fade);
+			this.Fader.renderer.material.SetColor("_Color", col);
 			return;
 		}
 		for (int i = this.puszki.Count - 1; i >= 0; i--)
@@ -463,9 +463,9 @@ public class GameStatusNinja : MonoBehaviour
 		this.Fader.SetActiveRecursively(true);
 		this.fade = 0f;
 		this.fade_dir = 0.07f;
-		Color white = Color.white;
-		white.a = this.fade;
-		this.Fader.renderer.material.SetColor("_Color", white);
+		Color col = Color.white;
+		col.a = this.fade;
+		this.Fader.renderer.material.SetColor("_Color", col);
 	}
 
 	public void UpdateToBeatPhoto(string id)

@@ -267,9 +267,9 @@ public class GameStatusNormal : MonoBehaviour {
 				Application.LoadLevel( reload_target );
 			}
 			
-			Color	f = Color.white;
-			f.a = Mathf.Clamp01(fade);
-			Fader.renderer.material.SetColor( "_Color", f );
+			Color	col = Color.white;
+			col.a = Mathf.Clamp01(fade);
+			Fader.renderer.material.SetColor( "_Color", col );
 		}
 
 		for( int i= puszki.Count-1; i >= 0; --i )
@@ -422,9 +422,9 @@ public class GameStatusNormal : MonoBehaviour {
 		fade = 0f;
 		fade_dir = 0.07f;
 
-		Color	f = Color.white;
-		f.a = fade;
-		Fader.renderer.material.SetColor( "_Color", f );
+		Color	col = Color.white;
+		col.a = fade;
+		Fader.renderer.material.SetColor( "_Color", col );
 	}
 
 	public void RegisterPuszka( GameObject p )

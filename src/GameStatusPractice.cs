@@ -164,8 +164,7 @@ public class GameStatusPractice : MonoBehaviour
 			
 			if (minuty == 0 && sekundy <= 10)
 			{
-				float tmp = 1f - Mathf.Clamp (sekundy, 0, 5) / 5f;
-				audio.pitch = ZegarPitch.Evaluate (tmp);
+				audio.pitch = ZegarPitch.Evaluate (1f - Mathf.Clamp (sekundy, 0, 5) / 5f);
 				audio.Play ();
 			}
 			
@@ -181,9 +180,9 @@ public class GameStatusPractice : MonoBehaviour
 		game_over = true;
 		CommonStatus.instance.game_over = true;
 		CommonStatus.instance.HideGUI ();
-		foreach (Transform tmp in BallsBlocker.transform)
+		foreach (Transform ch in BallsBlocker.transform)
 		{
-			tmp.gameObject.SetActive (false);
+			ch.gameObject.SetActive (false);
 		}
 		
 		CommonStatus.instance.block = true;
@@ -432,25 +431,25 @@ public class GameStatusPractice : MonoBehaviour
 		fade = 0f;
 		fade_dir = 0.07f;
 		
-		Color a = Color.white;
-		a.a = fade;
-		Fader.renderer.material.SetColor ("_Color", a);
+		Color col = Color.white;
+		col.a = fade;
+		Fader.renderer.material.SetColor ("_Color", col);
 	}
 	
 	public void UpdateToBeatPhoto (string id)
 	{
 		Texture2D prev_texture = (Texture2D)ToBeatAvatar.material.mainTexture;
 		
-		Texture2D tmp = null;
+		Texture2D tex = null;
 		
 		if (id != null && id != string.Empty)
 		{
-			tmp = TSingleton<TGameCenterWrapper>.singleton.GetPlayerPhoto (id);
+			tex = TSingleton<TGameCenterWrapper>.singleton.GetPlayerPhoto (id);
 		}
 		
-		if (tmp)
+		if (tex)
 		{
-			ToBeatAvatar.material.mainTexture = tmp;
+			ToBeatAvatar.material.mainTexture = tex;
 		}
 		else
 		{
@@ -483,22 +482,22 @@ public class GameStatusPractice : MonoBehaviour
 			int max_score = Mathf.Max (Points, HighScore);
 			ToBeat = TSingleton<TGameCenterWrapper>.singleton.GetFriendToBeat (max_score);
 			
-			string tmp = string.Empty;
+			string val_id = string.Empty;
 			if (ToBeat != null)
 			{
 				ToBeatText.text = string.Format (tobeattext_org, ToBeat._Value.ToString (), ToBeat._Alias);
-				tmp = ToBeat._Id;
+				val_id = ToBeat._Id;
 			}
 			else
 			{
 				ToBeatText.text = string.Format (tobeattext_org, max_score, TGameCenterWrapper.GetPlayerAlias ());
-				tmp = TGameCenterWrapper.GetPlayerIdentifier ();
+				val_id = TGameCenterWrapper.GetPlayerIdentifier ();
 			}
 			
-			if (ToBeatPrevID != tmp || force)
+			if (ToBeatPrevID != val_id || force)
 			{
-				ToBeatPrevID = tmp;
-				UpdateToBeatPhoto (tmp);
+				ToBeatPrevID = val_id;
+				UpdateToBeatPhoto (val_id);
 			}
 		}
 	}

@@ -165,8 +165,7 @@ public class GameStatusTA : MonoBehaviour
 			
 			if (minuty == 0 && sekundy <= 10)
 			{
-				float tmp = 1f - Mathf.Clamp (sekundy, 0, 5) / 5f;
-				audio.pitch = ZegarPitch.Evaluate (tmp);
+				audio.pitch = ZegarPitch.Evaluate (1f - Mathf.Clamp (sekundy, 0, 5) / 5f);
 				audio.Play ();
 			}
 			
@@ -185,9 +184,9 @@ public class GameStatusTA : MonoBehaviour
 		Time.timeScale = baseTimeScale;
 		CommonStatus.instance.game_over = true;
 		CommonStatus.instance.HideGUI ();
-		foreach (Transform tmp in BallsBlocker.transform)
+		foreach (Transform ch in BallsBlocker.transform)
 		{
-			tmp.gameObject.SetActive (false);
+			ch.gameObject.SetActive (false);
 		}
 		
 		CommonStatus.instance.block = true;
@@ -228,9 +227,9 @@ public class GameStatusTA : MonoBehaviour
 		fade = 0f;
 		fade_dir = 0.07f;
 		
-		Color a = Color.white;
-		a.a = fade;
-		Fader.renderer.material.SetColor ("_Color", a);
+		Color col = Color.white;
+		col.a = fade;
+		Fader.renderer.material.SetColor ("_Color", col);
 	}
 	
 	public void RegisterPuszka (GameObject p)
