@@ -35,18 +35,18 @@ public class GameCenterWrapper : MonoBehaviour
             cachedFriends          = new List<GCFriend>();
         highScores                 = new HighScore[0];
 
-        string[] temp = iPhoneSettings.systemVersion.Split(new char[] { '.' });
+        string[] versionParts = iPhoneSettings.systemVersion.Split(new char[] { '.' });
         systemVersion              = 3.0f;
         try
         {
-            if (temp.Length > 1)
+            if (versionParts.Length > 1)
             {
-                systemVersion      = int.Parse(temp[0]);
-                systemVersion     += (int.Parse(temp[1]) * 0.1f);
+                systemVersion      = int.Parse(versionParts[0]);
+                systemVersion     += (int.Parse(versionParts[1]) * 0.1f);
             }
-            else if (temp.Length > 0)
+            else if (versionParts.Length > 0)
             {
-                systemVersion      = int.Parse(temp[0]);
+                systemVersion      = int.Parse(versionParts[0]);
             }
         }
         catch{}
@@ -511,17 +511,17 @@ public class GameCenterWrapper : MonoBehaviour
         try
         {
             XmlSerializer serializer   = new XmlSerializer(type);
-            object obj                 = null;
+            object result              = null;
             using (StringReader sr     = new StringReader(xmlString))
             {
                 XmlReaderSettings settings = new XmlReaderSettings();
                 settings.XmlResolver   = null;
                 using (XmlReader reader = XmlReader.Create(sr, settings))
                 {
-                    obj                = serializer.Deserialize(reader);
+                    result             = serializer.Deserialize(reader);
                 }
             }
-            return (obj);
+            return (result);
         }
         catch
         {

@@ -110,7 +110,7 @@ public class GameOver : MonoBehaviour
 			// whatever its mass.
 			if ( _SpadajacyItemRigidbody != null && SpadajacyItem.collider.Raycast( Camera.main.ScreenPointToRay( Input.mousePosition ), out hit, 100 ) )
 			{
-				((Rigidbody)_SpadajacyItemRigidbody).rigidbody.AddForceAtPosition( Vector3.forward * 1.0f, hit.point, ForceMode.VelocityChange );
+				_SpadajacyItemRigidbody.rigidbody.AddForceAtPosition( Vector3.forward * 1.0f, hit.point, ForceMode.VelocityChange );
 			}
 			
 			// Exit calls Restart with argument 1 on every mode singleton present, then raises

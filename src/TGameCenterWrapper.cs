@@ -371,12 +371,12 @@ public class TGameCenterWrapper : TSingleton<TGameCenterWrapper> {
 	private void LoadSavedLeaderboards() {
 		int nCount = PlayerPrefsWrapper.GetIntSecure("NumCashedLeaderboard",0);
 		
-		string strTmp =string.Empty;
+		string strLeaderboardID =string.Empty;
 		
 		for( int i = 0;i < nCount ; i++ ) {
-			strTmp = PlayerPrefsWrapper.GetStringSecure("Leaderboard_id"+i,string.Empty);
-			if(strTmp != string.Empty) {
-				CacheScore( PlayerPrefsWrapper.GetIntSecure("Leaderboard_val"+i,0), strTmp );
+			strLeaderboardID = PlayerPrefsWrapper.GetStringSecure("Leaderboard_id"+i,string.Empty);
+			if(strLeaderboardID != string.Empty) {
+				CacheScore( PlayerPrefsWrapper.GetIntSecure("Leaderboard_val"+i,0), strLeaderboardID );
 			}
 		}
 		PlayerPrefsWrapper.SetIntSecure("NumCashedLeaderboard",0);
@@ -452,12 +452,12 @@ public class TGameCenterWrapper : TSingleton<TGameCenterWrapper> {
 	private void LoadSavedAchievements() {
 		int nCount = PlayerPrefsWrapper.GetIntSecure("NumCashedAchievements",0);
 		
-		string strTmp =string.Empty;
+		string strAchievementID =string.Empty;
 		
 		for( int i = 0;i < nCount ; i++ ) {
-			strTmp = PlayerPrefsWrapper.GetStringSecure("Achieve_Cashed_id"+i,string.Empty);
-			if(strTmp != string.Empty) {
-				CacheAchievements( strTmp, PlayerPrefsWrapper.GetFloatSecure("Achieve_Cashed_val"+i,0.0f) );
+			strAchievementID = PlayerPrefsWrapper.GetStringSecure("Achieve_Cashed_id"+i,string.Empty);
+			if(strAchievementID != string.Empty) {
+				CacheAchievements( strAchievementID, PlayerPrefsWrapper.GetFloatSecure("Achieve_Cashed_val"+i,0.0f) );
 			}
 		}
 		PlayerPrefsWrapper.SetIntSecure("NumCashedAchievements",0);
@@ -466,9 +466,9 @@ public class TGameCenterWrapper : TSingleton<TGameCenterWrapper> {
 		int nCompleted = PlayerPrefsWrapper.GetIntSecure("NumCompletedAchievements",0);
 		
 		for( int i = 0; i < nCompleted; i++ ) {
-			strTmp = PlayerPrefsWrapper.GetStringSecure("Achieve_Complete_id" + i, string.Empty);
-			if(strTmp != string.Empty) {
-				m_vAchievements[strTmp] = PlayerPrefsWrapper.GetFloatSecure("Achieve_Complete_val" + i,0.0f);
+			strAchievementID = PlayerPrefsWrapper.GetStringSecure("Achieve_Complete_id" + i, string.Empty);
+			if(strAchievementID != string.Empty) {
+				m_vAchievements[strAchievementID] = PlayerPrefsWrapper.GetFloatSecure("Achieve_Complete_val" + i,0.0f);
 			}
 		}
 		PlayerPrefsWrapper.SetIntSecure("NumCompletedAchievements", 0);

@@ -35,17 +35,17 @@ public class TutorialArrow : MonoBehaviour
 		
 		Line.SetPosition( 1, ArrowHead.transform.localPosition );
 		
-		float g = ArrowHead.transform.localPosition.magnitude;
+		float alpha = ArrowHead.transform.localPosition.magnitude;
 		
 		// End alpha grows with the head's distance, e.g. 12.5 units gives 0.5, and it is full at
 		// 25.
-		g = Mathf.Clamp( g, 0, 25 ) / 25;
+		alpha = Mathf.Clamp( alpha, 0, 25 ) / 25;
 		
 		Color start_color = Color.white;
 		Color end_color = Color.white;
 		
 		start_color.a = 0 * fade;
-		end_color.a = g * fade;
+		end_color.a = alpha * fade;
 		
 		Line.SetColors( start_color, end_color );
 		

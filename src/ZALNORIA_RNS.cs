@@ -255,7 +255,7 @@ public class ZALNORIA_RNS : MonoBehaviour
         if (_DrawPath)
         {
             //Draw the first path
-            Vector3 startPoint, endTime;
+            Vector3 startPoint, endPoint;
             float fTime = 0.0f;
             if (nodeCount > 1)
             {
@@ -264,14 +264,14 @@ public class ZALNORIA_RNS : MonoBehaviour
 
                 while (fTime < 1f)
                 {
-                    endTime = GetPosition(fTime);
-                    Gizmos.DrawLine(startPoint, endTime);
+                    endPoint = GetPosition(fTime);
+                    Gizmos.DrawLine(startPoint, endPoint);
                     fTime += .01f;
-                    startPoint = endTime;
+                    startPoint = endPoint;
                 }
 
-                endTime = GetPosition(1f);
-                Gizmos.DrawLine(startPoint, endTime);
+                endPoint = GetPosition(1f);
+                Gizmos.DrawLine(startPoint, endPoint);
             }
         }
 
@@ -314,7 +314,7 @@ public class ZALNORIA_RNS : MonoBehaviour
 
         //Now assign to the array the respective vertices:
         //For each vertice, need to apply a bezier
-        Vector3 lastPos, newPos, distPos, finalPos, dir;
+        Vector3 lastPos, newPos, distPos, dir;
         Quaternion rotation;
         float t = 0.0f;
         float iStep = 1.0f / totalLenght;
@@ -364,8 +364,7 @@ public class ZALNORIA_RNS : MonoBehaviour
             //Calculate only two new vertices
             for (int i = 0; i < offset.Length; i++)
             {
-                finalPos = rotation * offset[i] + newPos;
-                vertices[currVertIdx] = finalPos;
+                vertices[currVertIdx] = rotation * offset[i] + newPos;
                 currVertIdx ++;
             }
 
@@ -453,8 +452,8 @@ public class ZALNORIA_RNS : MonoBehaviour
     [ContextMenu("Generate Mesh")]
     public void GenerateMesh()
     {
-        MeshFilter mesh = GetComponent<MeshFilter>();
-        if (mesh) mesh.mesh = Generate(_MeshWidth, _MeshStep, _Section2Interval, _Section1UV, _Section2UV);
+        MeshFilter meshFilter = GetComponent<MeshFilter>();
+        if (meshFilter) meshFilter.mesh = Generate(_MeshWidth, _MeshStep, _Section2Interval, _Section1UV, _Section2UV);
         else Debug.LogWarning("Add MeshFilter component");
     }
 

@@ -41,8 +41,8 @@ public class ZALNORIA_SpriteAnimations : MonoBehaviour
             return;
         }
 
-        _ScaleX = 1.0f / (float)_FramesX;
-        _ScaleY = 1.0f / (float)_FramesY;
+        _ScaleX = 1.0f / _FramesX;
+        _ScaleY = 1.0f / _FramesY;
         renderer.material.mainTextureScale = new Vector2(_ScaleX, _ScaleY);
         _NextFrameAt = Time.time + _Clips[_ClipIndex]._FrameTime;
         _CurrentFrame = _Clips[_ClipIndex]._Frames[0];
@@ -110,8 +110,8 @@ public class ZALNORIA_SpriteAnimations : MonoBehaviour
 
     void MoveTexture()
     {
-        float x = ((int)(_CurrentFrame % _FramesX)) * _ScaleX;
-        float y = ((int)(_CurrentFrame / _FramesX)) * _ScaleY;
+        float x = (_CurrentFrame % _FramesX) * _ScaleX;
+        float y = (_CurrentFrame / _FramesX) * _ScaleY;
 
         renderer.material.mainTextureOffset = new Vector2(x, y);
     }

@@ -60,17 +60,17 @@ public class ZALNORIA_UniversalShifter : MonoBehaviour
             //If it was at the same material this could change nothing
             if (shiftData._Shift == ZALNORIA_Enums.EShiftChannels.MATERIAL)
             {
-                Vector2 oldOffset = shiftData.m_Material.GetTextureOffset(shiftData._TextureChannel);
-                oldOffset += shiftData._ShiftSpeed * Time.deltaTime;
+                Vector2 offset = shiftData.m_Material.GetTextureOffset(shiftData._TextureChannel);
+                offset += shiftData._ShiftSpeed * Time.deltaTime;
 
-                if (oldOffset.x > 1.0f || oldOffset.x < -1.0f ||
-                    oldOffset.y > 1.0f || oldOffset.y < -1.0f)
+                if (offset.x > 1.0f || offset.x < -1.0f ||
+                    offset.y > 1.0f || offset.y < -1.0f)
                 {
-                    oldOffset.x %= 1.0f;
-                    oldOffset.y %= 1.0f;
+                    offset.x %= 1.0f;
+                    offset.y %= 1.0f;
                 }
 
-                shiftData.m_Material.SetTextureOffset(shiftData._TextureChannel, oldOffset);
+                shiftData.m_Material.SetTextureOffset(shiftData._TextureChannel, offset);
             }
             else
             {

@@ -38,16 +38,16 @@ namespace TemplateValsanix
 		{
 			(string name , string value ) => 
 			{
-				float value3 = float.Parse(value);
+				float floatValue = float.Parse(value);
 				
 				PlayerPrefs.SetFloat(name, float.Parse(value) ); 
-				return value3;
+				return floatValue;
 			},
 			(string name , string value ) => 
 			{
-				int value2 = int.Parse(value);		
-				PlayerPrefs.SetInt(name, (int) value2 ); 
-				return value2;
+				int intValue = int.Parse(value);		
+				PlayerPrefs.SetInt(name, intValue ); 
+				return intValue;
 			},
 			(string name , string value ) => 
 			{
@@ -204,9 +204,7 @@ namespace TemplateValsanix
 			if(PlayerPrefsWrapper.HasKey( nameEncrypted ) )
 			{	
 				string valueEncrypted = PlayerPrefsWrapper.GetString( nameEncrypted, string.Empty );
-				string resultValue = Decrypt( valueEncrypted );
-				
-				return resultValue;
+				return Decrypt( valueEncrypted );
 			}
 			else
 			{
