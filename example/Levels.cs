@@ -255,11 +255,11 @@ public static class Levels
 		GameObject restart = Box("Restart", g, p + new Vector3(1.2f, -0.3f, 0f), new Vector3(1f, 0.5f, 0.2f));
 		GameObject holder = Obj("ChallengeHolder", g, p + new Vector3(0f, -1.1f, 0f), typeof(Rigidbody));
 		GameObject challenge = Box("ChallengeFriends", holder, p + new Vector3(0f, -1.1f, 0f), new Vector3(1.6f, 0.5f, 0.2f));
-		GameOver go = C<GameOver>(g);
-		go.SpadajacyItem = item;
-		go.Exit = exit;
-		go.Restart = restart;
-		go.ChallengeFriends = challenge;
+		GameOver over = C<GameOver>(g);
+		over.SpadajacyItem = item;
+		over.Exit = exit;
+		over.Restart = restart;
+		over.ChallengeFriends = challenge;
 		return g;
 	}
 
@@ -341,8 +341,7 @@ public static class Levels
 			C<MenuButton>(can).block_balls = kv.Key != MenuButton.eButtons.AdsRandom && kv.Key != MenuButton.eButtons.AdsIDPage;
 		}
 
-		GameObject st = Obj("GameStatusMENU", null, Vector3.zero, typeof(AudioSource), typeof(GameStatusMENU));
-		GameStatusMENU m = C<GameStatusMENU>(st);
+		GameStatusMENU m = C<GameStatusMENU>(Obj("GameStatusMENU", null, Vector3.zero, typeof(AudioSource), typeof(GameStatusMENU)));
 		m.Fader = Fader();
 		Vector3 row = new Vector3(0f, 3.2f, ShelfZ - 5f);
 		m.ButtonHighscores = Button("ButtonHighscores", world, row + new Vector3(-3f, 0f, 0f), false);
@@ -421,8 +420,7 @@ public static class Levels
 		ls.LevelsFolder = "Levels";
 		ls.wKtoryGramy = -1;
 
-		GameObject st = Obj("GameStatusNormal", null, Vector3.zero, typeof(GameStatusNormal));
-		GameStatusNormal g = C<GameStatusNormal>(st);
+		GameStatusNormal g = C<GameStatusNormal>(Obj("GameStatusNormal", null, Vector3.zero, typeof(GameStatusNormal)));
 		g.BallsText = Icons("BallsIcon", Gui(-6f, -4.8f), 6);
 		g.PointsText = Text("Points", null, Gui(5f, -4.8f), "0");
 		g.HighScoreText = Text("HighScore", null, Gui(5f, -4.2f), "{0}");
@@ -470,8 +468,7 @@ public static class Levels
 
 		// Made before the status object, whose Awake hides it: objects wake in the order made.
 		GameObject record = Obj("NewRecord", null, Gui(0f, 4f), typeof(MeshRenderer));
-		GameObject st = Obj("GameStatusPractice", null, Vector3.zero, typeof(AudioSource), typeof(GameStatusPractice));
-		GameStatusPractice g = C<GameStatusPractice>(st);
+		GameStatusPractice g = C<GameStatusPractice>(Obj("GameStatusPractice", null, Vector3.zero, typeof(AudioSource), typeof(GameStatusPractice)));
 		g.GameTime = 60;
 		g.TimeText = Text("Time", null, Gui(0f, 5f), "{0}:{1:00}");
 		g.PointsText = Text("Points", null, Gui(5f, -4.8f), "0");
@@ -486,8 +483,7 @@ public static class Levels
 		g.Fader = Fader();
 		g.ZegarPitch = Curve(0f, 1f, 1f, 1.5f);
 		g.TargetPrefab = TargetPrefab();
-		GameObject bonus = Can("BonusCan", prefabs, new Vector3(0f, -8f, ShelfZ), typeof(Bonus), typeof(AudioSource), typeof(BallHitSound));
-		g.BonusCan = bonus;
+		g.BonusCan = Can("BonusCan", prefabs, new Vector3(0f, -8f, ShelfZ), typeof(Bonus), typeof(AudioSource), typeof(BallHitSound));
 
 		// The ball on the counter first: it notes its place before the swipe script respawns it.
 		PilkaNaBlacie kulka = C<PilkaNaBlacie>(DisplayBall(typeof(PilkaNaBlacie)));
@@ -528,8 +524,7 @@ public static class Levels
 		Common();
 		GameGui(guiCam);
 
-		GameObject st = Obj("GameStatusNinja", null, Vector3.zero, typeof(AudioSource), typeof(GameStatusNinja));
-		GameStatusNinja g = C<GameStatusNinja>(st);
+		GameStatusNinja g = C<GameStatusNinja>(Obj("GameStatusNinja", null, Vector3.zero, typeof(AudioSource), typeof(GameStatusNinja)));
 		g.Armaty = new GameObject[5];
 		for (int i = 0; i < 5; i++) g.Armaty[i] = Obj("Armata" + i, null, new Vector3((i - 2) * 1.5f, -7f, ShelfZ));
 		g.CanZwykly = NinjaCan("CanZwykly", 1);
@@ -804,20 +799,20 @@ public static class Levels
 		float dt = Frame * Time.timeScale;
 		Vector3 g = Physics.gravity;
 		bool moving = targetVelocity.sqrMagnitude > 0f;
-		float D = target.center.z - Launcher.z;
+		float distance = target.center.z - Launcher.z;
 		float bestScore = float.MaxValue;
 		for (int n = 1; n <= 24; n++)
 		{
 			float v = SpeedAfter(n * dt);
-			float c0 = conv.Evaluate(v);
+			float baseAngle = conv.Evaluate(v);
 			for (int k = 0; k <= 35; k++)
 			{
 				float f = 0.3f + k * 0.02f;
-				float theta = (c0 + Mathf.Clamp(f - 0.3f, 0f, 0.8f) / 0.8f * 13.5f) * Mathf.Deg2Rad;
+				float theta = (baseAngle + Mathf.Clamp(f - 0.3f, 0f, 0.8f) / 0.8f * 13.5f) * Mathf.Deg2Rad;
 				// Where the target is when the ball gets there, roughly: for the sideways aim.
-				float tAt = (n + 1) * dt + D / Mathf.Max(1f, v * Mathf.Cos(theta));
+				float tAt = (n + 1) * dt + distance / Mathf.Max(1f, v * Mathf.Cos(theta));
 				Vector3 tc = target.center + targetVelocity * tAt + (moving ? 0.5f * g * tAt * tAt : Vector3.zero);
-				float kx = 0.09f * D / Mathf.Cos(theta);
+				float kx = 0.09f * distance / Mathf.Cos(theta);
 				float tx = (tc.x + kx * Launcher.x) / (1f + kx);
 				Vector3 dir = new Vector3(0.09f * (tx - Launcher.x), 0f, 1f).normalized;
 				dir = Quaternion.AngleAxis(-theta * Mathf.Rad2Deg, Vector3.right) * dir * v;

@@ -49,10 +49,10 @@ public class BeltTests : GameTest
 		ta.Fader = Levels.Obj("Fader", scene, V(0f, 0f, -9f), typeof(MeshRenderer));
 		ta.ZegarPitch = new AnimationCurve(new Keyframe(0f, 1f), new Keyframe(1f, 1.5f));
 		GameObject g = Levels.Prefab("GameOver", V(0f, 0f, -5f), typeof(GameOver));
-		GameOver go = g.GetComponent<GameOver>();
-		go.Exit = Box("Exit", g, V(-1.5f, 0f, -5f));
-		go.Restart = Box("Restart", g, V(1.5f, 0f, -5f));
-		go.ChallengeFriends = Box("Challenge", Levels.Obj("Holder", g, V(0f, -1.5f, -5f)), V(0f, -1.5f, -5f));
+		GameOver over = g.GetComponent<GameOver>();
+		over.Exit = Box("Exit", g, V(-1.5f, 0f, -5f));
+		over.Restart = Box("Restart", g, V(1.5f, 0f, -5f));
+		over.ChallengeFriends = Box("Challenge", Levels.Obj("Holder", g, V(0f, -1.5f, -5f)), V(0f, -1.5f, -5f));
 		ta.GameOver = g;
 	}
 

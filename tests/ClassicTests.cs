@@ -47,7 +47,7 @@ public class ClassicTests : GameTest
 
 	static void Esc() { Input.KeyDown(KeyCode.Escape); Levels.Step(); Input.KeyUp(KeyCode.Escape); Levels.Step(); }
 
-	// ------------------------------------------------------------------ 1. play
+	// ------------------------------------------------------------------ play
 
 	[Fact]
 	public void NewGameHasFiveBallsAndACanDownScoresOnTheHud()
@@ -70,7 +70,7 @@ public class ClassicTests : GameTest
 		NoErrors();
 	}
 
-	// ------------------------------------------------------------------ 2. level cleared
+	// ------------------------------------------------------------------ level cleared
 
 	[Fact]
 	public void PerfectLevelRaisesBonusLevelAndBallsAndReloadsWithProgress()
@@ -111,7 +111,7 @@ public class ClassicTests : GameTest
 		NoErrors();
 	}
 
-	// ------------------------------------------------------------------ 3. out of balls
+	// ------------------------------------------------------------------ out of balls
 
 	[Fact]
 	public void OutOfBallsEndsTheGameReportsAndKeepsTheNewRecord()
@@ -137,7 +137,7 @@ public class ClassicTests : GameTest
 		NoErrors();
 	}
 
-	// ------------------------------------------------------------------ 4. extra ball
+	// ------------------------------------------------------------------ extra ball
 
 	[Fact]
 	public void ExtraBallBonusGivesABallAndShowsTheBadge()
@@ -167,7 +167,7 @@ public class ClassicTests : GameTest
 		NoErrors();
 	}
 
-	// ------------------------------------------------------------------ 5. in-game GUI
+	// ------------------------------------------------------------------ in-game GUI
 
 	[Fact]
 	public void GuiRestartAsksThenClearsProgressMuteAndPauseResume()
@@ -228,7 +228,7 @@ public class ClassicTests : GameTest
 		NoErrors();
 	}
 
-	// ------------------------------------------------------------------ 6. game-over screen
+	// ------------------------------------------------------------------ game-over screen
 
 	[Fact]
 	public void GameOverPropRestartAndExit()
@@ -258,7 +258,7 @@ public class ClassicTests : GameTest
 		NoErrors();
 	}
 
-	// ------------------------------------------------------------------ 7. achievements
+	// ------------------------------------------------------------------ achievements
 
 	[Fact]
 	public void FirstThrowWinsRunningAwardAndAMissedOneResets()

@@ -263,14 +263,14 @@ public class EffectsTests : GameTest
 	{
 		Box(V(3, 0, 0), typeof(ColliderBox)).transform.localScale = V(1, 4, 4);
 		AudioSource ballBox = C<AudioSource>(Box(V(-3, 0, 0), typeof(AudioSource), typeof(BallHitSound)));
-		AudioSource ballBox2 = C<AudioSource>(Box(V(0, 3, 7), typeof(AudioSource), typeof(BallHitSound)));
+		AudioSource ballBoxHitByBody = C<AudioSource>(Box(V(0, 3, 7), typeof(AudioSource), typeof(BallHitSound)));
 		AudioSource box = C<AudioSource>(Box(V(0, -3, 7), typeof(AudioSource), typeof(BoxHitSound)));
 		GameObject ball = Body(V(1.5f, 0, 0), V(5, 0, 0), "ball");
 		Body(V(0, 3, 5), V(0, 0, 5));
 		Body(V(0, -3, 5), V(0, 0, 5));
 		Levels.Run(0.3f);
 		Assert.Equal(V(-10, 0, 0), ball.rigidbody.velocity);
-		Assert.True(box.playCount > 0 && ballBox2.playCount == 0 && ballBox.playCount == 0);
+		Assert.True(box.playCount > 0 && ballBoxHitByBody.playCount == 0 && ballBox.playCount == 0);
 		Levels.Run(0.5f);
 		Assert.True(ballBox.playCount > 0);
 		NoErrors();

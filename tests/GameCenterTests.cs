@@ -179,9 +179,9 @@ public class GameCenterTests : GameTest
 	static bool ChallengeShown()
 	{
 		GameObject g = (GameObject)Object.Instantiate(GameStatusNormal.instance.GameOver);
-		bool a = g.GetComponent<GameOver>().ChallengeFriends.activeInHierarchy;
+		bool shown = g.GetComponent<GameOver>().ChallengeFriends.activeInHierarchy;
 		Object.DestroyImmediate(g);
-		return a;
+		return shown;
 	}
 
 	[Fact]
@@ -191,9 +191,9 @@ public class GameCenterTests : GameTest
 		SystemInfo.operatingSystem = "iPhone OS 7.0.3";
 		Friends();
 		Photo(Me, 64);
-		GameOver go = ClassicGameOver();
-		Assert.True(go.ChallengeFriends.activeInHierarchy);
-		Assert.True(Levels.Tap(go.ChallengeFriends));
+		GameOver over = ClassicGameOver();
+		Assert.True(over.ChallengeFriends.activeInHierarchy);
+		Assert.True(Levels.Tap(over.ChallengeFriends));
 		Assert.Contains("event: Button pressed: Challenge Friends", FlurryAnalytics.Events);
 		Assert.Equal(0, Challenges());
 		Levels.Run(1.6f);
@@ -204,8 +204,8 @@ public class GameCenterTests : GameTest
 	[Fact]
 	public void GameCenterChallengeBeforeOS7AsksAndSendsOnceOnYes()
 	{
-		GameOver go = ClassicGameOver();
-		Levels.Tap(go.ChallengeFriends);
+		GameOver over = ClassicGameOver();
+		Levels.Tap(over.ChallengeFriends);
 		Levels.Run(1.6f);
 		Assert.Equal("alert \"CHALLENGE\": " + Text("ID_SYS_001") + " [YES, CANCEL]", EtceteraBinding.Shown.Last());
 		EtceteraManager.AnswerAlert(Text("ID_SYS_005"));
@@ -354,9 +354,9 @@ public class GameCenterTests : GameTest
 		wall.AddComponent<BoxCollider>();
 		wall.tag = "wall";
 		wall.transform.position = new Vector3(0f, 30f, 30f);
-		GameObject a = (GameObject)Object.Instantiate(ball, wall.transform.position, Quaternion.identity);
+		GameObject firstBall = (GameObject)Object.Instantiate(ball, wall.transform.position, Quaternion.identity);
 		Levels.Step();
-		Object.Instantiate(ball, a.transform.position, Quaternion.identity);
+		Object.Instantiate(ball, firstBall.transform.position, Quaternion.identity);
 		Levels.Step();
 		Assert.Equal(100f, Achieved()["Ck2_E01"]);
 		NoErrors();

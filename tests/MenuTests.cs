@@ -44,13 +44,13 @@ public abstract class MenuTest : GameTest
 	// Runs until the level changes (or max seconds), returning the fader's last alpha in the menu.
 	protected float RunToLoad(float max)
 	{
-		float a = 0f;
+		float alpha = 0f;
 		for (int i = 0; i < max * 60 && Application.loadedLevel == 1; i++)
 		{
-			if (M && M.Fader.activeSelf) a = M.Fader.renderer.material.GetColor("_Color").a;
+			if (M && M.Fader.activeSelf) alpha = M.Fader.renderer.material.GetColor("_Color").a;
 			Levels.Step();
 		}
-		return a;
+		return alpha;
 	}
 
 	// Steps frames until cond holds, giving the downloads (on other threads) real time too.
@@ -60,8 +60,8 @@ public abstract class MenuTest : GameTest
 		Levels.Step();
 	}
 
-	protected static GameObject Board() { return IMG_serwer.instance.gameObject; }
-	protected static void Downloaded() { Until(() => Board().renderer.material.mainTexture != null && IMG_serwer.instance.version != 0); }
+	protected static GameObject NewsBoard() { return IMG_serwer.instance.gameObject; }
+	protected static void Downloaded() { Until(() => NewsBoard().renderer.material.mainTexture != null && IMG_serwer.instance.version != 0); }
 
 	protected static string Text(string id) { return LocalizationManager.singleton.GetText(id); }
 }
@@ -117,7 +117,7 @@ public class MenuModes : MenuTest
 
 public class MenuAds : MenuTest
 {
-	static readonly string[] Four = {
+	static readonly string[] RandomAdPages = {
 		"http://itunes.apple.com/us/app/iquarium-hd-free/id486736110?mt=8",
 		"http://itunes.apple.com/us/app/sailboat-championship-pro-hd/id364580591?mt=8",
 		"http://itunes.apple.com/us/app/lets-create!-pottery-hd-lite/id397756644?mt=8",
@@ -135,7 +135,7 @@ public class MenuAds : MenuTest
 		Assert.True(Levels.ThrowAt(Can(B.AdsRandom)).Hits);
 		Until(() => Application.OpenedURLs.Count > 0);
 		Assert.Single(Application.OpenedURLs);
-		Assert.Contains(Application.OpenedURLs[0], Four);
+		Assert.Contains(Application.OpenedURLs[0], RandomAdPages);
 		Assert.Equal(1, Application.loadedLevel);
 		NoErrors();
 	}
@@ -205,15 +205,15 @@ public class MenuButtons : MenuTest
 
 public class MenuNews : MenuTest
 {
-	// Points the news board at files written here: a picture (unless noPic), a version and a link.
+	// Points the news board at files written here: a picture (if pic), a version and a link.
 	static Action<IMG_serwer> Files(string version, string link, bool pic = true)
 	{
 		string dir = Directory.CreateTempSubdirectory("menu-news").FullName;
-		string p = Path.Combine(dir, "news.png"), v = Path.Combine(dir, "ver.txt"), l = Path.Combine(dir, "lnk.txt");
-		if (pic) File.WriteAllBytes(p, new Texture2D(4, 2).EncodeToPNG());
-		File.WriteAllText(v, version);
-		File.WriteAllText(l, link);
-		return s => { s.PicAdress = new Uri(p).AbsoluteUri; s.VerAdress = new Uri(v).AbsoluteUri; s.LnkAdress = new Uri(l).AbsoluteUri; };
+		string picPath = Path.Combine(dir, "news.png"), verPath = Path.Combine(dir, "ver.txt"), lnkPath = Path.Combine(dir, "lnk.txt");
+		if (pic) File.WriteAllBytes(picPath, new Texture2D(4, 2).EncodeToPNG());
+		File.WriteAllText(verPath, version);
+		File.WriteAllText(lnkPath, link);
+		return s => { s.PicAdress = new Uri(picPath).AbsoluteUri; s.VerAdress = new Uri(verPath).AbsoluteUri; s.LnkAdress = new Uri(lnkPath).AbsoluteUri; };
 	}
 
 
@@ -223,8 +223,8 @@ public class MenuNews : MenuTest
 		ToMenu(Files("7", "http://news.example/page.html"));
 		Downloaded();
 		Assert.True(M.IconNewsNew.activeSelf);
-		Assert.Equal(4, Board().renderer.material.mainTexture.width);
-		Levels.Tap(Board());
+		Assert.Equal(4, NewsBoard().renderer.material.mainTexture.width);
+		Levels.Tap(NewsBoard());
 		Assert.Contains("web page http://news.example/page.html", EtceteraBinding.Shown);
 		Assert.Contains("event: News launched", FlurryAnalytics.Events);
 		NoErrors();
@@ -237,7 +237,7 @@ public class MenuNews : MenuTest
 		ToMenu(Files("7", "http://itunes.apple.com/app/id1"));
 		Downloaded();
 		Assert.False(M.IconNewsNew.activeSelf);
-		Levels.Tap(Board());
+		Levels.Tap(NewsBoard());
 		Assert.Equal(new[] { "http://itunes.apple.com/app/id1" }, Application.OpenedURLs);
 		NoErrors();
 	}
@@ -248,7 +248,7 @@ public class MenuNews : MenuTest
 		ToMenu(Files("8", "http://news.example/page.html", false));
 		Until(() => IMG_serwer.instance.linkAddress != null && Debug.Messages.Exists(m => m.Contains("news.png")));
 		Assert.False(M.IconNewsNew.activeSelf);
-		Levels.Tap(Board());
+		Levels.Tap(NewsBoard());
 		Assert.Empty(EtceteraBinding.Shown);
 	}
 
