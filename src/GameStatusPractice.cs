@@ -77,7 +77,7 @@ public class GameStatusPractice : MonoBehaviour
 			NewRecord.SetActiveRecursively (false);
 		}
 		
-		TGameCenterWrapper.EventRetrieveFriendsToBeatFinished += new Action<string, List<TGameCenterWrapper.GCFriend>> (EvRetrieveFriendsToBeatFinished);
+		TGameCenterWrapper.EventRetrieveFriendsToBeatFinished += EvRetrieveFriendsToBeatFinished;
 	}
 	
 	private void Start ()
