@@ -211,13 +211,18 @@ public static class Levels
 		return s;
 	}
 
-	// A can: deep collider so that a fast ball cannot pass between two physics steps unseen. The
-	// modes' cans are given BallHitSound (with its AudioSource): they sound when a ball hits them.
+	// A can: deep collider so that a fast ball cannot pass between two physics steps unseen.
 	static GameObject Can(string name, GameObject parent, Vector3 pos, params Type[] comps)
 	{
 		GameObject c = Box(name, parent, pos, new Vector3(0.4f, 0.6f, 0.8f), comps);
 		c.AddComponent<Rigidbody>();
 		return c;
+	}
+
+	// A can of the modes, with its script: BallHitSound (with its AudioSource) sounds when a ball hits it.
+	static GameObject ModeCan(string name, GameObject parent, Vector3 pos, Type script)
+	{
+		return Can(name, parent, pos, script, typeof(AudioSource), typeof(BallHitSound));
 	}
 
 	// HUD parts shared by the modes: to-beat panel, bonus badge, new record, balls blocker.
@@ -411,8 +416,8 @@ public static class Levels
 			Shelf(lvl, 8f);
 			int cans = n;
 			for (int i = 0; i < cans; i++)
-				Can("Puszka", lvl, new Vector3((i - (cans - 1) * 0.5f) * 1.1f, 0.31f, ShelfZ), typeof(Puszka), typeof(AudioSource), typeof(BallHitSound));
-			if (n == 1) C<Bonus>(Can("ExtraBall", lvl, new Vector3(2.5f, 0.31f, ShelfZ), typeof(Bonus), typeof(AudioSource), typeof(BallHitSound))).ExtraBall = true;
+				ModeCan("Puszka", lvl, new Vector3((i - (cans - 1) * 0.5f) * 1.1f, 0.31f, ShelfZ), typeof(Puszka));
+			if (n == 1) C<Bonus>(ModeCan("ExtraBall", lvl, new Vector3(2.5f, 0.31f, ShelfZ), typeof(Bonus))).ExtraBall = true;
 			Resources.Register("Levels/Level" + n, lvl);
 		}
 		LevelSpawner ls = C<LevelSpawner>(Obj("LevelSpawner", null, Vector3.zero, typeof(LevelSpawner)));
@@ -483,7 +488,7 @@ public static class Levels
 		g.Fader = Fader();
 		g.ZegarPitch = Curve(0f, 1f, 1f, 1.5f);
 		g.TargetPrefab = TargetPrefab();
-		g.BonusCan = Can("BonusCan", prefabs, new Vector3(0f, -8f, ShelfZ), typeof(Bonus), typeof(AudioSource), typeof(BallHitSound));
+		g.BonusCan = ModeCan("BonusCan", prefabs, new Vector3(0f, -8f, ShelfZ), typeof(Bonus));
 
 		// The ball on the counter first: it notes its place before the swipe script respawns it.
 		PilkaNaBlacie kulka = C<PilkaNaBlacie>(DisplayBall(typeof(PilkaNaBlacie)));
@@ -575,7 +580,7 @@ public static class Levels
 
 	static GameObject NinjaCan(string name, int points, params Type[] extra)
 	{
-		GameObject c = Can(name, prefabs, new Vector3(0f, -7f, ShelfZ), typeof(Puszka), typeof(AudioSource), typeof(BallHitSound));
+		GameObject c = ModeCan(name, prefabs, new Vector3(0f, -7f, ShelfZ), typeof(Puszka));
 		foreach (Type t in extra) c.AddComponent(t);
 		C<Puszka>(c).Points = points;
 		return c;
@@ -604,8 +609,8 @@ public static class Levels
 		for (int i = 0; i < MiniLetters.Length; i++)
 		{
 			Vector3 p = new Vector3((i - 3) * 1.1f, 0.31f, ShelfZ);
-			if (MiniLetters[i] == "") C<TimeCan>(Can("TimeCan", world, p, typeof(TimeCan), typeof(AudioSource), typeof(BallHitSound)))._ExtraSeconds = 5;
-			else C<CharCan>(Can("Can " + MiniLetters[i], world, p, typeof(CharCan), typeof(AudioSource), typeof(BallHitSound)))._Letter = MiniLetters[i];
+			if (MiniLetters[i] == "") C<TimeCan>(ModeCan("TimeCan", world, p, typeof(TimeCan)))._ExtraSeconds = 5;
+			else C<CharCan>(ModeCan("Can " + MiniLetters[i], world, p, typeof(CharCan)))._Letter = MiniLetters[i];
 		}
 		GameObject wall = Box("Sciana", null, new Vector3(0f, 6f, ShelfZ + 4.25f), new Vector3(30f, 16f, 4f));
 		wall.tag = "wall";
