@@ -69,7 +69,7 @@ public class IMG_serwer : MonoBehaviour {
 					
 					if(itunesPrefix.Length <= linkAddress.Length)
 					{
-						linkPrefix					= linkAddress.Substring(0, itunesPrefix.Length);
+						linkPrefix						= linkAddress.Substring(0, itunesPrefix.Length);
 					}
 					if(itunesPrefix != linkPrefix)
 					{
